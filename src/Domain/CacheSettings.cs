@@ -1,0 +1,5 @@
+namespace Dashboard.Backend.Domain;
+public class CacheSettings
+{
+    public int SlidingExpiration { get; set; }
+}

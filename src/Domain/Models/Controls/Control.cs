@@ -1,0 +1,116 @@
+using Dashboard.Backend.Domain.Interfaces;
+using Dashboard.Backend.Domain.Interfaces.Repositeries;
+using Dashboard.Backend.Domain.Models.Components;
+
+namespace Dashboard.Backend.Domain.Models.Controls;
+
+using Dashboard.Backend.Domain.Models.Enums;
+using Dashboard.Dto.Controls;
+using Newtonsoft.Json;
+using System.ComponentModel.DataAnnotations.Schema;
+
+/// <summary>
+/// A control groups components and filters. The lookup methods are virtual so subtypes can change
+/// how they load.
+/// </summary>
+public class Control : Entity, IActive, IHasCreationMetaData, IFilter
+{
+
+    // Control Title
+    public string Name { get; set; }
+    // Control Title
+    [NotMapped]
+    public string NameAr { get; set; }
+    //Control code
+    public string Code { get; set; }
+
+
+    //Control Active Status
+    public bool IsActive { get; set; }
+    /// <summary>
+    /// Returns DirectComponents as already loaded on this entity. The result is null if that
+    /// navigation was not populated.
+    /// </summary>
+    public virtual Task<List<Component>?> GetComponents(IFilterRepository filterRepository)
+    {
+
+        var result = DirectComponents;
+
+        return Task.FromResult(result)!;
+    }
+
+    /// <summary>
+    /// Uses Configuration when it has at least one option. It is round-tripped through JSON into
+    /// the DTO shape.
+    /// </summary>
+    public virtual Task<ControlConfigurationSwitchDto?> GetModes()
+    {
+        // A null Configuration or Options makes the lifted comparison false, so the code falls
+        // back to TempConfiguration. That must be JSON with a Switch section, and Newtonsoft
+        // throws on a null string.
+        var result = Configuration?.Options?.Count > 0 ? JsonConvert.DeserializeObject<ControlConfigurationSwitchDto>(JsonConvert.SerializeObject(Configuration), new JsonSerializerSettings()) : JsonConvert.DeserializeObject<ControlConfigurationDto>(TempConfiguration, new JsonSerializerSettings()).Switch;
+        return Task.FromResult(result)!;
+
+    }
+
+    public ControlTypeEnum ControlType { get; set; }
+
+    public string? TempConfiguration { get; set; }
+    /// <summary>
+    /// Starts as an empty instance, so GetModes falls back to TempConfiguration until options are
+    /// added.
+    /// </summary>
+    public ControlSwitchConfigurationData Configuration { get; set; } = new ControlSwitchConfigurationData();
+    public List<Dashboard.Backend.Domain.Models.Filters.Filter>? Filters { get; set; }
+
+    public List<ControlFilter>? DirectControlFilters { get; set; }
+    public List<Component>? DirectComponents { get; set; }
+    public List<StreamControlFilters> FilterValues { get; set; } = new List<StreamControlFilters>();
+
+    public async Task<List<ComponentFilter>> GetComponentFilters(Guid componentId, IFilterRepository filterRepository)
+    {
+        var filters = await filterRepository.GetComponentFilters(componentId);
+        return filters;
+    }
+
+    public virtual async Task<List<ControlFilter>> GetControlFilters(IFilterRepository filterRepository)
+    {
+        var filters = await filterRepository.GetControlFilters(Id);
+        return filters;
+    }
+
+    /// <summary>
+    /// The lookup is scoped to this control's Id, so a component under another control is not
+    /// returned.
+    /// </summary>
+    public virtual async Task<Component?> GetComponentById(Guid componentId, IControlRepository controlRepository)
+    {
+        var component = await controlRepository.GetComponentById(componentId, Id);
+        return component;
+    }
+
+    /// <summary>
+    /// Also scoped to this control's Id.
+    /// </summary>
+    public virtual async Task<ControlFilter?> GetFilterById(Guid filterId, IFilterRepository filterRepository)
+    {
+        var controlFilter = await filterRepository.GetControlFilterByComponentAndControlId(filterId, Id);
+        return controlFilter;
+    }
+
+    /// <summary>
+    /// Passes this control's Id with the ids, so the result can hold fewer entries than filterIds.
+    /// </summary>
+    public virtual async Task<List<ControlFilter>> GetFiltersById(List<Guid> filterIds, IFilterRepository filterRepository)
+    {
+        var controlFilter = await filterRepository.GetControlFiltersByControlId(filterIds, Id);
+        return controlFilter;
+    }
+
+    public Guid CreatedBy { get; set; }
+    public DateTime? CreateDate { get; set; }
+
+
+    public Guid? UpdatedBy { get; set; }
+    public DateTime? UpdatedAt { get; set; }
+}

@@ -1,0 +1,22 @@
+using Dashboard.Backend.Domain.Interfaces.Strategies;
+using Dashboard.Backend.Domain.Models;
+
+namespace Dashboard.Backend.Domain.Resolvers.ChartBuilderResolvers.HeatmapChart
+{
+    public class HeatmapChartQueryBuilderResolver : ChartQueryBuilderBase
+    {
+        public HeatmapChartQueryBuilderResolver(IQueryRunnerStrategy queryResolverStrategy) : base(queryResolverStrategy){
+        }
+
+        protected override List<string> GenerateStaticSelectColumnsFirst()
+        {
+            return new() { "0 AS Zero_Column" };
+        }
+
+        protected override string OrderByForTopOption()
+        {
+            return "4";
+        }
+
+    }
+}

@@ -1,0 +1,22 @@
+using Dashboard.Backend.Domain.Interfaces.Strategies;
+using Dashboard.Backend.Domain.Models;
+
+namespace Dashboard.Backend.Domain.Resolvers.ChartBuilderResolvers.LineChart
+{
+    public class LineChartQueryBuilderResolver : ChartQueryBuilderBase
+    {
+        public LineChartQueryBuilderResolver(IQueryRunnerStrategy queryResolverStrategy) : base(queryResolverStrategy){
+        }
+
+        protected override List<string> GenerateStaticSelectColumnsFirst()
+        {
+            return new() { "0 AS Zero_Column" };
+        }
+
+        protected override string OrderByForTopOption()
+        {
+            return "4";
+        }
+
+    }
+}

@@ -1,0 +1,28 @@
+using Dashboard.Backend.Domain.Models.Enums;
+using Dashboard.Backend.Domain.Interfaces.Factories;
+using Dashboard.Backend.Domain.Interfaces.Resolvers;
+using Dashboard.Backend.Domain.Interfaces.Strategies;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Dashboard.Backend.Domain.Strategies;
+
+public class FilterTypeQueryResolverStrategy : IFilterTypeQueryResolverStrategy
+{
+    private readonly IEnumerable<IFilterTypeQueryResolverFactory> _resolverStrategies;
+    public FilterTypeQueryResolverStrategy(IEnumerable<IFilterTypeQueryResolverFactory> resolverStrategies)
+    {
+        _resolverStrategies = resolverStrategies;
+    }
+
+    public IFilterTypeQueryResolver Create(FilterTypeEnum type)
+    {
+        var factory = _resolverStrategies.FirstOrDefault(factory => factory.AppliesTo(type));
+        if (factory == null)
+        {
+            throw new InvalidOperationException($"{type} not registered");
+        }
+        return factory.Create();
+    }
+}

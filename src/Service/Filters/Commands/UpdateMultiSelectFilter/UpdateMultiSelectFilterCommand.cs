@@ -1,0 +1,10 @@
+namespace Dashboard.Backend.Service.Filters.Commands.UpdateMultiSelectFilter;
+
+using Dashboard.Dto.ApiResponse;
+using Dashboard.Dto.Filters;
+using MediatR;
+
+/// <summary>
+/// Carries the filter data and the editing user's id. The result is a BooleanDto.
+/// </summary>
+public record UpdateMultiSelectFilterCommand(NewMultiSelectFilterDto MultiSelectDto, Guid UserId) : IRequest<BooleanDto>;
