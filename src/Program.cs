@@ -1,0 +1,29 @@
+using Dashboard.Backend;
+using Dashboard.Backend.Domain.Models;
+using Dashboard.Backend.Infrastructure;
+using FluentValidation;
+using Microsoft.EntityFrameworkCore;
+
+var builder = WebApplication.CreateBuilder(args);
+
+builder.Services.AddControllers().AddNewtonsoftJson();
+builder.Services.AddDashboardConsumers(builder.Configuration);
+builder.Services.AddDashboardPipelineBehavior();
+builder.Services.AddValidatorsFromAssembly(typeof(Program).Assembly, includeInternalTypes: true);
+
+var app = builder.Build();
+
+// The migrations cannot build the schema, so on SQLite the store is created from the model.
+if (app.Configuration["DatabaseProvider"] == "Sqlite")
+{
+    using var scope = app.Services.CreateScope();
+    scope.ServiceProvider.GetRequiredService<EfDashboardDbContext>().Database.EnsureCreated();
+}
+app.Services.Initialize(app.Configuration.GetSection("DataSources").Get<List<DataSource>>());
+
+app.UseAuthentication();
+app.UseAuthorization();
+app.MapControllers();
+app.Run();
+
+public partial class Program { }
