@@ -61,8 +61,11 @@ namespace Dashboard.Backend
             // are scoped.
             service.AddDbContext<EfDashboardDbContext>(options =>
             {
-                // Configure SQL Server connection
-                options.UseSqlServer("name=" + connectionStringConfigurationPath, x => x.MigrationsHistoryTable("__EFMigrationsHistory", dashboardSettings.DefaultSchema));
+                // Configure SQL Server connection, or SQLite when "DatabaseProvider" is "Sqlite"
+                if (builder["DatabaseProvider"] == "Sqlite")
+                    options.UseSqlite("name=" + connectionStringConfigurationPath);
+                else
+                    options.UseSqlServer("name=" + connectionStringConfigurationPath, x => x.MigrationsHistoryTable("__EFMigrationsHistory", dashboardSettings.DefaultSchema));
                 // Debug.WriteLine is compiled only when DEBUG is defined, so release builds emit
                 // none of this SQL logging.
                 options.LogTo(s => System.Diagnostics.Debug.WriteLine(s), Microsoft.Extensions.Logging.LogLevel.Debug);

@@ -1,4 +1,3 @@
-using Dashboard.Backend.Auth.Models;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Http.Features;
 using System;

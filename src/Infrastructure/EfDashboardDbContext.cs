@@ -22,7 +22,7 @@ namespace Dashboard.Backend.Infrastructure;
 /// Context that stamps audit fields on ICreationMetaData entities whenever changes are saved
 /// through the two overrides below.
 /// </summary>
-public class EfDashboardDbContext : DbContext
+public partial class EfDashboardDbContext : DbContext
 {
     private readonly IOptions<DashboardSettings> _appSettings;
     private readonly IHttpContextAccessor _httpContextAccessor;
@@ -46,6 +46,7 @@ public class EfDashboardDbContext : DbContext
 
     public DbSet<DrillDownFilter> DrillDownFilters { get; set; }
     public DbSet<DrillDownControlFilter> DrillDownControlFilters { get; set; }
+    public DbSet<DrilldownColumnField> DrilldownColumnField { get; set; }
 
     public DbSet<ComponentFilter> ComponentFilters { get; set; }
     public DbSet<ControlFilter> ControlFilters { get; set; }
@@ -70,8 +71,167 @@ public class EfDashboardDbContext : DbContext
         
     }
 
+    /// <summary>
+    /// Builds the model once per context type; EF Core caches the result, so nothing here can vary
+    /// per request or per options instance.
+    /// </summary>
     protected override void OnModelCreating(ModelBuilder modelBuilder)
     {
+        #region OnPrincipalKey Fks
+
+
+        // DynamicStream
+        modelBuilder.Entity<DynamicStream>()
+            .HasOne(ds => ds.DataSource)
+            .WithMany()
+            .HasForeignKey(ds => ds.DataSourceId)
+            .OnDelete(DeleteBehavior.NoAction);
+
+
+
+        // Filter
+        modelBuilder.Entity<Filter>()
+            .HasOne(f => f.DynamicStream)
+            .WithMany(ds => ds.Filters)
+            .HasForeignKey(f => f.DynamicStreamId)
+            .OnDelete(DeleteBehavior.NoAction);
+
+
+        // Filter Query
+        modelBuilder.Entity<FilterQuery>()
+            .HasOne(fq => fq.DataSource)
+            .WithMany()
+            .HasForeignKey("DataSourceId");
+
+        // Component
+         modelBuilder.Entity<Component>()
+            .HasOne(c => c.DataSource)
+            .WithMany()
+            .HasForeignKey(c => c.DataSourceId)
+            .OnDelete(DeleteBehavior.NoAction);
+        #endregion
+
+        #region OnDelete Fks
+
+        // Every query for a DynamicStream also loads its DataSource. Use IgnoreAutoIncludes where
+        // that join is not wanted.
+        modelBuilder.Entity<DynamicStream>()
+         .Navigation(s => s.DataSource)
+         .AutoInclude();
+
+        modelBuilder.Entity<FilterQuery>()
+            .Navigation(s => s.DataSource)
+            .AutoInclude();
+
+        modelBuilder.Entity<ControlFilter>()
+           .HasOne(df => df.FilterQuery)
+           .WithMany()
+           .HasForeignKey(df => df.FilterQueryId);
+
+        #endregion
+
+        #region Property Configurations
+
+        // WidgetFigure
+        modelBuilder.Entity<WidgetFigure>()
+            .HasOne(wf => wf.Column)
+            .WithMany();
+
+        modelBuilder.Entity<WidgetFigure>()
+            .ToTable("WidgetFigures", "dashboard");
+
+        // Filter - Single inheritance hierarchy mapped to multiple tables (TPT)
+        modelBuilder.Entity<Filter>().UseTptMappingStrategy();
+
+        // Loading any Filter also loads all its ControlFilters, and those auto-include their own
+        // navigations in turn. Large reads can opt out with IgnoreAutoIncludes.
+        modelBuilder.Entity<Filter>()
+            .Navigation(f => f.ControlFilters)
+            .AutoInclude();
+
+        // SavedFilter
+        modelBuilder.Entity<SavedFilter>();
+
+        // Component - Single inheritance hierarchy mapped to multiple tables (TPT)
+        modelBuilder.Entity<Component>().UseTptMappingStrategy();
+
+        modelBuilder.Entity<Component>()
+            .Navigation(c => c.DirectComponentFilters)
+            .AutoInclude();
+
+        // ComponentFilter - Many-to-many
+        modelBuilder.Entity<ComponentFilter>()
+            .Navigation(cf => cf.Component)
+            .AutoInclude();
+
+        modelBuilder.Entity<ComponentFilter>()
+            .Navigation(cf => cf.Filter)
+            .AutoInclude();
+
+        modelBuilder.Entity<ComponentFilter>()
+            .Navigation(cf => cf.FilterQuery)
+            .AutoInclude();
+
+        // Control - Single inheritance hierarchy mapped to a single table (TPH)
+        modelBuilder.Entity<Control>().UseTphMappingStrategy();
+
+        // Configuration and its Options are stored as one JSON document in the Configuration
+        // column of Controls, not as separate tables. The navigation is marked required, so every
+        // Control is expected to carry one.
+        modelBuilder.Entity<Control>()
+            .OwnsOne(c => c.Configuration, owned =>
+            {
+                owned.ToJson();
+                owned.ToTable("Controls", "dashboard");
+
+                // Nested collection inside ControlSwitchConfigurationData
+                owned.OwnsMany(cs => cs.Options, opts =>
+                {
+                    opts.ToTable("Controls", "dashboard");
+                });
+            })
+            .Navigation(c => c.Configuration)
+            .IsRequired();
+
+        // ControlFilter - Many-to-many with cascading delete
+        modelBuilder.Entity<ControlFilter>()
+            .Navigation(cf => cf.Control)
+            .AutoInclude();
+
+        modelBuilder.Entity<ControlFilter>()
+            .Navigation(cf => cf.Filter)
+            .AutoInclude();
+
+        // DataSource
+        modelBuilder.Entity<DataSource>();
+
+        // Dashboard - Single inheritance hierarchy mapped to a single table (TPH)
+        modelBuilder.Entity<DashBoardEntity>().UseTphMappingStrategy();
+
+        modelBuilder.Entity<DashBoardEntity>()
+            .OwnsOne(d => d.Configuration, owned =>
+            {
+                owned.ToJson();
+                owned.ToTable("Dashboards", "dashboard");
+
+                owned.OwnsMany(cs => cs.Options, opts =>
+                {
+                    opts.ToTable("Dashboards", "dashboard");
+                });
+            })
+            .Navigation(d => d.Configuration)
+            .IsRequired();
+
+        // DashboardComponentFilter - Many-to-many with cascading delete
+        modelBuilder.Entity<DashboardComponentFilter>()
+            .Navigation(dcf => dcf.Filter)
+            .AutoInclude();
+
+        modelBuilder.Entity<DashboardComponentFilter>()
+            .Navigation(dcf => dcf.FilterQuery)
+            .AutoInclude();
+        #endregion
+
         modelBuilder.ApplyConfigurationsFromAssembly(typeof(EfDashboardDbContext).Assembly);
         // Every mapped table uses the schema from settings unless a configuration sets its own.
         modelBuilder.HasDefaultSchema(_appSettings.Value.DefaultSchema);
@@ -120,8 +280,8 @@ public class EfDashboardDbContext : DbContext
         }
     }
  /// <summary>
- /// Returns Guid.Empty when there is no HTTP context, no NameIdentifier claim, or a claim that is
- /// not a GUID. That value is non-null, so it gets stored.
+ /// Returns Guid.Empty when there is no HTTP context, no user name, or a name that is not a
+ /// GUID. That value is non-null, so it gets stored.
  /// </summary>
  private Guid GetCurrentUserId()
     {
@@ -130,7 +290,7 @@ public class EfDashboardDbContext : DbContext
         if (user is null)
             return Guid.Empty;
         
-        var userIdString = user.FindFirst(ClaimTypes.NameIdentifier)?.Value;
+        var userIdString = user.Identity?.Name;
         
 if (Guid.TryParse(userIdString, out var currentUserId))
         {

@@ -1,5 +1,5 @@
 using Dashboard.Backend.Domain.Interfaces;
-using Dashboard.Backend.Domain.StaticData;
+using static Dashboard.Backend.Domain.StaticData;
 using Microsoft.Extensions.Caching.Memory;
 
 namespace Dashboard.Backend.Infrastructure;

@@ -1,3 +1,4 @@
+using Dashboard.Backend.Service.Controls.Queries.GetControlComponentsFilters;
 using Dashboard.Backend.Service.Controls.Queries.GetControlFiltersData;
 using Dashboard.Backend.Service.Controls.Queries.GetFilter;
 using Dashboard.Dto.Controls;

@@ -34,7 +34,7 @@ public class FilterResolver : IFilterResolver
         _filterRepository = filterRepository;
     }
 
-    public async Task<(string where, List<string> select, string having)> Resolve(Component component, List<FilterValueDto> filtersValues, DataSourceEnum dataSource, AdvancedFilterDto? advancedFilter = null)
+    public async Task<(string, List<string>, string)> Resolve(Component component, List<FilterValueDto> filtersValues, DataSourceEnum dataSource, AdvancedFilterDto? advancedFilter = null)
     {
         var allFilters = await GetAllFilters(component);
         var selectedFiltersDetails = allFilters?.Where(filterDetails =>
@@ -158,7 +158,7 @@ public class FilterResolver : IFilterResolver
             FilterDetailsDataDto filterDetailsDataDto = new FilterDetailsDataDto(null, null);
             switch (x.Type)
             {
-                case FilterTypeEnumDto.OnTheRunCheckBoxFilter:
+                case (FilterTypeEnum)FilterTypeEnumDto.OnTheRunCheckBoxFilter:
                     filterDetailsDataDto.Filter = new TextFilter
                     {
                         Id = x.Id,

@@ -24,7 +24,7 @@ public class OracleQueryRunner : IQueryRunner
     }
 
 
-    public async Task<List<(string Name, Type Type)>> GetColumns(string finalQuery, string connectionString)
+    public async Task<List<(string ColumnName, Type ColumnType)>> GetColumns(string finalQuery, string connectionString)
     {
         List<(string Name, Type Type)> columns = new List<(string Name, Type Type)>();
         await using OracleConnection conn = new OracleConnection(connectionString);

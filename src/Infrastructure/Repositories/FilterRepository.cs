@@ -2,7 +2,6 @@ using Dashboard.Backend.Domain.Models;
 using Dashboard.Backend.Domain.Models.Components;
 using Dashboard.Backend.Domain.Models.Controls;
 using Dashboard.Backend.Domain.Models.Enums;
-using Dashboard.Dto.Response.Filters;
 using Microsoft.EntityFrameworkCore;
 using Dashboard.Backend.Domain.Models.Filters;
 using Dashboard.Backend.Domain.Interfaces.Repositeries;

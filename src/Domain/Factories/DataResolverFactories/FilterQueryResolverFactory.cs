@@ -1,4 +1,3 @@
-using Dashboard.Backend.Domain.Factories.Repositeries;
 using Dashboard.Backend.Domain.Interfaces.Factories;
 using Dashboard.Backend.Domain.Interfaces.Resolvers;
 using Dashboard.Backend.Domain.Interfaces.Strategies;

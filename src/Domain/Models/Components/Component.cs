@@ -28,8 +28,8 @@ public abstract class Component : Entity, ISoftDelete, IActive
     /// </summary>
     public string Name { get; set; } = "Test";
     public string NameAr { get; set; } = "Test";
-    public string Title { get; set; }
-    public string SubTitle { get; set; }
+    public string? Title { get; set; }
+    public string? SubTitle { get; set; }
     public int Order { get; set; }
     public ComponentTypeEnum ComponentType { get; set; }
     public bool IsActive { get; set; }

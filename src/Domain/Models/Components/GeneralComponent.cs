@@ -45,7 +45,7 @@ public class GeneralComponent : Component, IDataComponent, IChart, IChartConfigu
         var resolver = dataResolverStrategy.Create(GetType());
         // .Result blocks until the check finishes, and any failure surfaces wrapped in an
         // AggregateException.
-        var result = resolver.ValidateQuery(this, new List<FilterValueDto> { }, false, genarateRecordsCount, "", null, null).Result;
+        var result = resolver.ValidateQuery(this, new List<FilterValueDto> { }, false, genarateRecordsCount, "", null, null, null, null).Result;
         // A false result yields exactly one error. Otherwise the list is empty.
         if (!result)
         {

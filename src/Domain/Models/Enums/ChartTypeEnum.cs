@@ -3,7 +3,7 @@ using System.ComponentModel;
 namespace Dashboard.Backend.Domain.Models.Enums;
 
 /// <summary>
-/// Numbering jumps from 4 to 7, and no member is 0, so the default value names no chart.
+/// Numbering jumps from 5 to 7, and no member is 0, so the default value names no chart.
 /// </summary>
 public enum ChartTypeEnum
 {
@@ -15,6 +15,8 @@ public enum ChartTypeEnum
     StackedChart = 3,
     [Description("ColumnWithLineChart")]
     ColumnWithLineChart = 4,
+    [Description("Table")]
+    Table = 5,
     [Description("LineChart")]
     LineChart = 7,
     [Description("SankeyDiagram")]

@@ -54,7 +54,13 @@ public class WidgetComponent : Component, IDataComponent,IChart,IChartConfigurat
     {
         var dataResolver = dataResolverStrategy.Create(GetType());
 
-        return await dataResolver.Resolve(new GetDataResolverDto(this, dataComponentRequestDto.FilterValues));
+        return await dataResolver.Resolve(new GetDataResolverDto(this, dataComponentRequestDto.FilterValues, false, null, null));
+    }
+
+    public string GetChartConfiguration()
+    {
+        var strategy = StaticData.ChartBuilderStrategy.CreateConfigurationBuilder(ChartType);
+        return strategy.GenerateConfiguration();
     }
 
     public string GetTableName()

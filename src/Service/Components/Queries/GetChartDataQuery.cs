@@ -1,8 +1,6 @@
 using Dashboard.Backend.Domain.Models;
 using Dashboard.Backend.Domain.Models.Components;
 using Dashboard.Backend.Domain.Models.Enums;
-using Dashboard.Backend.Domain.ValueObjects;
-using Dashboard.Backend.Service.Common.EQueryType;
 using Dashboard.Dto.DataRequest;
 using Dashboard.Dto.Enums;
 using MediatR;

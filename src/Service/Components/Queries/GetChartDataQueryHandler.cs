@@ -1,11 +1,9 @@
 using System.Text.Json;
 using Dashboard.Backend.Domain;
-using Dashboard.Backend.Domain.Exceptions;
 using Dashboard.Backend.Domain.Interfaces;
 using Dashboard.Backend.Domain.Interfaces.Repositeries;
 using Dashboard.Backend.Domain.Interfaces.Strategies;
 using Dashboard.Backend.Domain.Models.Components;
-using Dashboard.Backend.Service.Components.Common;
 using Dashboard.Dto.Controls;
 using Dashboard.Dto.DataRequest;
 using Dashboard.Dto.Filters;

@@ -1,4 +1,3 @@
-using Dashboard.Backend.Service.Controls.Mappers;
 using Dashboard.Dto.Controls;
 using MediatR;
 using System;

@@ -113,7 +113,7 @@ public class GetControlFiltersQueryHandler : IRequestHandler<GetControlFiltersQu
                 {
                     // NewDate filters must be DateFilter instances, or the cast throws
                     // InvalidCastException.
-                    return ((DateFilter)filter).DateType;
+                    return (DateFilterTypeEnumDto)((DateFilter)filter).DateType;
                 }
             default:
                 return DateFilterTypeEnumDto.Other;

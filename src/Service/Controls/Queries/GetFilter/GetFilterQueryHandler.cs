@@ -5,7 +5,6 @@ using Dashboard.Backend.Domain.Models.Controls;
 using Dashboard.Backend.Domain.Models.Dashboards;
 using Dashboard.Dto.DataRequest;
 using Dashboard.Dto.Filters;
-using Dashboard.Dto.Static;
 using MediatR;
 using Newtonsoft.Json;
 

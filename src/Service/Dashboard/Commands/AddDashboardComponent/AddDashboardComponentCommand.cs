@@ -1,4 +1,3 @@
-using Dashboard.Backend.Service.Common;
 using Dashboard.Dto.ApiResponse;
 using FluentValidation;
 using MediatR;

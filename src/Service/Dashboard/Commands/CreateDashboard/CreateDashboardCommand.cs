@@ -1,5 +1,4 @@
 using Dashboard.Backend.Domain.Interfaces.Repositeries;
-using Dashboard.Backend.Domain.Models.Component;
 using Dashboard.Backend.Domain.Models.Dashboards;
 using Dashboard.Dto.ApiResponse;
 using MediatR;

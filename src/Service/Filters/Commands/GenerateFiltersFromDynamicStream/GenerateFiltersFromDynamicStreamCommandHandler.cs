@@ -75,7 +75,7 @@ public class GenerateFiltersFromDynamicStreamCommandHandler(IMediator _mediator,
                     DefaultSubtractDays = null,
                     DynamicStreamId = StreamId
                 };
-                await _mediator.Send(new Dashboard.Backend.Service.Filters.Commands.CreateDateFilter.CreateDateFilterCommand(startDateModel, UserId, true), ct);
+                await _mediator.Send(new global::Dashboard.Backend.Service.Filters.Commands.CreateDateFilter.CreateDateFilterCommand(startDateModel, UserId, true), ct);
 
 
                 var sourceEndDate = checkSourceExit.FirstOrDefault(x => x.Title.StartsWith("To ", StringComparison.OrdinalIgnoreCase));
@@ -95,7 +95,7 @@ public class GenerateFiltersFromDynamicStreamCommandHandler(IMediator _mediator,
                     DynamicStreamId = StreamId
                 };
 
-                await _mediator.Send(new Dashboard.Backend.Service.Filters.Commands.CreateDateFilter.CreateDateFilterCommand(endDateModel, UserId, true), ct);
+                await _mediator.Send(new global::Dashboard.Backend.Service.Filters.Commands.CreateDateFilter.CreateDateFilterCommand(endDateModel, UserId, true), ct);
             }
             else
             {

@@ -1,4 +1,3 @@
-using Dashboard.Backend.Domain.Interfaces.IServices;
 using Dashboard.Backend.Domain.Interfaces.Repositeries;
 using Dashboard.Backend.Domain.Models.Filters;
 using Dashboard.Dto;
@@ -56,8 +55,8 @@ namespace Dashboard.Backend.Service.Filters.Commands.UpdateDateFilter
             dateFilterDbRet.Title = request.DateModel.NameEn;
             dateFilterDbRet.IsActive = request.DateModel.IsActive;
             dateFilterDbRet.ColumnName = request.DateModel.ColumnName;
-            dateFilterDbRet.DateCondition = request.DateModel.DateFilterCondition;
-            dateFilterDbRet.DateType = request.DateModel.DateFilterType;
+            dateFilterDbRet.DateCondition = (Domain.Models.Enums.DateConditionEnum)request.DateModel.DateFilterCondition;
+            dateFilterDbRet.DateType = (Domain.Models.Enums.DateTypeEnum)request.DateModel.DateFilterType;
             dateFilterDbRet.DefaultSubtractDays = request.DateModel.DefaultSubtractDays;
             dateFilterDbRet.UpdatedBy = request.UserId;
             // Uses local server time, not UTC.

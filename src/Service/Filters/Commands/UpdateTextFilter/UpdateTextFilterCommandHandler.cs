@@ -1,11 +1,11 @@
-namespace Dashboard.Backend.Service.Filters.Commands.UpdateTextFilter;
-
 using Dashboard.Backend.Domain.Interfaces.Repositeries;
 using Dashboard.Backend.Domain.Models.Filters;
 using Dashboard.Dto.ApiResponse;
 using MediatR; 
 using System.Threading;
 using System.Threading.Tasks;
+
+namespace Dashboard.Backend.Service.Filters.Commands.UpdateTextFilter;
 
 public class UpdateTextFilterCommandHandler(IRepository<TextFilter> textFilterRepository) : IRequestHandler<UpdateTextFilterCommand, BooleanDto>
 {

@@ -2,7 +2,6 @@ using Dashboard.Backend.Domain.DtoMapping;
 using Dashboard.Backend.Domain.Interfaces.Repositeries;
 using Dashboard.Backend.Domain.Models.Enums;
 using Dashboard.Backend.Domain.Models;
-using Dashboard.Backend.Service.Exceptions;
 using Dashboard.Dto.DynamicStream;
 using MediatR;
 

@@ -6,7 +6,6 @@ using Dashboard.Backend.Domain.Models.Enums;
 using Dashboard.Backend.Helpers;
 using Dashboard.Dto.DynamicStream;
 using Dashboard.Dto.Enums;
-using Dashboard.Dto.StreamShare;
 using MediatR;
 
 namespace Dashboard.Backend.Service.Stream.Queries.GetTableSuggegtions;

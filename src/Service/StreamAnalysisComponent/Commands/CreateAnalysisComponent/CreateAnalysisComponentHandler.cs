@@ -2,7 +2,6 @@ using Dashboard.Backend.Domain;
 using Dashboard.Backend.Domain.Interfaces.Repositeries;
 using Dashboard.Backend.Domain.Models.Components;
 using Dashboard.Backend.Domain.Models.Enums;
-using Dashboard.Backend.Infrastructure.ServiceOperations;
 using Dashboard.Dto.AnalysisComponent;
 using MediatR;
 using Microsoft.Extensions.Options;
@@ -43,7 +42,7 @@ namespace Dashboard.Backend.Service.StreamAnalysisComponent.Commands.CreateAnaly
                 Name = request.ComponentNameEn,
                 NameAr = request.ComponentNameAr,
                 DynamicStreamId = request.DynamicStreamId,
-                ChartType = request.ChartType,
+                ChartType = (ChartTypeEnum)request.ChartType,
                 ControlId = StaticData.DashboardCommonControlId,
                 ComponentType = ComponentTypeEnum.Chart,
                 DataSourceId = dataStream.DataSourceId,

@@ -1,6 +1,5 @@
 using Dashboard.Backend.Domain.Interfaces.Repositeries;
 using Dashboard.Backend.Domain.Models.Components;
-using Dashboard.Backend.Domain.Models.Visualizations;
 using Dashboard.Dto.AnalysisComponent;
 using Dashboard.Dto.Filters;
 using MediatR;

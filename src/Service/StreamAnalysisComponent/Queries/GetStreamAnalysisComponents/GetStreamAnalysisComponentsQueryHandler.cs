@@ -1,7 +1,6 @@
 using Dashboard.Backend.Domain.Interfaces.Repositeries;
 using Dashboard.Dto.AnalysisComponent;
 using Dashboard.Backend.Domain.Models.Components;
-using Dashboard.Backend.Domain.Models.Streams;
 using MediatR;
 using Microsoft.EntityFrameworkCore;
 

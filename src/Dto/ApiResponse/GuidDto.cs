@@ -1,0 +1,6 @@
+namespace Dashboard.Dto.ApiResponse;
+
+public class GuidDto
+{
+    public Guid Guid { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Dashboard.Dto.Controls;
+
+public class ControlConfigurationDto
+{
+    public ControlConfigurationSwitchDto Switch { get; set; }
+}

@@ -1,0 +1,5 @@
+namespace Dashboard.Dto.Enums;
+
+public static class GeneralEnums
+{
+}

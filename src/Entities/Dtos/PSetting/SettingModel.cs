@@ -1,0 +1,23 @@
+using Dashboard.Backend.BLL.DTO.Config;
+using Dashboard.Backend.DAL.Entity;
+
+namespace Entities.Dtos.PSetting
+{
+    public class SettingModel
+    {
+        public SettingModel() { }
+        public SettingModel(Setting setting)
+        {
+            id = setting.SET_ID;
+            status = setting.SET_Status ?? 0;
+            this.setting = SqlScript.Scalars(setting);
+        }
+        public int id { get; set; }
+        public int status { get; set; }
+        public Setting setting { get; set; }
+
+        public static string DeleteScriptFromSET_SETTING(int id) => SqlScript.Delete<Setting>(id);
+
+        public static string InsertScriptFromSettingModel(SettingModel model, BaseConfig config) => SqlScript.Insert(model.setting);
+    }
+}
