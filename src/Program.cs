@@ -1,4 +1,5 @@
 using Dashboard.Backend;
+using Dashboard.Backend.BLL;
 using Dashboard.Backend.Domain.Models;
 using Dashboard.Backend.Infrastructure;
 using FluentValidation;
@@ -6,10 +7,11 @@ using Microsoft.EntityFrameworkCore;
 
 var builder = WebApplication.CreateBuilder(args);
 
-builder.Services.AddControllers().AddNewtonsoftJson();
+builder.Services.AddControllers().AddNewtonsoftJson(o => o.SerializerSettings.ReferenceLoopHandling = Newtonsoft.Json.ReferenceLoopHandling.Ignore);
 builder.Services.AddDashboardConsumers(builder.Configuration);
 builder.Services.AddDashboardPipelineBehavior();
 builder.Services.AddValidatorsFromAssembly(typeof(Program).Assembly, includeInternalTypes: true);
+builder.Services.AddContentManagement(builder.Configuration);
 
 var app = builder.Build();
 
@@ -20,6 +22,7 @@ if (app.Configuration["DatabaseProvider"] == "Sqlite")
     scope.ServiceProvider.GetRequiredService<EfDashboardDbContext>().Database.EnsureCreated();
 }
 app.Services.Initialize(app.Configuration.GetSection("DataSources").Get<List<DataSource>>());
+app.Services.InitializeContentManagement();
 
 app.UseAuthentication();
 app.UseAuthorization();

@@ -372,10 +372,9 @@ namespace Dashboard.Backend.Controllers
                 {                    
                     // Number of output rows for a submission equals the largest repeat count of
                     // any field name, so a form with two FILE values and one NAME value yields two
-                    // rows. Max throws on a submission with no data rows; the outer catch then
-                    // turns the whole request into an error response.
+                    // rows; a submission with no data rows yields none.
                     int maxCount = item.FormDatas.GroupBy(x => x.FDT_Name.ToUpper())
-                        .Max(g => g.Count());
+                        .Select(g => g.Count()).DefaultIfEmpty().Max();
 
                     for (int i = 0; i < maxCount; i++)
                     {
@@ -486,7 +485,7 @@ namespace Dashboard.Backend.Controllers
                 foreach (var item in forms)
                 {
                     int maxCount = item.FormDatas.GroupBy(x => x.FDT_Name.ToUpper())
-                        .Max(g => g.Count());
+                        .Select(g => g.Count()).DefaultIfEmpty().Max();
 
                     for (int i = 0; i < maxCount; i++)
                     {

@@ -119,6 +119,7 @@ namespace Dashboard.Backend.Controllers
                 var ipAddress = _httpcontextService.HttpContext.Connection.RemoteIpAddress.ToString();
                 //Log
                 _logService.AddLog(currentUser.data.ToString(), "PGT_PAGE_TYPE", "ADD", dto.PGT_ID, true, LogType.PageType, ipAddress, null, dto);
+                response.success = pageType.Success;
             }
             catch (Exception ex)
             {

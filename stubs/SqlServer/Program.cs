@@ -59,7 +59,7 @@ public static class Program
                             if (proc != "sp_executesql") throw new NotSupportedException($"Could not find stored procedure '{proc}'.");
                             SqliteRunner.Run(conn, (string)parameters[0].Value, parameters.Skip(2).ToList(), w, rpc: true);
                         }
-                        catch (Exception e) when (e is NotSupportedException or InvalidCastException)
+                        catch (Exception e)
                         {
                             w.Error(e.Message);
                             w.Done(0xFE, 0x02, 0, 0);

@@ -1,5 +1,4 @@
 // Stands in for SQL Server (which cannot run here) for the dashboard's SqlServerQueryRunner: runs its T-SQL on SQLite.
-using System.Data;
 using System.Globalization;
 using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
@@ -44,12 +43,14 @@ public static class SqliteRunner
                         reader.GetValues(row);
                         rows.Add(row.Select(v => v is DBNull ? null : v).ToArray());
                     }
+                    // declared types count only for table columns (those with a base column)
                     var schema = reader.GetSchemaTable().Rows;
                     var columns = Enumerable.Range(0, reader.FieldCount).Select(i =>
                         (reader.GetName(i), Kind(schema[i]["BaseColumnName"] is string ? (string)schema[i]["DataTypeName"] : "", rows.Select(r => r[i]).Where(v => v != null).ToList()))).ToList();
+                    var values = rows.Select(row => row.Select((v, i) => ToClr(v, columns[i].Item2)).ToArray()).ToList();
                     w.ColumnMetadata(columns);
-                    foreach (var row in rows)
-                        w.Row(columns, row.Select((v, i) => ToClr(v, columns[i].Item2)).ToArray());
+                    foreach (var row in values)
+                        w.Row(columns, row);
                     w.Done(done, fmtOnly ? (ushort)0x01 : (ushort)0x11, 0xC1, rows.Count); // MORE (| COUNT), SELECT
                 } while (reader.NextResult());
                 if (reader.RecordsAffected >= 0)
@@ -60,7 +61,7 @@ public static class SqliteRunner
             }
             FinalDone(w, rpc, 0, 0);
         }
-        catch (Exception e) when (e is SqliteException or InvalidOperationException or FormatException or NotSupportedException)
+        catch (Exception e)
         {
             w.Error(e.Message);
             FinalDone(w, rpc, 0x02, 0);
@@ -84,14 +85,16 @@ public static class SqliteRunner
     {
         string d = declared.ToUpperInvariant();
         bool ints = values.All(v => v is long), numbers = values.All(v => v is long or double), fitsInt = values.All(v => v is long n && n is >= int.MinValue and <= int.MaxValue);
-        if (Regex.IsMatch(d, "CHAR|CLOB|TEXT")) return ColumnKind.NVarChar;
+        // nvarchar(4000) unless a value is longer, then nvarchar(max)
+        var text = values.Any(v => Convert.ToString(v, Inv).Length > 4000) ? ColumnKind.NVarCharMax : ColumnKind.NVarChar;
+        if (Regex.IsMatch(d, "CHAR|CLOB|TEXT")) return text;
         if (Regex.IsMatch(d, "DATE|TIME") && values.All(v => v is string s && DateTime.TryParse(s, Inv, DateTimeStyles.None, out _))) return ColumnKind.DateTime2;
         if (Regex.IsMatch(d, "BOOL|BIT") && values.All(v => v is 0L or 1L)) return ColumnKind.Bit;
         if (d.Contains("INT") && ints) return fitsInt && !d.Contains("BIG") ? ColumnKind.Int : ColumnKind.BigInt;
         if (Regex.IsMatch(d, "REAL|FLOA|DOUB|DEC|NUM|MONEY") && numbers) return ColumnKind.Float;
         if (values.Count > 0 && ints) return fitsInt ? ColumnKind.Int : ColumnKind.BigInt;
         if (values.Count > 0 && numbers) return ColumnKind.Float;
-        return ColumnKind.NVarChar;
+        return text;
     }
 
     static object ToClr(object v, ColumnKind kind) => v == null ? null : kind switch

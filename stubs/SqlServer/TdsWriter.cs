@@ -5,7 +5,7 @@ using System.Text;
 namespace SqlServerStub;
 
 /// <summary>The column types this stand-in answers with.</summary>
-public enum ColumnKind { Int, BigInt, Float, Bit, DateTime2, NVarChar }
+public enum ColumnKind { Int, BigInt, Float, Bit, DateTime2, NVarChar, NVarCharMax }
 
 /// <summary>Builds one TDS response message and sends it as packets.</summary>
 public class TdsWriter
@@ -83,6 +83,7 @@ public class TdsWriter
                 case ColumnKind.Float: _w.Write((byte)0x6D); _w.Write((byte)8); break;
                 case ColumnKind.Bit: _w.Write((byte)0x68); _w.Write((byte)1); break;
                 case ColumnKind.DateTime2: _w.Write((byte)0x2A); _w.Write((byte)7); break;
+                case ColumnKind.NVarChar: _w.Write((byte)0xE7); _w.Write((ushort)8000); _w.Write(Collation); break;
                 default: _w.Write((byte)0xE7); _w.Write((ushort)0xFFFF); _w.Write(Collation); break; // nvarchar(max)
             }
             BVarChar(_w, name.Length > 128 ? name[..128] : name);
@@ -97,6 +98,13 @@ public class TdsWriter
         {
             var v = values[i];
             if (columns[i].Kind == ColumnKind.NVarChar)
+            {
+                var bytes = v == null ? null : Encoding.Unicode.GetBytes((string)v);
+                _w.Write((ushort)(bytes?.Length ?? 0xFFFF));
+                if (bytes != null) _w.Write(bytes);
+                continue;
+            }
+            if (columns[i].Kind == ColumnKind.NVarCharMax)
             {
                 if (v == null) { _w.Write(ulong.MaxValue); continue; } // PLP null
                 var bytes = Encoding.Unicode.GetBytes((string)v);

@@ -10,6 +10,7 @@ using Dashboard.Backend.DAL.DTO.PageType;
 using Dashboard.Backend.DAL.DTO;
 using Dashboard.Backend.DAL.DTO.Setting;
 using Newtonsoft.Json;
+using File = Dashboard.Backend.DAL.Entity.File;
 
 namespace Dashboard.Backend.Infrastructure.Configs
 {
@@ -90,8 +91,8 @@ namespace Dashboard.Backend.Infrastructure.Configs
 
             #region Page Mapping
             // ReverseMap here also builds a Page from a PageDto. The explicit PageDto to Page map
-            // that follows sets the members used in that direction. OnlineDate and OfflineDate use
-            // ForPath, the path-based form that ReverseMap can turn around for the way back.
+            // that follows sets the members used in that direction. OnlineDate and OfflineDate are
+            // written year first ("yyyy.MM.dd"), the form Page/edit reads back.
             CreateMap<Page, PageDto>()
                 .ForMember(dest => dest.Id, opt => opt.MapFrom(src => src.PAG_ID))
                 .ForMember(dest => dest.Lang, opt => opt.MapFrom(src => src.PAG_Lang))
@@ -106,8 +107,8 @@ namespace Dashboard.Backend.Infrastructure.Configs
                 .ForMember(dest => dest.ShowInSearch, opt => opt.MapFrom(src => src.PAG_ShowInSearch))
                 .ForMember(dest => dest.CssClass, opt => opt.MapFrom(src => src.PAG_CssClass))
                 .ForMember(dest => dest.ParentId, opt => opt.MapFrom(src => src.PAG_ParentID))
-                .ForPath(destination => destination.OnlineDate, member => member.MapFrom(source => source.PAG_OnlineDate))
-                .ForPath(destination => destination.OfflineDate, member => member.MapFrom(source => source.PAG_OfflineDate))
+                .ForPath(destination => destination.OnlineDate, member => member.MapFrom(source => source.PAG_OnlineDate.HasValue ? source.PAG_OnlineDate.Value.ToString("yyyy.MM.dd") : null))
+                .ForPath(destination => destination.OfflineDate, member => member.MapFrom(source => source.PAG_OfflineDate.HasValue ? source.PAG_OfflineDate.Value.ToString("yyyy.MM.dd") : null))
                 .ForMember(dest => dest.Preview, opt => opt.MapFrom(src => src.Preview))
                 .ForMember(dest => dest.HasSubPage, opt => opt.MapFrom(src => src.HasSubPage))
                 .ForMember(dest => dest.TypeId, opt => opt.MapFrom(src => src.PAG_TypeID))

@@ -21,6 +21,11 @@ namespace Dashboard.Backend.Infrastructure.Configurations
                     v => JsonSerializer.Serialize(v, (JsonSerializerOptions?)null),
                     v => JsonSerializer.Deserialize<List<ColumnField>>(v, (JsonSerializerOptions?)null));
 
+            // GetQuery reads the axes, so they load with every analysis component.
+            builder.Navigation(x => x.FirstXAxis).AutoInclude();
+            builder.Navigation(x => x.SecondXAxis).AutoInclude();
+            builder.Navigation(x => x.YAxis).AutoInclude();
+
             builder.HasOne(x => x.DynamicStream)
                 .WithMany()
                 .HasForeignKey(x => x.DynamicStreamId)
