@@ -1,4 +1,5 @@
 using Dashboard.Backend.Domain;
+using Dashboard.Backend.Domain.Enums;
 using Dashboard.Backend.Domain.Models;
 using Dashboard.Backend.Domain.Models.Components;
 using Dashboard.Backend.Domain.Models.Controls;
@@ -77,6 +78,54 @@ public partial class EfDashboardDbContext : DbContext
     /// </summary>
     protected override void OnModelCreating(ModelBuilder modelBuilder)
     {
+        #region Translated Enums
+
+        modelBuilder.Entity<Filter>()
+        .Property(e => e.FilterType)
+            .HasConversion(
+                v => v.ToDocumentEnum(),
+                v => v.FromDocumentEnum()
+            );
+
+        modelBuilder.Entity<TextFilter>()
+            .Property(e => e.ColumnType)
+            .HasConversion(
+                v => v.ToDocumentEnum(),
+                v => v.FromDocumentEnum()
+            );
+
+        modelBuilder.Entity<MultiSelectFilter>()
+            .Property(e => e.IdTargetColumnType)
+            .HasConversion(
+                v => v.ToDocumentEnum(),
+                v => v.FromDocumentEnum()
+            );
+
+        modelBuilder.Entity<MultiSelectFilter>()
+            .Property(e => e.ValueTargetColumnType)
+            .HasConversion(
+                v => v.ToDocumentEnum(),
+                v => v.FromDocumentEnum()
+            );
+
+        modelBuilder.Entity<FilterQuery>()
+            .Property(e => e.DataSourceEnum)
+            .HasConversion(
+                v => v.ToDocumentEnum(),
+                v => v.FromDocumentEnum()
+            );
+
+        modelBuilder.Entity<DataSource>()
+            .Property(e => e.DataSourceEnum)
+            .HasConversion(
+
+                v => v.ToDocumentEnum(),
+                v => v.FromDocumentEnum()
+             
+            );
+
+        #endregion
+
         #region OnPrincipalKey Fks
 
 
@@ -230,6 +279,28 @@ public partial class EfDashboardDbContext : DbContext
         modelBuilder.Entity<DashboardComponentFilter>()
             .Navigation(dcf => dcf.FilterQuery)
             .AutoInclude();
+        #endregion
+
+        #region Enums Array
+        // Load all enum types
+        var assembly = typeof(IStatusNameEntityBase).Assembly;
+
+        // Picks every type in the domain assembly whose first listed interface is named
+        // IStatusNameEntityBase. Only the name is compared, not the namespace.
+        var enumTypes = assembly.GetTypes()
+                                .Where(type => (type.IsClass || type.IsInterface) &&
+                                               type.GetInterfaces().Any() && type.GetInterfaces().First().Name == typeof(IStatusNameEntityBase).Name);
+
+
+        foreach (var typeToMap in enumTypes)
+        {
+            // Each picked type needs a public parameterless constructor and must implement
+            // IStatusEntityTypeBase, or model building throws here.
+            var map = (IStatusEntityTypeBase)Activator.CreateInstance(typeToMap)!;
+            map.Map(modelBuilder);
+
+        }
+       
         #endregion
 
         modelBuilder.ApplyConfigurationsFromAssembly(typeof(EfDashboardDbContext).Assembly);
