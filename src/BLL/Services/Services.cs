@@ -56,7 +56,7 @@ namespace Dashboard.Backend.BLL.Services
             return await db.Forms.Where(f => f.FRM_ID == id).ExecuteDeleteAsync() > 0 ? Ok(true) : Found<object>(null);
         }
 
-        public Task<ServiceResult> Update(Form form) => Task.FromResult<ServiceResult>(Save(form, EntityState.Modified));
+        public Task<ServiceResult> Update(Form form) => Task.FromResult<ServiceResult>(GetById(form.FRM_ID).Success ? Save(form, EntityState.Modified) : Found<Form>(null));
 
         public async Task<ServiceResult<Form>> Add(Form form)
         {
@@ -183,7 +183,9 @@ namespace Dashboard.Backend.BLL.Services
         public Task<ServiceResult<List<Container>>> GetListByPageIdAsync(int pageId) =>
             Task.FromResult(Ok(Query<Container>(q => q.Where(c => c.CON_PageID == pageId).OrderBy(c => c.CON_Order))));
 
-        public Task<ServiceResult<Container>> Get(Expression<Func<Container, bool>> predicate) => Task.FromResult(Found(Query<Container>(q => q.Where(predicate)).FirstOrDefault()));
+        /// <summary>Null when no container matches: PageComponent/create checks the result itself for null.</summary>
+        public Task<ServiceResult<Container>> Get(Expression<Func<Container, bool>> predicate) =>
+            Task.FromResult(Query<Container>(q => q.Where(predicate)).FirstOrDefault() is { } container ? Ok(container) : null);
 
         public ServiceResult<Container> Add(Container container) => Save(container, EntityState.Added);
 
