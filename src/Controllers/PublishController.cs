@@ -574,7 +574,7 @@ namespace Dashboard.Backend.Controllers
 
                 if (!string.IsNullOrEmpty(serverResp))
                 {
-                    publishList = JsonConvert.DeserializeObject<PublishList>(serverResp);
+                    publishList = JsonConvert.DeserializeObject<GenericResponse<PublishList>>(serverResp).data;
                     publishList.status = true;
                 }
 
@@ -683,7 +683,7 @@ namespace Dashboard.Backend.Controllers
                 
                 if (!string.IsNullOrEmpty(packDetailResp)) 
                 {
-                    var packDetail = JsonConvert.DeserializeObject<PackageDetail>(packDetailResp);
+                    var packDetail = JsonConvert.DeserializeObject<GenericResponse<PackageDetail>>(packDetailResp).data;
                     if (packDetail != null && packDetail.status && packDetail.package != null)
                     {
                         int id = 0;

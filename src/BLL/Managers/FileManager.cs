@@ -19,19 +19,22 @@ namespace Dashboard.Backend.BLL.Managers
 {
     /// <summary>
     /// Folders are file types (FLT_FILETYPE); a folder's files are stored under
-    /// {BaseConfig:FilePath or wwwroot/uploads}/{folder id}/ and linked as uploads/{folder id}/{name}.
+    /// {BaseConfig:FilePath or wwwroot/uploads}/{folder id}/ and linked as
+    /// {BaseConfig:UploadPath}/uploads/{folder id}/{name}, the site address Page/list also prefixes.
     /// </summary>
     public class FileManager : ServiceBase, IFileManager, IFileTypeManager
     {
         private readonly IMapper _mapper;
         private readonly ILogService _logService;
         private readonly string _root;
+        private readonly string _uploadUrl;
 
         public FileManager(IDbContextFactory<CmsDbContext> factory, IMapper mapper, ILogService logService, IConfiguration configuration, IWebHostEnvironment environment) : base(factory)
         {
             _mapper = mapper;
             _logService = logService;
             _root = configuration["BaseConfig:FilePath"] ?? Path.Combine(environment.ContentRootPath, "wwwroot", "uploads");
+            _uploadUrl = configuration["BaseConfig:UploadPath"]?.TrimEnd('/');
         }
 
         string Folder(int? typeId) => Path.Combine(_root, (typeId ?? 0).ToString());
@@ -100,7 +103,7 @@ namespace Dashboard.Backend.BLL.Managers
                 var name = slug + extension;
                 for (var i = 1; existing == null && System.IO.File.Exists(Path.Combine(Folder(typeId), name)); i++) name = $"{slug}-{i}{extension}";
                 using (var stream = System.IO.File.Create(Path.Combine(Folder(typeId), name))) upload.CopyTo(stream);
-                var file = existing ?? new File { FL_Name = vm.Name ?? upload.FileName, FL_Slug = name, FL_Link = $"uploads/{typeId ?? 0}/{name}", FL_TypeID = typeId, FL_Status = 1 };
+                var file = existing ?? new File { FL_Name = vm.Name ?? upload.FileName, FL_Slug = name, FL_Link = $"{_uploadUrl}/uploads/{typeId ?? 0}/{name}", FL_TypeID = typeId, FL_Status = 1 };
                 file.FL_Date = DateTime.Now;
                 Save(file, existing == null ? EntityState.Added : EntityState.Modified);
                 added.Add(file.FL_ID);

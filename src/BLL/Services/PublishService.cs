@@ -1,6 +1,5 @@
 using System.Net.Http.Headers;
 using System.Text;
-using System.Text.RegularExpressions;
 using Dashboard.Backend.BLL.DTO.Config;
 using Dashboard.Backend.BLL.DTO.Request.Publish;
 using Dashboard.Backend.BLL.DTO.Request.Publish.PContainer;
@@ -16,6 +15,7 @@ using Entities.Dtos.PSetting;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Options;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace Dashboard.Backend.BLL.Services
 {
@@ -61,7 +61,7 @@ namespace Dashboard.Backend.BLL.Services
                     break;
                 case 5:
                     package.PACK_PcomID = input.id;
-                    var pcom = GetPageComponentByIdAsync(input.id).Result.Data;
+                    var pcom = GetPageComponentByIdAsync(input.id).Result?.Data;
                     if (pcom != null) model = new PcomModel(pcom);
                     break;
                 case 6:
@@ -97,19 +97,14 @@ namespace Dashboard.Backend.BLL.Services
         public Task<ServiceResult<bool>> CommandAsync(string sql) => Task.FromResult(Command(sql));
 
         /// <summary>
-        /// Runs the whole script as one batch on one connection. The scripts are T-SQL; on SQLite the
-        /// IDENTITY_INSERT switches, the [dbo] schema and the N prefix of literals are dropped first.
+        /// Runs the given T-SQL script unchanged, as one batch on one connection (SET IDENTITY_INSERT
+        /// holds only within its session). A store that cannot run T-SQL (SQLite) answers its error.
         /// </summary>
         public ServiceResult<bool> Command(string sql)
         {
             try
             {
                 using var db = Factory.CreateDbContext();
-                if (db.Database.IsSqlite())
-                {
-                    sql = Regex.Replace(sql, @"SET\s+IDENTITY_INSERT\s+\S+\s+(ON|OFF)\s*;", "", RegexOptions.IgnoreCase);
-                    sql = Regex.Replace(sql.Replace("[dbo].", ""), @"(?<=[\s(,=])N'", "'");
-                }
                 var connection = db.Database.GetDbConnection();
                 connection.Open();
                 using var command = connection.CreateCommand();
@@ -135,13 +130,16 @@ namespace Dashboard.Backend.BLL.Services
 
         public ServiceResult<PageType> GetPageType(int typeId) => Found(Query<PageType>(q => q.Where(t => t.PGT_ID == typeId)).FirstOrDefault());
 
-        /// <summary>The row with its component and its whole sub-tree (loading the page's rows in one context links subPcoms).</summary>
+        /// <summary>
+        /// The row with its component and its whole sub-tree (loading the page's rows in one context
+        /// links subPcoms); null when there is no such row, which is what Publish/syncpcom checks.
+        /// </summary>
         public Task<ServiceResult<PageComponent>> GetPageComponentByIdAsync(int id)
         {
             using var db = Factory.CreateDbContext();
             var pageId = db.PageComponents.Where(p => p.PCOM_ID == id).Select(p => (int?)p.PCOM_PageID).FirstOrDefault();
             var pcoms = db.PageComponents.Where(p => p.PCOM_PageID == pageId).Include(p => p.PComponent).ThenInclude(c => c.ComponentType).ToList();
-            return Task.FromResult(Found(pcoms.FirstOrDefault(p => p.PCOM_ID == id)));
+            return Task.FromResult(pcoms.FirstOrDefault(p => p.PCOM_ID == id) is { } pcom ? Ok(pcom) : null);
         }
 
         public ServiceResult<Container> GetPageContainerByID(int id) => Found(Query<Container>(q => q.Where(c => c.CON_ID == id)).FirstOrDefault());
@@ -149,7 +147,8 @@ namespace Dashboard.Backend.BLL.Services
 
     /// <summary>
     /// Reads from the production server, the next server of this one: a relative path gets the
-    /// NextServer base, and without a token it signs in with the publish account.
+    /// NextServer base, and without a token it signs in with the publish account. Answers the
+    /// payload ("data") of the server's GenericResponse reply, or "" when the call fails.
     /// </summary>
     public class ProdService : IProdService
     {
@@ -175,7 +174,7 @@ namespace Dashboard.Backend.BLL.Services
             }
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", userToken);
             var reply = client.GetAsync(url).Result;
-            return reply.IsSuccessStatusCode ? reply.Content.ReadAsStringAsync().Result : "";
+            return reply.IsSuccessStatusCode ? JObject.Parse(reply.Content.ReadAsStringAsync().Result)["data"]?.ToString() ?? "" : "";
         }
     }
 }

@@ -21,7 +21,12 @@ namespace Entities.Dtos.PFile
 
         public static string DeleteScriptFromFL_FILE(int id) => SqlScript.Delete<File>(id);
 
-        public static string InsertScriptFromFileModel(FileModel model, BaseConfig config, ProxyConfig proxy) => SqlScript.Insert(model.file);
+        /// <summary>The row with the model's status (a withdrawal sends status 0).</summary>
+        public static string InsertScriptFromFileModel(FileModel model, BaseConfig config, ProxyConfig proxy)
+        {
+            model.file.FL_Status = model.status;
+            return SqlScript.Insert(model.file);
+        }
     }
 
     public class FileTypeModel

@@ -21,7 +21,12 @@ namespace Entities.Dtos.PMenu
         public Menu menu { get; set; }
         public List<MenuModel> submenus { get; set; }
 
-        public static string InsertScriptFromMenuModel(MenuModel model, BaseConfig config, ProxyConfig proxy) => SqlScript.Insert(model.menu);
+        /// <summary>The row with the model's status (a withdrawal sends status 0).</summary>
+        public static string InsertScriptFromMenuModel(MenuModel model, BaseConfig config, ProxyConfig proxy)
+        {
+            model.menu.MNU_Status = model.status;
+            return SqlScript.Insert(model.menu);
+        }
 
         public static string DeleteScriptFromMNU_MENU(int id) => SqlScript.Delete<Menu>(id);
     }

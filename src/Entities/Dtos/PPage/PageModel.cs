@@ -26,15 +26,17 @@ namespace Entities.Dtos.PPage
         public PageTypeModel typeModel { get; set; }
         public Page page { get; set; }
 
-        static Page WithLanguages(PageModel model)
+        /// <summary>The row as sent: its status and languages are the model's (a withdrawal sends status 0).</summary>
+        static Page Row(PageModel model)
         {
+            model.page.PAG_Status = model.status;
             if (model.languages != null) model.page.PAG_Language = JsonConvert.SerializeObject(model.languages);
             return model.page;
         }
 
-        public static string UpdatePageQuery(PageModel model) => SqlScript.Update(WithLanguages(model));
+        public static string UpdatePageQuery(PageModel model) => SqlScript.Update(Row(model));
 
-        public static string AddPageQuery(PageModel model) => SqlScript.Insert(WithLanguages(model));
+        public static string AddPageQuery(PageModel model) => SqlScript.Insert(Row(model));
     }
 
     public class PageTypeModel

@@ -18,6 +18,11 @@ namespace Entities.Dtos.PSetting
 
         public static string DeleteScriptFromSET_SETTING(int id) => SqlScript.Delete<Setting>(id);
 
-        public static string InsertScriptFromSettingModel(SettingModel model, BaseConfig config) => SqlScript.Insert(model.setting);
+        /// <summary>The row with the model's status (a withdrawal sends status 0).</summary>
+        public static string InsertScriptFromSettingModel(SettingModel model, BaseConfig config)
+        {
+            model.setting.SET_Status = model.status;
+            return SqlScript.Insert(model.setting);
+        }
     }
 }
