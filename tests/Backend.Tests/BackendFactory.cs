@@ -4,6 +4,10 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Data.Sqlite;
 
+// The program keeps its service provider and strategies in static fields (StaticData), so two
+// programs must not run at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Backend.Tests;
 
 /// <summary>

@@ -36,6 +36,7 @@ public class DashboardController(IMediator mediator) : ControllerBase
             HttpContext.GetUserGuid(),
             model.ControlId
         ));
+        if (newDashboard is null) return newDashboard;
 
         // Add Component To The new Dashboard
         var addComponentToDashboard = await _mediator.Send(new AddDashboardComponentCommand

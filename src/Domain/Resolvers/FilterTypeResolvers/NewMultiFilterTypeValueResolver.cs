@@ -14,8 +14,8 @@ public class NewMultiFilterTypeValueResolver : IFilterTypeValueResolver
 
     public (string, string) Resolve(FilterValueDto filterValueDto)
     {
-        Values = string.Join(",", filterValueDto.SelectKeyValue?.Select(x => x.Key) ?? Array.Empty<string>());
-        Keys = string.Join(",", filterValueDto.SelectKeyValue?.Select(x => x.Value) ?? Array.Empty<string>());
+        Values = string.Join(",", filterValueDto.SelectKeyValue?.Select(x => x.Value) ?? Array.Empty<string>());
+        Keys = string.Join(",", filterValueDto.SelectKeyValue?.Select(x => x.Key) ?? Array.Empty<string>());
         return (Keys, Values);
     }
 }

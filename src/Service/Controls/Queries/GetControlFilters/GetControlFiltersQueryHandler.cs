@@ -59,7 +59,7 @@ public class GetControlFiltersQueryHandler : IRequestHandler<GetControlFiltersQu
                 Order = x.FilterOrder,
                 Type = x.Filter.FilterType,
                 Title = x.Filter.Title,
-                TitleAr = x.Filter.Title,
+                TitleAr = x.Filter.TitleAr,
                 IsManditory = x.IsMandatory.GetValueOrDefault(),
                 DateType = GetDateFilterType(x.Filter)
             }).DistinctBy(f => f.Id).OrderBy(x => x.Order).ToList();
@@ -77,7 +77,7 @@ public class GetControlFiltersQueryHandler : IRequestHandler<GetControlFiltersQu
                         Order = x.FilterOrder,
                         Type = x.Filter.FilterType,
                         Title = x.Filter.Title,
-                        TitleAr = x.Filter.Title,
+                        TitleAr = x.Filter.TitleAr,
                         IsManditory = x.IsMandatory.GetValueOrDefault(),
                         DateType = GetDateFilterType(x.Filter)
                     })
