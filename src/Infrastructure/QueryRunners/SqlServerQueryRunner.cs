@@ -222,7 +222,7 @@ namespace Dashboard.Backend.Infrastructure.QueryRunners
 
         public void AddTopStatement(ref string Query, int NumberOfRows)
         {
-            Query = Query.Replace("select", GenerateTopStatement(NumberOfRows), StringComparison.OrdinalIgnoreCase);
+            Query = new System.Text.RegularExpressions.Regex("select", System.Text.RegularExpressions.RegexOptions.IgnoreCase).Replace(Query, GenerateTopStatement(NumberOfRows), 1);
         }
 
         public string GenerateDateGroupingFormatStatement(string ColumnName, DateGroupingEnum DateGrouping)
