@@ -11,7 +11,7 @@ public static class TypeExtensions
     {
         var typeOfDto = type.Name.ToLower() switch
         {
-            "int" or "float" or "double" or "decimal" => ColumnTypeEnumDto.NumericType,
+            "int16" or "int32" or "int64" or "float" or "double" or "decimal" => ColumnTypeEnumDto.NumericType,
             "datetime" or "date" => ColumnTypeEnumDto.DateTimeType,
             _ => ColumnTypeEnumDto.StringType
         };
