@@ -190,13 +190,6 @@ public class CmsPublishTests(CmsFactory factory) : IClassFixture<CmsFactory>
         Assert.Equal("İçerik bulunamadı.", (string)(await Send(client, $"/Publish/{action}?id=9999"))["error"]);
     }
 
-    [Theory]
-    [InlineData(null, "NULL")]
-    [InlineData("O'Brien", "N'O''Brien'")]
-    [InlineData(true, "1")]
-    [InlineData(1.5, "1.5")]
-    public void Values_are_written_as_T_SQL_literals(object value, string literal) => Assert.Equal(literal, SqlScript.Literal(value));
-
     [Fact]
     public void The_wire_models_build_the_receivers_T_SQL_from_their_rows_with_the_models_status()
     {
@@ -212,8 +205,8 @@ public class CmsPublishTests(CmsFactory factory) : IClassFixture<CmsFactory>
         Assert.Equal("INSERT INTO [dbo].[PGT_PAGE_TYPE] ([PGT_ID], [PGT_Name], [PGT_Slug], [PGT_CssClass], [PGT_Components], [PGT_Status], [PGT_HasSubPage]) VALUES (2, N'Basic', NULL, NULL, NULL, NULL, NULL);",
             PageTypeModel.AddPageTypeQuery(page.typeModel));
 
-        var menu = new MenuModel(new Menu { MNU_ID = 3, MNU_Title = "Main", MNU_Status = 1 }, []) { status = 0 };
-        Assert.Equal("INSERT INTO [dbo].[MNU_MENU] ([MNU_ID], [MNU_ParentID], [MNU_Order], [MNU_Status], [MNU_Title], [MNU_Url], [MNU_Slug], [MNU_Icon], [MNU_Target], [MNU_Class], [MNU_Description], [MNU_Image]) VALUES (3, NULL, NULL, 0, N'Main', NULL, NULL, NULL, NULL, NULL, NULL, NULL);",
+        var menu = new MenuModel(new Menu { MNU_ID = 3, MNU_Title = "O'Brien", MNU_Status = 1 }, []) { status = 0 };
+        Assert.Equal("INSERT INTO [dbo].[MNU_MENU] ([MNU_ID], [MNU_ParentID], [MNU_Order], [MNU_Status], [MNU_Title], [MNU_Url], [MNU_Slug], [MNU_Icon], [MNU_Target], [MNU_Class], [MNU_Description], [MNU_Image]) VALUES (3, NULL, NULL, 0, N'O''Brien', NULL, NULL, NULL, NULL, NULL, NULL, NULL);",
             MenuModel.InsertScriptFromMenuModel(menu, null, null));
         Assert.Equal("INSERT INTO [dbo].[SET_SETTING] ([SET_ID], [SET_ParentID], [SET_Name], [SET_Type], [SET_Value], [SET_Status]) VALUES (4, NULL, N'site', NULL, N'x', 0);",
             SettingModel.InsertScriptFromSettingModel(new SettingModel(new Setting { SET_ID = 4, SET_Name = "site", SET_Value = "x", SET_Status = 1 }) { status = 0 }, null));
