@@ -51,6 +51,7 @@ public class ChartDataTests(BackendFactory factory) : IClassFixture<BackendFacto
     [InlineData(2, "2024-01-1:10 2024-01-3:5 2024-02-2:20 2024-03-3:7.5 2025-01-1:15")] // year-month-week of the month
     [InlineData(3, "2024-01:15 2024-02:20 2024-03:7.5 2025-01:15")]
     [InlineData(4, "2024:42.5 2025:15")]
+    [InlineData(5, "2024-01-05:00:10 2024-01-20:00:5 2024-02-10:00:20 2024-03-15:00:7.5 2025-01-02:00:15")]
     public async Task A_date_axis_is_grouped_by_the_date_grouping_in_date_order(int grouping, string expected)
     {
         Assert.Equal(expected, await Chart(3, "SaleDate", grouping: grouping));
@@ -97,6 +98,7 @@ public class ChartDataTests(BackendFactory factory) : IClassFixture<BackendFacto
         "GROUP BY \r\n    TO_CHAR(SaleDate,'YYYY-MM-W'),\n\tRegion", "ORDER BY\r\n    to_date(SaleDate, 'YYYY-MM-DD')")]
     [InlineData(DataSourceEnum.Oracle, DateGroupingEnum.Month, 1, 0, "WITH AggregationRanked AS (\r\n    SELECT\r\n        TO_CHAR(SaleDate,'YYYY-MM') AS SaleDate,\r\n        RANK() OVER (ORDER BY ROUND(SUM (Amount), 2) DESC) AS rank",
         "ORDER BY RANK \r\n    OFFSET 0 ROWS FETCH NEXT 3 ROWS ONLY", "AND TO_CHAR(SaleDate,'YYYY-MM')= TopRankCompareColumn", "ORDER BY\r\n    rank, to_date(SaleDate, 'YYYY-MM')")]
+    [InlineData(DataSourceEnum.Oracle, DateGroupingEnum.Hourly, 0, 0, "TO_CHAR(SaleDate,'YYYY-MM-DD HH24') AS SaleDate,", "ORDER BY\r\n    to_date(SaleDate, 'YYYY-MM-DD HH24')")]
     [InlineData(DataSourceEnum.Oracle, DateGroupingEnum.Year, 2, 1, "SELECT * FROM(\r\nSELECT\r\n", "ORDER BY\r\n    4 ASC, to_date(SaleDate, 'YYYY') FETCH NEXT 3 ROWS ONLY")]
     [InlineData(DataSourceEnum.SqlServer, DateGroupingEnum.Year, 2, 1, "SELECT TOP 3 * FROM(\r\nSELECT\r\n", "ORDER BY\r\n    4 ASC, CONVERT(datetime, Case WHEN SaleDate IS NOT NULL THEN concat(SaleDate,'-1-1') ELSE NULL END, 120)")]
     public void The_chart_sql_is_written_in_the_data_sources_dialect(DataSourceEnum source, DateGroupingEnum grouping, int limit, int mode, params string[] parts)

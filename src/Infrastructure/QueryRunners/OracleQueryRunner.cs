@@ -412,6 +412,7 @@ public class OracleQueryRunner : IQueryRunner
             DateGroupingEnum.Week => "YYYY-MM-DD",
             DateGroupingEnum.Month => "YYYY-MM",
             DateGroupingEnum.Year => "YYYY",
+            DateGroupingEnum.Hourly => "YYYY-MM-DD HH24",
             _ => throw new NotImplementedException()
         };
 

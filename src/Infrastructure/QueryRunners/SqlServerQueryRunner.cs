@@ -289,6 +289,7 @@ namespace Dashboard.Backend.Infrastructure.QueryRunners
                 DateGroupingEnum.Week or DateGroupingEnum.Day => ColumnName ?? "",
                 DateGroupingEnum.Month => "concat(" + $"{ColumnName}" + ",'-1')",
                 DateGroupingEnum.Year => "concat(" + $"{ColumnName}" + ",'-1-1')",
+                DateGroupingEnum.Hourly => "concat(replace(" + $"{ColumnName}" + ",':',' '),':00:00')",
                 _ => throw new NotImplementedException()
             };
             return $"CONVERT(datetime, Case WHEN {ColumnName} IS NOT NULL THEN {fullDate} ELSE NULL END, 120)";
