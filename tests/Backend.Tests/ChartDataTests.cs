@@ -36,7 +36,7 @@ public class ChartDataTests(BackendFactory factory) : IClassFixture<BackendFacto
     [InlineData(1)] [InlineData(2)] [InlineData(3)] [InlineData(4)] [InlineData(7)] [InlineData(8)] [InlineData(9)] [InlineData(10)] [InlineData(11)]
     public async Task GetChartData_gives_the_sums_by_the_axis_for_every_chart_type(int type)
     {
-        Assert.Equal("East:7.5 North:30 South:20", await Chart(type, "Region"));
+        Assert.Equal("East:7.5 North:30 South:20", await Chart(type, "Region", type == 1 ? "SaleDate" : null)); // the pie ignores a second axis
     }
 
     [Fact]

@@ -347,7 +347,8 @@ namespace Dashboard.Backend.Domain.Resolvers.ChartBuilderResolvers
                 orderings.Add(_queryRunner.GetColumnDateComponent(columnName, QueryBuilderModel.DateGrouping));
             }
 
-            if (QueryBuilderModel.SecondXAxis?.ColumnType == FilterColumnTypeEnum.Date)
+            // only when the chart groups by the second axis (a pie groups by the first alone)
+            if (QueryBuilderModel.SecondXAxis?.ColumnType == FilterColumnTypeEnum.Date && GroupByStatement() != TryGetDateFormat(QueryBuilderModel.FirstXAxis, AliasModeEnum.None))
             {
                 var columnName = QueryBuilderModel.SecondXAxis.ColumnName;
                 orderings.Add(_queryRunner.GetColumnDateComponent(columnName, QueryBuilderModel.DateGrouping));
