@@ -12,7 +12,8 @@ public class ChartDataTests(BackendFactory factory) : IClassFixture<BackendFacto
 {
     readonly HttpClient _client = factory.CreateClient();
 
-    /// <summary>A component of the type summing Amount over the axes, read through GetChartData; each row as its labels and sum, "label[:label2]:sum".</summary>
+    /// <summary>A component of the type summing Amount over the axes, read through GetChartData; each row as its labels and sum, "label[:label2]:sum".
+    /// A column with line chart gives each row as a column row and as a line row: these are checked alike and given once.</summary>
     async Task<string> Chart(int type, string first, string second = null, int grouping = 1, int limit = 0, int mode = 0,
         string condition = null, Func<JToken, object> filters = null)
     {
@@ -28,8 +29,10 @@ public class ChartDataTests(BackendFactory factory) : IClassFixture<BackendFacto
         });
         var body = filters?.Invoke(await _client.StreamFilters(stream)) ?? new object[0];
         var data = await _client.Call($"Component/GetChartData?componentId={id}&controlId={StaticData.DashboardCommonControlId}", body);
-        return string.Join(" ", data["componentQuery"].Select(row =>
-            string.Join(":", row.Skip(1).Where(v => (string)v is not ("OneAxisMode" or "column" or "line")))).Distinct());
+        string Rows(string leftOut) => string.Join(" ", data["componentQuery"].Where(row => (string)row.Last() != leftOut).Select(row =>
+            string.Join(":", row.Skip(1).Where(v => (string)v is not ("OneAxisMode" or "column" or "line")))));
+        Assert.Equal(Rows("line"), Rows("column"));
+        return Rows("line");
     }
 
     [Theory]
@@ -63,9 +66,10 @@ public class ChartDataTests(BackendFactory factory) : IClassFixture<BackendFacto
     [InlineData("Region", 2, 0, "East:2024:7.5 South:2024:5 South:2025:15")] // lowest: the 2 regions of lowest total
     [InlineData("Region", 1, 1, "North:2024:30 South:2025:15")]              // old mode: the 2 highest rows
     [InlineData("Region", 2, 1, "South:2024:5 East:2024:7.5")]               // old mode: the 2 lowest rows
-    public async Task A_limit_keeps_the_top_or_lowest_results(string first, int limit, int mode, string expected)
+    [InlineData("Region", 1, 1, "North:2024:30 South:2025:15", 4)]           // old mode, column with line: the 2 highest rows, each a column and a line
+    public async Task A_limit_keeps_the_top_or_lowest_results(string first, int limit, int mode, string expected, int type = 2)
     {
-        Assert.Equal(expected, await Chart(2, first, first == "Region" ? "SaleDate" : null, first == "Region" ? 4 : 1, limit, mode));
+        Assert.Equal(expected, await Chart(type, first, first == "Region" ? "SaleDate" : null, first == "Region" ? 4 : 1, limit, mode));
     }
 
     [Theory]

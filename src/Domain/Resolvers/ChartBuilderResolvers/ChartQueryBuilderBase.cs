@@ -29,6 +29,12 @@ namespace Dashboard.Backend.Domain.Resolvers.ChartBuilderResolvers
 
 
         /// <summary>
+        /// Rows that each group gives (column with line gives a column row and a line row); a top or lowest limit keeps n groups
+        /// </summary>
+        protected virtual int RowsPerGroup => 1;
+
+
+        /// <summary>
         /// it converts the expression to a boolean based on current supported database
         /// </summary>
         protected readonly IQueryRunnerStrategy _queryResolverStrategy;
@@ -113,21 +119,20 @@ namespace Dashboard.Backend.Domain.Resolvers.ChartBuilderResolvers
 
             string orderByStatement = OrderByForTopOption() + " " + (QueryBuilderModel.LimitResultOperation == LimitResultModeEnum.Lowest ? "ASC" : "DESC");
 
+            // the HAVING goes after each GROUP BY of the base query, and the rows of one group stay together (ordered by the axes 2 and 3)
             queryStatement.Append("SELECT * FROM(\r\n" +
                 $"{GenerateBaseQuery(AliasModeEnum.WithAlias)}\r\n" +
-                "HAVING\r\n" +
-                $"    {HavingStatement()}\r\n" +
                 ") TopRankingRecords\r\n" +
                 "ORDER BY\r\n" +
-                $"    {OrderByStatement(orderByStatement, defaultOrder: "2")}");
+                $"    {OrderByStatement(orderByStatement, defaultOrder: "2")}{(RowsPerGroup > 1 ? ", 2, 3" : "")}");
 
             var query = queryStatement.Replace("[SelectOptional]", "")
                 .Replace("[WHERE]", WhereStatement())
                 .Replace("[TableNameOptional]", "")
-                .Replace("[GroupByOptional]", "")
+                .Replace("[GroupByOptional]", $"\r\nHAVING\r\n    {HavingStatement()}")
                 .ToString();
 
-            _queryRunner.AddTopStatement(ref query, QueryBuilderModel.LimitRowCount);
+            _queryRunner.AddTopStatement(ref query, QueryBuilderModel.LimitRowCount * RowsPerGroup);
 
             return query;
         }

@@ -14,6 +14,8 @@ public class ColumnWithLineChartQueryBuilderResolver : ChartQueryBuilderBase
         return base.GenerateBaseQuery(AliasMode).Replace("from", ", 'column' AS ChartType \nFROM",StringComparison.OrdinalIgnoreCase)+"\nUNION\n" +base.GenerateBaseQuery(AliasMode).Replace("from", ", 'line' AS ChartType \nFROM", StringComparison.OrdinalIgnoreCase);
     }
 
+    protected override int RowsPerGroup => 2;
+
     protected override string GenerateSelectColumns(AliasModeEnum AliasMode)
     {
         return AliasMode == AliasModeEnum.OnlyAlias
