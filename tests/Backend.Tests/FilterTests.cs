@@ -122,15 +122,18 @@ public class FilterTests(BackendFactory factory) : IClassFixture<BackendFactory>
     }
 
     [Theory]
-    [InlineData("", false)]       // the validator refuses an empty name
-    [InlineData("Twice", true)]   // a second filter with the same names and column is refused
-    public async Task CreateFilter_refuses_an_empty_name_and_a_duplicate(string name, bool createFirst)
+    [InlineData("", false, "textFilters")]        // the validator refuses an empty name
+    [InlineData("", false, "multiSelectFilters")] // of a multi-select filter too
+    [InlineData("Twice", true, "textFilters")]    // a second filter with the same names and column is refused
+    public async Task CreateFilter_refuses_an_empty_name_and_a_duplicate(string name, bool createFirst, string list)
     {
         var stream = await _client.SalesStream();
-        if (createFirst) await Create(new { FilterType = 7, ColumnName = "Region", ColumnType = 1 }, name);
-        var before = (await _client.StreamFilters(stream))["textFilters"].Count();
-        await _client.Call("Filter/CreateFilter", new { FilterType = 7, DynamicStreamId = stream, NameEn = name, NameAr = name + " ar", ColumnName = "Region", ColumnType = 1 }, HttpStatusCode.InternalServerError);
-        Assert.Equal(before, (await _client.StreamFilters(stream))["textFilters"].Count());
+        var fields = JObject.FromObject(NewFilters.Single(f => (string)f[0] == list)[1]);
+        if (createFirst) await Create(fields, name);
+        var before = (await _client.StreamFilters(stream))[list].Count();
+        fields.Merge(JObject.FromObject(new { DynamicStreamId = stream, NameEn = name, NameAr = name + " ar" }));
+        await _client.Call("Filter/CreateFilter", fields, HttpStatusCode.InternalServerError);
+        Assert.Equal(before, (await _client.StreamFilters(stream))[list].Count());
     }
 
     async Task<string> Where(DataSourceEnum source, List<FilterValueDto> values, string advancedSql = null)
