@@ -54,15 +54,16 @@ public class DashboardTests(BackendFactory factory) : IClassFixture<BackendFacto
 
     [Theory]
     [InlineData("Orphan", false, HttpStatusCode.NoContent)]          // an unknown control: the handler answers nothing
+    [InlineData("Ghost", true, HttpStatusCode.NoContent, false)]     // an unknown component on a known control: likewise
     [InlineData("TAKEN", true, HttpStatusCode.InternalServerError)]  // the English name of another dashboard, in any case
-    public async Task CreateDashBoardWithComponent_makes_nothing_for_an_unknown_control_or_a_taken_name(string name, bool knownControl, HttpStatusCode status)
+    public async Task CreateDashBoardWithComponent_makes_nothing_for_an_unknown_control_or_component_or_a_taken_name(string name, bool knownControl, HttpStatusCode status, bool knownComponent = true)
     {
         var component = await _client.SalesComponent(name);
         if (!(await _client.Call("Dashboard/GetUserDashboards")).Any(d => (string)d["nameEn"] == "Taken")) await _client.Dashboard("Taken", component);
         var count = (await _client.Call("Dashboard/GetUserDashboards")).Count();
         await _client.Call("Dashboard/CreateDashBoardWithComponent", new
         {
-            DashboardNameEn = name, DashboardNameAr = name + " ar", ComponentId = component,
+            DashboardNameEn = name, DashboardNameAr = name + " ar", ComponentId = knownComponent ? component : Guid.NewGuid(),
             ControlId = knownControl ? StaticData.DashboardCommonControlId : Guid.NewGuid(), SwitchConfiguration = ""
         }, status);
         Assert.Equal(count, (await _client.Call("Dashboard/GetUserDashboards")).Count());

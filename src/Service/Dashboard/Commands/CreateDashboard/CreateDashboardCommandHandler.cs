@@ -60,12 +60,12 @@ namespace Dashboard.Backend.Service.Dashboard.Commands.CreateDashboard
                 IsActive = true,
                 Configuration = new Domain.Models.Controls.ControlSwitchConfigurationData()
             };
-            // If the control is not found, null is returned before anything is inserted.
+            // If the control or the component is not found, null is returned before anything is inserted.
             var control = await _controlRepository.GetById(request.ControlId, false);
             if (control is null) return null;
-            // TempConfiguration is copied from the component's control only when the component is
-            // found. Otherwise the dashboard keeps none.
+            // TempConfiguration is copied from the component's control.
             var component = await control.GetComponentById(request.ComponentId, _controlRepository);
+            if (component is null) return null;
             if (component != null)
             {
                 string dashboardConfiguration = component?.Control.TempConfiguration;
