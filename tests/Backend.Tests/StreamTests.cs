@@ -115,10 +115,12 @@ public class StreamTests(StreamFactory factory) : IClassFixture<StreamFactory>
         Assert.Contains("Invalid table name", await response.Content.ReadAsStringAsync());
     }
 
-    [Fact]
-    public async Task GetTableSuggestions_offers_numbers_as_measures_and_ids_and_text_as_dimensions()
+    [Theory]
+    [InlineData("Orders")]
+    [InlineData("main.Orders")] // a schema-qualified name
+    public async Task GetTableSuggestions_offers_numbers_as_measures_and_ids_and_text_as_dimensions(string table)
     {
-        var suggestions = await Get($"GetTableSuggestions/Orders/{await Source("Sample")}");
+        var suggestions = await Get($"GetTableSuggestions/{table}/{await Source("Sample")}");
         Assert.Equal("Units:1:2 Price:1:2 CityId:2:2 City:2:1", Line(suggestions, "columnName", "streamColumnType", "columnDataType"));
     }
 

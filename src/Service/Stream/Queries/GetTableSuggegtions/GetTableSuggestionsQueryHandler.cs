@@ -66,7 +66,7 @@ public class GetTableSuggestionsQueryHandler : IRequestHandler<GetTableSuggestio
                                 queryRunner.GenerateAggregateFunctionStatement(queryRunner.GenerateColumnName(x.ColumnName),
                            MeasureCalculationEnum.CountDistinct)+" AS \""+x.ColumnName+"\""))}\r\nfrom ("
                             + SourceSubQuery +")"+
-                            " " + request.TableName;
+                            " SourceRows";
 
         var data = await queryRunner.ExcuteQueryDataTable(queryDistinct, dbRet.ConnectionString, new List<KeyValuePair<string, object>>());
         // The result has one row, with one column per counted source column.
