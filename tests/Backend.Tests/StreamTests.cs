@@ -166,10 +166,21 @@ public class StreamTests(StreamFactory factory) : IClassFixture<StreamFactory>
     [Fact]
     public async Task GetStreamDetails_gives_the_column_lists()
     {
-        var stream = await Get($"GetStreamDetails/{await Create("Detailed")}");
+        var id = await Create("Detailed");
+        var stream = await Get($"GetStreamDetails/{id}");
         Assert.Equal("Units:2:", Line(stream["measures"], "columnName", "columnType", "descriptionColumnType"));
         Assert.Equal("OrderDate:3:", Line(stream["dateDimensions"], "columnName", "columnType", "descriptionColumnType"));
         Assert.Equal("CityId:2:City:1", Line(stream["dimensions"], "columnName", "columnType", "descriptionColumnName", "descriptionColumnType"));
+
+        // a drill-down entry gives its own column's types: City (text, described by CityId) under CityId
+        ((JArray)stream["dimensions"]).Add(JObject.FromObject(new { displayNameAr = "م", displayNameEn = "Town", columnName = "City", columnType = 1, descriptionColumnName = "CityId", descriptionColumnType = 2 }));
+        await Post("UpdateStream", stream);
+        stream = await Get($"GetStreamDetails/{id}");
+        JToken Dimension(string column) => stream["dimensions"].Single(d => (string)d["columnName"] == column);
+        Dimension("CityId")["drilldownColumns"] = new JArray(new JObject { ["id"] = Dimension("City")["id"] });
+        await Post("UpdateStream", stream);
+        stream = await Get($"GetStreamDetails/{id}");
+        Assert.Equal("City:1:CityId:2", Line(Dimension("CityId")["drilldownColumns"], "columnName", "columnType", "descriptionColumnName", "descriptionColumnType"));
     }
 
     [Fact]

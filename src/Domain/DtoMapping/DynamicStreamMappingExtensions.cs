@@ -32,7 +32,7 @@ public static class DynamicStreamMappingExtensions
     {
         // Only dimensions and their drill-down entries set DescriptionColumnType, cast by value to
         // ColumnTypeEnumDto. Measures and date dimensions leave it unset. Each drill-down entry
-        // reads its other fields from the link's Child.
+        // reads its fields from the link's Child.
         return new DynamicStreamDetailsDto
         {
             Id = stream.Id,
@@ -76,9 +76,9 @@ public static class DynamicStreamMappingExtensions
                     DisplayNameAr = y.Child.DisplayNameAr,
                     DisplayNameEn = y.Child.DisplayNameEn,
                     ColumnName = y.Child.ColumnName,
-                    ColumnType = x.ColumnType,
+                    ColumnType = y.Child.ColumnType,
                     DescriptionColumnName = y.Child.DescriptionColumnName,
-                    DescriptionColumnType = x.DescriptionColumnType is not null ? (Dto.Enums.ColumnTypeEnumDto)x.DescriptionColumnType : null,
+                    DescriptionColumnType = y.Child.DescriptionColumnType is not null ? (Dto.Enums.ColumnTypeEnumDto)y.Child.DescriptionColumnType : null,
                 }).ToList() : null
             }).ToList() ?? [],
         };
