@@ -807,6 +807,7 @@ namespace Dashboard.Backend.Controllers
                     var subItem = new PageComponentAddModel() {
                         Name = _subitem.COM_Name, 
                         Order = _subitem.COM_Order.Value,
+                        TypeSlug = _subitem.ComponentType?.CMT_Slug,
                         ComponentID = _subitem.COM_ID,
                         PageID = added.Data.PCOM_PageID,
                         ParentID = added.Data.PCOM_ID,

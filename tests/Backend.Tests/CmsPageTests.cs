@@ -9,19 +9,19 @@ namespace Backend.Tests;
 /// <summary>Components, page types and pages made through the program for the page tests.</summary>
 static class Site
 {
-    /// <summary>A component "{name}" with sub-components "{name}-title" (text) and "{name}-row" (dummy).</summary>
-    public static async Task<int> Component(this HttpClient c, string name, int typeId = 1) =>
+    /// <summary>A component "{name}" with sub-components "{name}-title" (text) and "{name}-row" (dummy unless rowType says).</summary>
+    public static async Task<int> Component(this HttpClient c, string name, int typeId = 1, int rowType = 12) =>
         (int)(await c.Post("/Component/create", new
         {
             componentDto = new { name, slug = name, typeId, status = 1, order = 1, showInList = true },
-            subComponents = new[] { new { name = name + "-title", typeId = 1, order = 1 }, new { name = name + "-row", typeId = 12, order = 2 } }
+            subComponents = new[] { new { name = name + "-title", typeId = 1, order = 1 }, new { name = name + "-row", typeId = rowType, order = 2 } }
                 .Select(s => new { s.name, s.typeId, status = 1, s.order, showInList = true })
         }))["data"]!["id"]!;
 
     /// <summary>A page type placing a new component "{name}": (component id, page type id).</summary>
-    public static async Task<(int, int)> Template(this HttpClient c, string name)
+    public static async Task<(int, int)> Template(this HttpClient c, string name, int rowType = 12)
     {
-        var component = await c.Component(name);
+        var component = await c.Component(name, rowType: rowType);
         await c.Form("/PageType/create", ("Name", name), ("Slug", name), ("Components", component), ("Status", 1));
         return (component, (int)(await c.Get("/PageType/list"))["data"]!.Single(t => (string)t["name"]! == name)["id"]!);
     }
@@ -139,17 +139,18 @@ public class CmsPageTests : IClassFixture<CmsStubsFactory>
     public async Task Page_components_add_create_edit_rename_reorder_convert_and_delete()
     {
         var c = await _factory.SignIn();
-        var (hero, type) = await c.Template("pc");
+        var (hero, type) = await c.Template("pc", 6);
         var text = await c.Component("pc-text", 2);
         var page = await c.Page(type, "pc-page");
         var first = (int)(await c.Pcoms(page)).Single()["id"]!;
         var container = (int)(await c.Containers(page)).Single()["id"]!;
-        var title = (int)(await c.Get($"/Component/getall?parentID={hero}"))["data"]![0]!["id"]!;
+        var subs = (await c.Get($"/Component/getall?parentID={hero}"))["data"]!;
+        var (title, number) = ((int)subs[0]!["id"]!, (int)subs[1]!["id"]!);
 
         var added = (await c.Post("/PageComponent/add?userid=0", new
         {
             pageID = page, componentID = hero, order = 2, name = "pc-2", status = "1", containerId = 0, value = "main",
-            childComponents = new[] { new { componentID = title, value = "Hello" } }
+            childComponents = new[] { new { componentID = title, value = "Hello" }, new { componentID = number, value = "42" } }
         }))["data"]!;
         Assert.Equal(container, (int)added["containerId"]!);
         Assert.Equal("Hello", (string)added["childComponents"]![0]!["value"]);
@@ -168,7 +169,7 @@ public class CmsPageTests : IClassFixture<CmsStubsFactory>
 
         var list = await c.Pcoms(page);
         Assert.Equal(new[] { "pc-text", "pc-renamed", "pc" }, list.Select(p => (string)p["name"]!));
-        Assert.Equal(("main2", "Hello2"), ((string)list[1]!["value"]!, (string)list[1]!["childComponents"]![1]!["value"]!));
+        Assert.Equal(("main2", "Hello2", "42"), ((string)list[1]!["value"]!, (string)list[1]!["childComponents"]![1]!["value"]!, (string)list[1]!["childComponents"]![0]!["value"]!));
         Assert.Contains((await c.Get("/PageComponent/listforreferances"))["data"]!["data"]!, r => (string)r["name"]! == "pc-page : pc-renamed");
 
         var converted = JToken.Parse(await c.GetStringAsync($"/PageComponent/ConvertComponentToReferance?orginalCompID={text}&referansCompSlug=pc&referansPcomId={first}"));
