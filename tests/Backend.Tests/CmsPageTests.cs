@@ -10,10 +10,10 @@ namespace Backend.Tests;
 static class Site
 {
     /// <summary>A component "{name}" with sub-components "{name}-title" (text) and "{name}-row" (dummy unless rowType says).</summary>
-    public static async Task<int> Component(this HttpClient c, string name, int typeId = 1, int rowType = 12) =>
+    public static async Task<int> Component(this HttpClient c, string name, int typeId = 1, bool? showInList = true, int rowType = 12) =>
         (int)(await c.Post("/Component/create", new
         {
-            componentDto = new { name, slug = name, typeId, status = 1, order = 1, showInList = true },
+            componentDto = new { name, slug = name, typeId, status = 1, order = 1, showInList },
             subComponents = new[] { new { name = name + "-title", typeId = 1, order = 1 }, new { name = name + "-row", typeId = rowType, order = 2 } }
                 .Select(s => new { s.name, s.typeId, status = 1, s.order, showInList = true })
         }))["data"]!["id"]!;
@@ -140,7 +140,7 @@ public class CmsPageTests : IClassFixture<CmsStubsFactory>
     {
         var c = await _factory.SignIn();
         var (hero, type) = await c.Template("pc", 6);
-        var text = await c.Component("pc-text", 2);
+        var text = await c.Component("pc-text", 2, null);
         var page = await c.Page(type, "pc-page");
         var first = (int)(await c.Pcoms(page)).Single()["id"]!;
         var container = (int)(await c.Containers(page)).Single()["id"]!;
@@ -170,6 +170,7 @@ public class CmsPageTests : IClassFixture<CmsStubsFactory>
         var list = await c.Pcoms(page);
         Assert.Equal(new[] { "pc-text", "pc-renamed", "pc" }, list.Select(p => (string)p["name"]!));
         Assert.Equal(("main2", "Hello2", "42"), ((string)list[1]!["value"]!, (string)list[1]!["childComponents"]![1]!["value"]!, (string)list[1]!["childComponents"]![0]!["value"]!));
+        Assert.Equal(("editor", 2), ((string)list[0]!["typeSlug"]!, list[0]!["childComponents"]!.Count()));
         Assert.Contains((await c.Get("/PageComponent/listforreferances"))["data"]!["data"]!, r => (string)r["name"]! == "pc-page : pc-renamed");
 
         var converted = JToken.Parse(await c.GetStringAsync($"/PageComponent/ConvertComponentToReferance?orginalCompID={text}&referansCompSlug=pc&referansPcomId={first}"));

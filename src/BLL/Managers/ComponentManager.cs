@@ -93,6 +93,8 @@ namespace Dashboard.Backend.BLL.Managers
             component.COM_CreateDate = existing?.COM_CreateDate ?? DateTime.Now;
             // The profile writes missing properties as the text "null", which the page component models cannot read.
             if (dto.Properties == null) component.COM_Properties = null;
+            // The page component models read COM_ShowInList as a value: a missing flag is stored as false.
+            component.COM_ShowInList ??= false;
             var result = base.Save(component, existing == null ? EntityState.Added : EntityState.Modified);
             return result.Success ? component : null;
         }
