@@ -156,7 +156,7 @@ public class CmsPageTests : IClassFixture<CmsStubsFactory>
         Assert.Equal("Hello", (string)added["childComponents"]![0]!["value"]);
         var id = (int)added["id"]!;
         var created = (await c.Get($"/PageComponent/create?containerId={container}&pageId={page}&componentSlug=pc-text"))["data"]!["data"]!;
-        Assert.Equal(text, (int)created["componentID"]!);
+        Assert.Equal((text, 2), ((int)created["componentID"]!, created["childComponents"]!.Count()));
         Assert.Equal("Container not found", (string)(await c.Get($"/PageComponent/create?containerId=9999&pageId={page}&componentSlug=pc-text"))["message"]);
 
         var child = (int)added["childComponents"]![0]!["id"]!;

@@ -123,7 +123,12 @@ namespace Dashboard.Backend.BLL.Services
         List<PageComponent> Find(Expression<Func<PageComponent, bool>> filter) =>
             Query<PageComponent>(q => (filter == null ? q : q.Where(filter)).Include(p => p.PComponent).ThenInclude(c => c.ComponentType).Include(p => p.subPcoms));
 
-        public ServiceResult<PageComponent> Add(PageComponent pcom) => Save(pcom, EntityState.Added);
+        /// <summary>The added row gets an empty child list, so a model built from it reads its children (added later, each in its own context) from the store.</summary>
+        public ServiceResult<PageComponent> Add(PageComponent pcom)
+        {
+            pcom.subPcoms ??= new List<PageComponent>();
+            return Save(pcom, EntityState.Added);
+        }
 
         public ServiceResult<PageComponent> Update(PageComponent pcom) => Save(pcom, EntityState.Modified);
 
