@@ -116,10 +116,12 @@ public class CmsPageTests : IClassFixture<CmsStubsFactory>
         await c.Get($"/Page/updateorder?pageId={b}&order=5");
         Assert.Equal(5, (int)(await c.Get($"/Page/getbyid?id={b}"))["order"]!);
 
+        await c.Post("/Container/addcontainer", new { pageId = b, parentId = (int)(await c.Containers(b)).Single()["id"]!, name = "Inner" });
         Assert.True((bool)(await c.Get($"/Page/copy?pageID={b}&parentID={a}&newTitle=mv-copy"))["success"]!);
         var copy = (await c.Get($"/Page/list?parentId={a}"))["data"]!.Single(p => (string)p["slug"]! == "mv-copy");
         var id = (int)copy["id"]!;
-        Assert.Single(await c.Containers(id));
+        var containers = await c.Containers(id);
+        Assert.Equal((int)containers[0]!["id"]!, (int)containers.Single(x => (string)x["name"]! == "Inner")["parentId"]!);
         Assert.Equal(2, (await c.Pcoms(id)).Single()["childComponents"]!.Count());
 
         object Edit(string slug) => new { id, title = "mv-edited", slug, typeId = type, status = 1, parentId = a };

@@ -180,8 +180,9 @@ namespace Dashboard.Backend.BLL.Services
     {
         public ContainerService(IDbContextFactory<CmsDbContext> factory) : base(factory) { }
 
+        /// <summary>The page's top-level containers: callers reach the nested ones through CON_ParentID.</summary>
         public Task<ServiceResult<List<Container>>> GetListByPageIdAsync(int pageId) =>
-            Task.FromResult(Ok(Query<Container>(q => q.Where(c => c.CON_PageID == pageId).OrderBy(c => c.CON_Order))));
+            Task.FromResult(Ok(Query<Container>(q => q.Where(c => c.CON_PageID == pageId && c.CON_ParentID == null).OrderBy(c => c.CON_Order))));
 
         /// <summary>Null when no container matches: PageComponent/create checks the result itself for null.</summary>
         public Task<ServiceResult<Container>> Get(Expression<Func<Container, bool>> predicate) =>
