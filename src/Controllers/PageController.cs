@@ -555,6 +555,7 @@ namespace Dashboard.Backend.Controllers
                     }
                 }
 
+                page.ParentId = page.ParentId == 0 ? null : page.ParentId;
                 var viewModel = new PageViewModel();
                 viewModel.Page = _PageService.GetById(page.Id, false, false)!.Data;
                 var backup = viewModel.Page;

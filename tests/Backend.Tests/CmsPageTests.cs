@@ -124,9 +124,10 @@ public class CmsPageTests : IClassFixture<CmsStubsFactory>
         Assert.Equal((int)containers[0]!["id"]!, (int)containers.Single(x => (string)x["name"]! == "Inner")["parentId"]!);
         Assert.Equal(2, (await c.Pcoms(id)).Single()["childComponents"]!.Count());
 
-        object Edit(string slug) => new { id, title = "mv-edited", slug, typeId = type, status = 1, parentId = a };
-        Assert.Equal("Sayfa slug'ı aynı yerde kullanılmaktadır.", (string)(await c.Post("/Page/edit", Edit("mv-b")))["message"]);
-        Assert.Equal("mv-copy", (string)(await c.Post("/Page/edit", Edit("mv-edited")))["data"]!["paG_OldSlug"]);
+        object Edit(string slug, int parentId) => new { id, title = "mv-edited", slug, typeId = type, status = 1, parentId };
+        Assert.Equal("Sayfa slug'ı aynı yerde kullanılmaktadır.", (string)(await c.Post("/Page/edit", Edit("mv-b", a)))["message"]);
+        var edited = (await c.Post("/Page/edit", Edit("mv-edited", 0)))["data"]!;
+        Assert.Equal(("mv-copy", null), ((string)edited["paG_OldSlug"]!, (int?)edited["paG_ParentID"]));
 
         await c.Get($"/Page/delete?pageID={id}");
         Assert.Equal(-1, (int)(await c.Get($"/Page/getbyid?id={id}"))["status"]!);
@@ -134,7 +135,7 @@ public class CmsPageTests : IClassFixture<CmsStubsFactory>
         Assert.Equal(1, (int)(await c.Get($"/Page/getbyid?id={id}"))["status"]!);
         Assert.True((bool)(await c.Get($"/Page/delete?pageID={a}&isHardDelete=true"))["success"]!);
         Assert.Equal("Sayfa bulunamadı.", (string)(await c.Get($"/Page/delete?pageID={b}"))["message"]);
-        Assert.DoesNotContain((await c.Get("/PageComponent/listforreferances"))["data"]!["data"]!, p => (int)p["pageID"]! == id);
+        Assert.DoesNotContain((await c.Get("/PageComponent/listforreferances"))["data"]!["data"]!, p => (int)p["pageID"]! == b);
     }
 
     [Fact]
