@@ -918,6 +918,7 @@ namespace Dashboard.Backend.Controllers
                 }
                 var Page = page.Data;
                 var map = _mapper.Map<Dashboard.Backend.DAL.Entity.Page, PageDto>(Page);
+                map.Languages = JsonConvert.DeserializeObject<List<Language>>(Page.PAG_Language);
                 var lang = Page.PAG_Lang;
                 map.Status = 1;
                 await Edit(map);

@@ -124,7 +124,7 @@ public class CmsPageTests : IClassFixture<CmsStubsFactory>
         Assert.Equal((int)containers[0]!["id"]!, (int)containers.Single(x => (string)x["name"]! == "Inner")["parentId"]!);
         Assert.Equal(2, (await c.Pcoms(id)).Single()["childComponents"]!.Count());
 
-        object Edit(string slug, int parentId) => new { id, title = "mv-edited", slug, typeId = type, status = 1, parentId };
+        object Edit(string slug, int parentId) => new { id, title = "mv-edited", slug, typeId = type, status = 1, parentId, extraMetaTag = "<meta>", languages = new[] { new { lang = "tr", id } } };
         Assert.Equal("Sayfa slug'ı aynı yerde kullanılmaktadır.", (string)(await c.Post("/Page/edit", Edit("mv-b", a)))["message"]);
         var edited = (await c.Post("/Page/edit", Edit("mv-edited", 0)))["data"]!;
         Assert.Equal(("mv-copy", null), ((string)edited["paG_OldSlug"]!, (int?)edited["paG_ParentID"]));
@@ -132,7 +132,8 @@ public class CmsPageTests : IClassFixture<CmsStubsFactory>
         await c.Get($"/Page/delete?pageID={id}");
         Assert.Equal(-1, (int)(await c.Get($"/Page/getbyid?id={id}"))["status"]!);
         await c.Get($"/Page/recoverpage?pageID={id}");
-        Assert.Equal(1, (int)(await c.Get($"/Page/getbyid?id={id}"))["status"]!);
+        var recovered = (await c.Get($"/Page/detail?pageID={id}"))["data"]!;
+        Assert.Equal((1, "<meta>", "tr"), ((int)recovered["status"]!, (string)recovered["extraMetaTag"]!, (string)recovered["languages"]![0]!["lang"]!));
         Assert.True((bool)(await c.Get($"/Page/delete?pageID={a}&isHardDelete=true"))["success"]!);
         Assert.Equal("Sayfa bulunamadı.", (string)(await c.Get($"/Page/delete?pageID={b}"))["message"]);
         Assert.DoesNotContain((await c.Get("/PageComponent/listforreferances"))["data"]!["data"]!, p => (int)p["pageID"]! == b);

@@ -99,6 +99,7 @@ namespace Dashboard.Backend.Infrastructure.Configs
                 .ForMember(dest => dest.Description, opt => opt.MapFrom(src => src.PAG_Metadescription))
                 .ForMember(dest => dest.MetaTag, opt => opt.MapFrom(src => src.PAG_Metatag))
                 .ForMember(dest => dest.MetaTitle, opt => opt.MapFrom(src => src.PAG_Metatitle))
+                .ForMember(dest => dest.ExtraMetaTag, opt => opt.MapFrom(src => src.PAG_ExtraMetaTag))
                 .ForMember(dest => dest.Order, opt => opt.MapFrom(src => src.PAG_Order))
                 .ForMember(dest => dest.Slug, opt => opt.MapFrom(src => src.PAG_Slug))
                 .ForMember(dest => dest.Status, opt => opt.MapFrom(src => src.PAG_Status))
