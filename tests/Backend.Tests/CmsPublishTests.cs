@@ -171,11 +171,14 @@ public class CmsPublishTests(CmsFactory factory) : IClassFixture<CmsFactory>
         };
         factory.Calls.Clear();
 
-        await Send(client, $"/Publish/{action}?id={id}");
+        var reply = await Send(client, $"/Publish/{action}?id={id}");
 
         var call = factory.Calls.First(c => c.Path == string.Format(path, id));
         Assert.StartsWith("Bearer ", call.Auth);
         if (call.Body != null) Assert.Equal(action == "syncallsubpage" ? page : id, (int)JObject.Parse(call.Body).GetValue("id", StringComparison.OrdinalIgnoreCase)!);
+        // The receiver's answer: SQLite cannot run the T-SQL, except that the container is already stored and PCOMs are marked passive.
+        Assert.Equal(action == "SyncPageForPassivePcom", (bool)reply["status"]!);
+        if (action is not ("synccontainer" or "SyncPageForPassivePcom")) Assert.StartsWith(SqliteCannotRunTSql, (string)reply["error"]);
     }
 
     [Theory]

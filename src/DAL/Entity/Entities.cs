@@ -77,7 +77,7 @@ namespace Dashboard.Backend.DAL.Entity
         public string COM_Properties { get; set; }
         public DateTime? COM_CreateDate { get; set; }
         [NotMapped] public PropertyModel properties { get; set; }
-        [NotMapped, System.Text.Json.Serialization.JsonIgnore] public PropertyModel Properties { get; set; }
+        [NotMapped, System.Text.Json.Serialization.JsonIgnore, Newtonsoft.Json.JsonIgnore] public PropertyModel Properties { get; set; }
         [NotMapped] public bool Status { get; set; }
         [NotMapped] public int usecount { get; set; }
         [NotMapped] public string TypeName { get; set; }
