@@ -48,14 +48,17 @@ public class CmsPublishTests(CmsFactory factory) : IClassFixture<CmsFactory>
             factory.Add(new Setting { SET_Name = name, SET_Value = value });
         System.IO.File.WriteAllText($"{factory.Folder}/" + @"\page_publish\index.html", "{username} asks for {title}: {note} {link}");
         var page = Page("Home");
+        var pcom = factory.Add(new PageComponent { PCOM_PageID = page, PCOM_ComponentID = factory.Add(new Component { COM_Name = "c", COM_TypeID = 1 }) });
+        var container = factory.Add(new Container { CON_PageID = page });
         var editor = await factory.SignInEditor();
 
         using var smtp = CmsFactory.Start("/usr/bin/python3", $"-u -m aiosmtpd -n -l 127.0.0.1:{port}", port);
         var reply = await Send(editor, $"/Publish/syncpage?id={page}&note=please");
+        var others = new[] { await Send(editor, $"/Publish/syncpcom?id={pcom}"), await Send(editor, $"/Publish/synccontainer?id={container}") };
         smtp.Kill();
         var mail = await smtp.StandardOutput.ReadToEndAsync();
 
-        Assert.Equal("İçerik Adminlere bildirildi!", (string)reply["error"]);
+        Assert.All(others.Append(reply), r => Assert.Equal("İçerik Adminlere bildirildi!", (string)r["error"]));
         Assert.Contains("From: cms@x.io", mail);
         Assert.Contains("To: admin@cms.local", mail);
         Assert.Contains("ed@x.io asks for Home sayfa: please http://cms.test/page_list/0", mail);

@@ -136,7 +136,9 @@ namespace Dashboard.Backend.BLL.Services
 
         public ServiceResult<List<PageComponent>> GetList(Expression<Func<PageComponent, bool>> filter = null) => Ok(Find(filter));
 
-        public ServiceResult<PageComponent> GetById(int id) => Found(Find(p => p.PCOM_ID == id).FirstOrDefault());
+        /// <summary>The row as Find gives it, with its page too (Publish names it in the admins' notice).</summary>
+        public ServiceResult<PageComponent> GetById(int id) =>
+            Found(Query<PageComponent>(q => q.Where(p => p.PCOM_ID == id).Include(p => p.PComponent).ThenInclude(c => c.ComponentType).Include(p => p.subPcoms).Include(p => p.Page)).FirstOrDefault());
 
         public ServiceResult<PageComponent> GetByPredicate(Expression<Func<PageComponent, bool>> predicate) => Found(Find(predicate).FirstOrDefault());
 
