@@ -244,13 +244,13 @@ namespace Dashboard.Backend.Controllers
                 {       
                     foreach (var item in packages)
                     {
-                        await ApproveAsync(new ApproveInput() { id = item.id, type = 1 });
-                        successPackages.Add(item);
+                        var approved = await ApproveAsync(new ApproveInput() { id = item.id, type = 1 });
+                        (approved.success ? successPackages : errorPackages).Add(item);
                     }
                 }
                 catch (Exception ex)
                 {
-                    packages.FindAll(t => !successPackages.Any(x => x.id == t.id)).ForEach(t => errorPackages.Add(t));
+                    packages.FindAll(t => !successPackages.Concat(errorPackages).Any(x => x.id == t.id)).ForEach(t => errorPackages.Add(t));
                     _logger.LogError(ex, "Error in ApproveAll foreach");
                 }
                 response.success = !errorPackages.Any();

@@ -126,7 +126,10 @@ public class CmsPublishTests(CmsFactory factory) : IClassFixture<CmsFactory>
 
         var reply = await Send(client, "/Publish/approveallpackages");
 
-        Assert.Contains(reply["data"]!["successPackages"]!, p => (int)p["id"]! == package);
+        // The receiver answers SQLite's error, so the package failed and stays pending.
+        Assert.False((bool)reply["success"]!);
+        Assert.Contains(reply["data"]!["errorPackages"]!, p => (int)p["id"]! == package);
+        Assert.True(await Pending(client, package));
         Assert.Contains(factory.Calls, c => c.Path == "/publish/syncpage" && (string)JObject.Parse(c.Body)["page"]!["PAG_Title"] == "All");
     }
 
