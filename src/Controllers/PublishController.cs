@@ -882,7 +882,7 @@ namespace Dashboard.Backend.Controllers
             if (menu.parentID is not null)
             {
                 var m = _menuService.GetById(menu.parentID.Value);
-                if (m is null)
+                if (m.Data is null)
                 {
                     result.status = false;
                     result.error = Messages.PublishNotConfirmedParent;

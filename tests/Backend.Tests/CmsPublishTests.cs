@@ -149,6 +149,14 @@ public class CmsPublishTests(CmsFactory factory) : IClassFixture<CmsFactory>
         Assert.Contains((await Send(client, "/Publish/list?status=1"))["data"]!["objects"]!, p => (int)p["id"]! == package);
     }
 
+    [Fact]
+    public async Task The_receiver_refuses_a_sub_menu_whose_parent_it_lacks()
+    {
+        var client = await factory.SignIn();
+        var menu = new MenuModel { id = 9998, parentID = 9999, status = 1, menu = new Menu { MNU_ID = 9998, MNU_ParentID = 9999 }, submenus = [] };
+        Assert.Equal("Üst sayfa henüz yayına alınmamış.", (string)(await Send(client, "/Publish/syncmenu", menu))["error"]);
+    }
+
     [Theory]
     [InlineData("syncmenu", "/publish/syncmenu")]
     [InlineData("syncsetting", "/publish/syncsetting")]
