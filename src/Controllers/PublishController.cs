@@ -736,6 +736,7 @@ namespace Dashboard.Backend.Controllers
 							response.data = await SyncContainer(pageContainer);
 
                         }
+						response.success = response.data?.status == true;
 						if (response.success) {
 
                             string userIp = _httpContextAccessor.HttpContext?.Connection.RemoteIpAddress?.ToString();

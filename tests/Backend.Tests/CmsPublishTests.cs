@@ -134,7 +134,7 @@ public class CmsPublishTests(CmsFactory factory) : IClassFixture<CmsFactory>
     }
 
     [Fact]
-    public async Task The_previous_servers_pending_packages_are_listed_pulled_and_marked_approved()
+    public async Task The_previous_servers_pending_packages_are_listed_and_pulled_and_stay_pending_when_the_pull_fails()
     {
         var (client, package) = await Package("Previous");
 
@@ -144,9 +144,9 @@ public class CmsPublishTests(CmsFactory factory) : IClassFixture<CmsFactory>
         var pulled = await Send(client, "/Publish/syncprevpackage", new { packID = package });
         Assert.Contains(factory.Calls, c => c.Path == $"/publish/getpackdetail?packID={package}");
         Assert.StartsWith(SqliteCannotRunTSql, (string)pulled["data"]!["error"]);
-
-        Assert.Equal("Paket başarıyla onaylandı.", (string)(await Send(client, "/Publish/updatepackagestatus", new { packID = package }))["data"]!["data"]);
-        Assert.Contains((await Send(client, "/Publish/list?status=1"))["data"]!["objects"]!, p => (int)p["id"]! == package);
+        Assert.False((bool)pulled["success"]!);
+        Assert.DoesNotContain(factory.Calls, c => c.Path == "/publish/updatepackagestatus");
+        Assert.True(await Pending(client, package));
     }
 
     [Fact]
