@@ -111,6 +111,7 @@ public class CmsPublishTests(CmsFactory factory) : IClassFixture<CmsFactory>
     public async Task Withdrawing_sends_the_item_passive_when_no_earlier_package_was_approved()
     {
         var (client, package) = await Package("Withdrawn");
+        factory.Query(db => { db.Packages.Find(package)!.PACK_Status = 1; return db.SaveChanges(); });
 
         var reply = await Send(client, "/Publish/approve", new { id = package, type = -1 });
 

@@ -81,8 +81,9 @@ namespace Dashboard.Backend.BLL.Services
 
         public Task<ServiceResult<Package>> AddPackageObjAsync(Package package) => Task.FromResult(Save(package, EntityState.Added));
 
+        /// <summary>The approved package before the last approved one, which is the one being withdrawn (Publish/approve type -1).</summary>
         Task<ServiceResult<Package>> LastApproved(Func<IQueryable<Package>, IQueryable<Package>> filter) =>
-            Task.FromResult(Found(Query<Package>(q => filter(q.Where(p => p.PACK_Status == 1)).OrderByDescending(p => p.PACK_ApproveDate).ThenByDescending(p => p.PACK_ID)).FirstOrDefault()));
+            Task.FromResult(Found(Query<Package>(q => filter(q.Where(p => p.PACK_Status == 1)).OrderByDescending(p => p.PACK_ApproveDate).ThenByDescending(p => p.PACK_ID)).Skip(1).FirstOrDefault()));
 
         public Task<ServiceResult<Package>> GetLastApprovedPackageByPageIdAsync(int id) => LastApproved(q => q.Where(p => p.PACK_Type == 1 && p.PACK_PageID == id));
 
