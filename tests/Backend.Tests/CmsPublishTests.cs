@@ -14,8 +14,8 @@ namespace Backend.Tests;
 
 /// <summary>
 /// Publishing to the next server, which here is this same program (see CmsFactory). The receiving
-/// side runs the given T-SQL through IPublishService.Command, which SQLite cannot run: the
-/// receivers answer SQLite's error, and the SQL itself is checked by the last tests.
+/// side runs the given T-SQL through IPublishService.Command, which SQLite cannot run: a
+/// receiver that gets as far as running it answers SQLite's error, and the SQL itself is checked by the last tests.
 /// </summary>
 public class CmsPublishTests(CmsFactory factory) : IClassFixture<CmsFactory>
 {
