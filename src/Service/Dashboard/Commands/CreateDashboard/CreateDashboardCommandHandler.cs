@@ -65,12 +65,12 @@ namespace Dashboard.Backend.Service.Dashboard.Commands.CreateDashboard
             if (control is null) return null;
             // TempConfiguration is copied from the component's control.
             var component = await control.GetComponentById(request.ComponentId, _controlRepository);
-            if (component is null) return null;
             if (component != null)
             {
                 string dashboardConfiguration = component?.Control.TempConfiguration;
                 newDashboard.TempConfiguration = dashboardConfiguration;
             }
+            else return null;
 
             // Message reads newDashboard.Id after this Insert.
             await _dashboardRepository.Insert(newDashboard);
