@@ -15,6 +15,7 @@ using Entities.Dtos.PPcom;
 using Entities.Dtos.PSetting;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.ModelBinding;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -293,7 +294,7 @@ namespace Dashboard.Backend.Controllers
                 }
 
                 var getCurrentUser = _userService.GetById(currentUser.data);
-                if (!string.IsNullOrEmpty(getCurrentUser?.Data.USR_Pages) && getCurrentUser.Data.USR_Type != 2 && !getCurrentUser.Data.USR_UsePublish)
+                if (getCurrentUser == null || !getCurrentUser.Data.USR_UsePublish)
                 {
                     response.message = "Yetkinizin olmadığı sayfaya erişmeye çalışıyorsunuz";
                     return response;
@@ -606,7 +607,7 @@ namespace Dashboard.Backend.Controllers
                 }
 
                 var getCurrentUser = _userService.GetById(currentUser.data);
-                if (!string.IsNullOrEmpty(getCurrentUser?.Data.USR_Pages) && getCurrentUser.Data.USR_Type != 2 && !getCurrentUser.Data.USR_UsePublish)
+                if (getCurrentUser == null || !getCurrentUser.Data.USR_UsePublish)
                 {
                     response.message = "Yetkinizin olmadığı sayfaya erişmeye çalışıyorsunuz";
                     return response;
@@ -790,7 +791,7 @@ namespace Dashboard.Backend.Controllers
                 }
 
                 var getCurrentUser = _userService.GetById(currentUser.data);
-                if (!string.IsNullOrEmpty(getCurrentUser?.Data.USR_Pages) && getCurrentUser.Data.USR_Type != 2 && !getCurrentUser.Data.USR_UsePublish)
+                if (getCurrentUser == null || !getCurrentUser.Data.USR_UsePublish)
                 {
                     response.message = "Yetkinizin olmadığı sayfaya erişmeye çalışıyorsunuz";
                     return response;
@@ -879,6 +880,11 @@ namespace Dashboard.Backend.Controllers
             SyncResult<object> result = new SyncResult<object>();
             result.status = false;
             result.error = Messages.Error;
+            if (!UsesPublish())
+            {
+                result.error = "Yetkinizin olmadığı sayfaya erişmeye çalışıyorsunuz";
+                return result;
+            }
 
             if (menu.parentID is not null)
             {
@@ -1034,6 +1040,11 @@ namespace Dashboard.Backend.Controllers
         {
             SyncResult<object> result = new SyncResult<object>();
             result.status = false;
+            if (!UsesPublish())
+            {
+                result.error = "Yetkinizin olmadığı sayfaya erişmeye çalışıyorsunuz";
+                return result;
+            }
             try
             {
                 if (setting is not null)
@@ -1118,6 +1129,11 @@ namespace Dashboard.Backend.Controllers
         public async Task<SyncResult<object>> SyncFile(FileModel file)
         {
             SyncResult<object> result = new SyncResult<object>() { status = false, error = "Hata oluştu" };
+            if (!UsesPublish())
+            {
+                result.error = "Yetkinizin olmadığı sayfaya erişmeye çalışıyorsunuz";
+                return result;
+            }
 
             try
             {
@@ -1198,7 +1214,7 @@ namespace Dashboard.Backend.Controllers
 
         [Authorize]
         [HttpGet("syncpage")]
-        public async Task<SyncResult<object>> SyncPage(int id = 0, bool userCheck = true, string note = "")
+        public async Task<SyncResult<object>> SyncPage(int id = 0, [BindNever] bool userCheck = true, string note = "")
         {
             User user = null;
 			SyncResult<object> result = new SyncResult<object>();
@@ -1262,6 +1278,11 @@ namespace Dashboard.Backend.Controllers
         {
             SyncResult<object> result = new SyncResult<object>();
             result.status = false;
+            if (!UsesPublish())
+            {
+                result.error = "Yetkinizin olmadığı sayfaya erişmeye çalışıyorsunuz";
+                return result;
+            }
 
 			try
             {
@@ -1367,7 +1388,7 @@ namespace Dashboard.Backend.Controllers
 
         [HttpGet("SyncPageForPassivePcom")]
         [Authorize]
-        public async Task<SyncResult<object>> SyncPageForPassivePcom(int id = 0, int userid = 0, bool userCheck = true)
+        public async Task<SyncResult<object>> SyncPageForPassivePcom(int id = 0, int userid = 0, [BindNever] bool userCheck = true)
         {
             SyncResult<object> result = new SyncResult<object>();
             result.status = false;
@@ -1420,6 +1441,11 @@ namespace Dashboard.Backend.Controllers
         {
             SyncResult<object> result = new SyncResult<object>();
             result.status = false;
+            if (!UsesPublish())
+            {
+                result.error = "Yetkinizin olmadığı sayfaya erişmeye çalışıyorsunuz";
+                return result;
+            }
 
             if (model is null || model.id.Equals(0))
             {
@@ -1456,7 +1482,7 @@ namespace Dashboard.Backend.Controllers
         #region PAGECOMPONENT
         [HttpGet("syncpcom")]
         [Authorize]
-        public async Task<SyncResult<object>> SyncPcom(int id = 0, bool userCheck = true, string note = "")
+        public async Task<SyncResult<object>> SyncPcom(int id = 0, [BindNever] bool userCheck = true, string note = "")
         {
             SyncResult<object> result = new SyncResult<object>();
             result.status = false;
@@ -1507,6 +1533,11 @@ namespace Dashboard.Backend.Controllers
         {
             SyncResult<object> result = new SyncResult<object>();
             result.status = false;
+            if (!UsesPublish())
+            {
+                result.error = "Yetkinizin olmadığı sayfaya erişmeye çalışıyorsunuz";
+                return result;
+            }
 
             if (pcom is null)
             {
@@ -1641,7 +1672,7 @@ namespace Dashboard.Backend.Controllers
 
 		[HttpGet("synccontainer")]
 		[Authorize]
-		public async Task<SyncResult<object>> SyncContainer(int id = 0, bool userCheck = true, string note = "")
+		public async Task<SyncResult<object>> SyncContainer(int id = 0, [BindNever] bool userCheck = true, string note = "")
 		{
 			SyncResult<object> result = new SyncResult<object>();
 			result.status = false;
@@ -1694,6 +1725,11 @@ namespace Dashboard.Backend.Controllers
 		{
 			SyncResult<object> result = new SyncResult<object>();
 			result.status = false;
+			if (!UsesPublish())
+			{
+				result.error = "Yetkinizin olmadığı sayfaya erişmeye çalışıyorsunuz";
+				return result;
+			}
 
 			if (containerModel is null)
 			{
@@ -1784,7 +1820,7 @@ namespace Dashboard.Backend.Controllers
 		#region SyncAllPage
 		[HttpGet("syncallpage")]
 		[Authorize]
-		public async Task<SyncResult<object>>  SyncAllPage(int id = 0, bool userCheck = true, string note = "")
+		public async Task<SyncResult<object>>  SyncAllPage(int id = 0, [BindNever] bool userCheck = true, string note = "")
 		{
 			SyncResult<object> result = new SyncResult<object>();
 			result.status = false;
@@ -2056,6 +2092,16 @@ namespace Dashboard.Backend.Controllers
         #endregion
 
         #region Other Methods
+
+        // The receiving sync endpoints run the posted model's SQL: only a user with the publish right may post it.
+        [NonAction]
+        private bool UsesPublish()
+        {
+            var handler = new System.IdentityModel.Tokens.Jwt.JwtSecurityTokenHandler();
+            var jwtSecurityToken = handler.ReadJwtToken(Request.Headers[HeaderNames.Authorization].ToString().Replace("Bearer ", ""));
+            User user = _userService.GetByMail(jwtSecurityToken.Claims.First(claim => claim.Type == "email").Value);
+            return user != null && user.USR_UsePublish;
+        }
 
         [NonAction]
         private async Task<SyncResult<object>> SendAdminNotificationForPublish(int id, User user, PublishType pt, string note)

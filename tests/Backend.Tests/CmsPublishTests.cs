@@ -54,7 +54,10 @@ public class CmsPublishTests(CmsFactory factory) : IClassFixture<CmsFactory>
 
         using var smtp = CmsFactory.Start("/usr/bin/python3", $"-u -m aiosmtpd -n -l 127.0.0.1:{port}", port);
         var reply = await Send(editor, $"/Publish/syncpage?id={page}&note=please");
-        var others = new[] { await Send(editor, $"/Publish/syncpcom?id={pcom}"), await Send(editor, $"/Publish/synccontainer?id={container}") };
+        var others = new List<JToken> { await Send(editor, $"/Publish/syncpcom?id={pcom}"), await Send(editor, $"/Publish/synccontainer?id={container}") };
+        // userCheck is the controller's own: a caller's userCheck=false is checked as well.
+        foreach (var action in new[] { $"syncpage?id={page}", $"syncallpage?id={page}", $"syncpcom?id={pcom}", $"synccontainer?id={container}", $"SyncPageForPassivePcom?id={page}" })
+            others.Add(await Send(editor, $"/Publish/{action}&userCheck=false"));
         smtp.Kill();
         var mail = await smtp.StandardOutput.ReadToEndAsync();
 
@@ -65,7 +68,7 @@ public class CmsPublishTests(CmsFactory factory) : IClassFixture<CmsFactory>
     }
 
     [Fact]
-    public async Task A_package_is_added_listed_and_read_in_detail()
+    public async Task A_package_is_added_listed_read_and_decided_only_by_a_publisher()
     {
         var (client, package) = await Package("Listed");
 
@@ -77,6 +80,10 @@ public class CmsPublishTests(CmsFactory factory) : IClassFixture<CmsFactory>
         Assert.Equal("İçerik bulunamadı.", (string)(await Send(client, "/Publish/add", new { type = 1, id = 9999 }))["message"]);
         var editor = await factory.SignInEditor();
         Assert.Equal("Yetkinizin olmadığı sayfaya erişmeye çalışıyorsunuz", (string)(await Send(editor, "/Publish/add", new { type = 1, id = 1 }))["message"]);
+        var refused = new[] { await Send(editor, $"/Publish/getpackdetail?packID={package}"), await Send(editor, "/Publish/approve", new { id = package, type = 0 }),
+            await Send(editor, "/Publish/updatepackagestatus", new { packID = package }) };
+        Assert.All(refused, r => Assert.Equal("Yetkinizin olmadığı sayfaya erişmeye çalışıyorsunuz", (string)r["message"]));
+        Assert.True(await Pending(client, package));
     }
 
     [Fact]
@@ -156,6 +163,14 @@ public class CmsPublishTests(CmsFactory factory) : IClassFixture<CmsFactory>
         var client = await factory.SignIn();
         var menu = new MenuModel { id = 9998, parentID = 9999, status = 1, menu = new Menu { MNU_ID = 9998, MNU_ParentID = 9999 }, submenus = [] };
         Assert.Equal("Üst sayfa henüz yayına alınmamış.", (string)(await Send(client, "/Publish/syncmenu", menu))["error"]);
+    }
+
+    [Fact]
+    public async Task The_receivers_refuse_a_user_without_the_publish_right()
+    {
+        var editor = await factory.SignInEditor();
+        foreach (var action in new[] { "syncpage", "syncmenu", "syncfile", "syncsetting", "syncpcom", "synccontainer", "SyncPageForPassivePcom" })
+            Assert.Equal("Yetkinizin olmadığı sayfaya erişmeye çalışıyorsunuz", (string)(await Send(editor, $"/Publish/{action}", new { id = 9990, status = 1 }))["error"]);
     }
 
     [Theory]
