@@ -559,8 +559,8 @@ namespace Dashboard.Backend.Controllers
                 //geçmiş son güncelleme tarihi, bir önceki günün tarihi
                 var yesterday = DateTime.Now.AddDays(-1);
 
-                // Eğer startDate ve endDate boş değilse, DateTime'a dönüştür
-                if (!string.IsNullOrEmpty(startDate) && !string.IsNullOrEmpty(endDate))
+                // Eğer startDate veya endDate boş değilse, DateTime'a dönüştür
+                if (!string.IsNullOrEmpty(startDate) || !string.IsNullOrEmpty(endDate))
                 {
 
                     //bir şekilde parse edilemediği zaman bugünün tarihi üzerinden filtreleme gerçekleşir.
@@ -688,7 +688,7 @@ namespace Dashboard.Backend.Controllers
                 builder.Append($"ID;");
                 foreach (var item in keys)
                 {
-                    builder.Append($"{item};");
+                    builder.Append($"{CsvField(item)};");
                 }
                 builder.Append("DATE;");
                 builder.Append("\n");
@@ -701,7 +701,7 @@ namespace Dashboard.Backend.Controllers
                     // Only the first value of a repeated field is exported, unlike List which
                     // emits one row per repeated value. A missing field produces an empty cell
                     // because the null value concatenates to ";".
-                    string v = item.FormDatas.FirstOrDefault(t => t.FDT_Name.ToUpper() == data)?.FDT_Value + ";";
+                    string v = CsvField(item.FormDatas.FirstOrDefault(t => t.FDT_Name.ToUpper() == data)?.FDT_Value) + ";";
                     builder.Append(v);
                 }
                 builder.Append(item.FRM_Date.ToShortDateString() + ";");
@@ -709,6 +709,9 @@ namespace Dashboard.Backend.Controllers
             }
             return builder.ToString();
         }
+        // A field holding the separator, a quote or a line break is quoted, its quotes doubled.
+        private static string CsvField(string value) =>
+            value != null && value.IndexOfAny(new[] { ';', '"', '\n', '\r' }) >= 0 ? "\"" + value.Replace("\"", "\"\"") + "\"" : value;
         private static bool IsInsideFolder(string baseFolder, string filePath)
         {
             try

@@ -284,6 +284,19 @@ public class CmsFileFormTests(CmsFactory factory) : IClassFixture<CmsFactory>
         Assert.Equal("ID;NAME;CITY;DATE;", lines[0]);
         Assert.StartsWith($"{second};Ayşe;İzmir;", lines[1]);
         Assert.StartsWith($"{first};Ali;;", lines[2]);
+        // Only a start date: from that day up to today.
+        var since = (await client.GetStringAsync("/Form/export?typeid=15&startDate=2024-05-02")).Split('\n', StringSplitOptions.RemoveEmptyEntries);
+        Assert.Equal(2, since.Length);
+        Assert.StartsWith($"{second};Ayşe;İzmir;", since[1]);
+    }
+
+    [Fact]
+    public async Task Export_quotes_a_value_holding_the_separator_a_quote_or_a_line_break()
+    {
+        var client = await factory.SignIn();
+        var id = await CreateForm(client, 18, "2024-05-01", ("address", "Main St; 5"), ("note", "say \"hi\"\nbye"));
+
+        Assert.StartsWith($"ID;ADDRESS;NOTE;DATE;\n{id};\"Main St; 5\";\"say \"\"hi\"\"\nbye\";", await client.GetStringAsync("/Form/export?typeid=18"));
     }
 
     [Fact]
