@@ -53,6 +53,12 @@ public class MemoryCacheService : ICacheService
             {
                 relations = new HashSet<string>();
             }
+            else
+            {
+                // A copy takes the new value, so a reader outside the lock never sees the set it
+                // holds change.
+                relations = new HashSet<string>(relations!);
+            }
 
             // The set is written back only when the value is new.
             if (relations!.Add(otherCacheValue))
