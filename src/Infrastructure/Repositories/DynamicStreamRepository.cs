@@ -11,19 +11,18 @@ namespace Dashboard.Backend.Infrastructure.Repositories;
 public class DynamicStreamRepository(EfDashboardDbContext context) : IDynamicStreamRepository
 {
     private EfDashboardDbContext Context { get; set; } = context;
-    private bool _isRunning = false;
+    private int _isRunning = 0;
     private Dictionary<Guid, DynamicStream> _DynamicStreams = new Dictionary<Guid, DynamicStream>();
 
     public async Task<DynamicStream?> GetById(Guid id)
     {
         // Only one GetById per instance runs at a time: later calls wait, checking again every 100
-        // ms, until the running one clears the flag.
-        while(_isRunning == true)
+        // ms, until the running one clears the flag. The flag is checked and set in one step, so
+        // two waiters cannot both take it.
+        while(Interlocked.CompareExchange(ref _isRunning, 1, 0) == 1)
         {
             await Task.Delay(100);
         }
-
-        _isRunning = true;
 
         try
         {
@@ -48,7 +47,7 @@ public class DynamicStreamRepository(EfDashboardDbContext context) : IDynamicStr
         finally
         {
             // Cleared in finally so a failed query doesn't leave later calls waiting forever.
-            _isRunning = false;
+            Volatile.Write(ref _isRunning, 0);
         }
     }
 
