@@ -11,11 +11,15 @@ class CreateStreamFromFileCommandValidation : AbstractValidator<CreateStreamFrom
     public CreateStreamFromFileCommandValidation()
     {
         RuleFor(x => x.Model).NotNull();
-        RuleFor(x => x.Model.StreamNameAr).NotEmpty();
-        RuleFor(x => x.Model.StreamNameEn).NotEmpty();
-        RuleFor(x => x.Model.TableName).NotEmpty();
-        RuleFor(x => x.Model.TableShortName).NotEmpty();
-        RuleFor(x => x.Model.FileId).NotEmpty();
-        RuleFor(x => x.Model.Header).NotEmpty();
+        // The field rules read through Model, so they run only when it is there.
+        When(x => x.Model != null, () =>
+        {
+            RuleFor(x => x.Model.StreamNameAr).NotEmpty();
+            RuleFor(x => x.Model.StreamNameEn).NotEmpty();
+            RuleFor(x => x.Model.TableName).NotEmpty();
+            RuleFor(x => x.Model.TableShortName).NotEmpty();
+            RuleFor(x => x.Model.FileId).NotEmpty();
+            RuleFor(x => x.Model.Header).NotEmpty();
+        });
     }
 }
