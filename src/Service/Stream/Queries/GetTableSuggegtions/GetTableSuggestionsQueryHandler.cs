@@ -134,7 +134,7 @@ public class GetTableSuggestionsQueryHandler : IRequestHandler<GetTableSuggestio
         {
             ColumnName = x.ColumnName,
             ColumnDataType = ColumnTypeEnumDto.BooleanType,
-            StreamColumnType = DynamicStreamColumnTypeEnumDto.TimeType
+            StreamColumnType = DynamicStreamColumnTypeEnumDto.DimensionType
         }) ?? Array.Empty<TableColumnSuggestionDto>());
         
         return model;
