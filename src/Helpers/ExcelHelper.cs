@@ -90,12 +90,12 @@ public static class ExcelHelper
             PreviewData = new List<List<string>>(),
         };
 
-        var workbook = new XLWorkbook(FilePath);
+        using var workbook = new XLWorkbook(FilePath);
         workbook.Unprotect();
 
         var sheet = workbook.Worksheets.First();
 
-        var lastRow = sheet.LastRowUsed().RowNumber();
+        var lastRow = sheet.LastRowUsed()?.RowNumber() ?? throw new Exception("Excel first sheet must have a header row");
         var lastCol = sheet.LastColumnUsed().ColumnNumber();
 
         for (int col = 1; col <= lastCol; col++)
@@ -306,10 +306,10 @@ public static class ExcelHelper
     {
         if (string.IsNullOrWhiteSpace(Column.DateTimeFormat))
         {
-            return cellValue.GetDateTime().ToString("MM/dd/yyyy HH:mm:ss");
+            return cellValue.GetDateTime().ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
         }
         else
-            return DateTime.ParseExact(cellValue.ToString(), Column.DateTimeFormat, System.Globalization.CultureInfo.InvariantCulture).ToString("MM/dd/yyyy HH:mm:ss");
+            return DateTime.ParseExact(cellValue.ToString(), Column.DateTimeFormat, System.Globalization.CultureInfo.InvariantCulture).ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
     }
 
     /// <summary>

@@ -106,6 +106,9 @@ END;";
             // and is dropped there.
             var insertDataTransaction = new StringBuilder();
             insertDataTransaction.AppendLine("BEGIN");
+            // A sheet with no data rows gives no batches, and a block needs a statement before
+            // EXCEPTION.
+            if (tableData.Count == 0) insertDataTransaction.AppendLine("NULL;");
 
             tableData.ForEach(x => insertDataTransaction.AppendLine(@$"
 INSERT ALL
@@ -186,7 +189,7 @@ END;";
         if (!path.StartsWith(basePath + Path.DirectorySeparatorChar, StringComparison.Ordinal))
             throw new Exception("File name is not valid");
 
-        XLWorkbook workbook = new XLWorkbook(path);
+        using XLWorkbook workbook = new XLWorkbook(path);
         workbook.Unprotect();
         IXLWorksheet worksheet = workbook.Worksheets.First();
 
@@ -247,7 +250,7 @@ END;";
                 if (j <= rows)
                 {
                     // adding upload date
-                    insertValueFieldBlock.Append($"TO_DATE('{DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss")}', 'DD/MM/YYYY HH24:MI:SS')");
+                    insertValueFieldBlock.Append($"TO_DATE('{DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)}', 'DD/MM/YYYY HH24:MI:SS')");
 
                     currentInsertRecords.AppendLine(insertStatment.Replace("{recordData}", insertValueFieldBlock.ToString()));
                     j++;
