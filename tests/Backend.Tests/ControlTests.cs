@@ -55,6 +55,15 @@ public class ControlTests(BackendFactory factory) : IClassFixture<BackendFactory
         Assert.Equal(DateTime.Now.ToString("dd-MMM-yyyy"), (string)result.Single(f => (Guid)f["id"] == filters["To SaleDate"])["values"][0][0]);
     }
 
+    [Fact]
+    public async Task GetFilter_and_GetControlFiltersData_answer_nothing_for_a_filter_or_control_not_found()
+    {
+        var (board, filters) = await Board();
+        await _client.Call($"Control/GetFilter?ControlID={board}&FilterID={Guid.NewGuid()}", status: HttpStatusCode.NoContent);
+        await _client.Call($"Control/GetFilter?ControlID={StaticData.DashboardCommonControlId}&FilterID={filters["Region"]}", status: HttpStatusCode.NoContent);
+        await _client.Call($"Control/GetControlFiltersData?ControlID={Guid.NewGuid()}", new[] { filters["Region"] }, HttpStatusCode.NoContent);
+    }
+
     /// <summary>A client signed in as the user: a bearer token whose name is the user's GUID.</summary>
     HttpClient As(Guid user)
     {

@@ -89,6 +89,9 @@ namespace Dashboard.Backend.Service.Controls.Queries.GetControlFiltersData
             else
             {
                 var controlResult = await _controlRepository.GetById(request.ControlID, false);
+                // Null means neither a dashboard nor a control was found. A found one with none of
+                // the filters asked for gives an empty list.
+                if (controlResult is null) return null;
                 var controlfilters = await controlResult.GetFiltersById(request.FilterIDs , _filterRepository);
 
                 // Maps each pending fetch back to its filter so results can be paired after they

@@ -56,6 +56,9 @@ namespace Dashboard.Backend.Service.Controls.Queries.GetFilter
                 var dashCompList = await _dashboardComponentFilterRepository.FindBy(x => x.FilterId == request.FilterID && dashboardComponents.Contains(x.DashboardComponentId) && x.Filter.IsActive
                 , "Filter,FilterQuery.DataSource", null, x => x.FilterOrder);
                 var dashFilter = dashCompList.FirstOrDefault();
+                // A filter that is inactive or not linked to this dashboard is not found, and
+                // null is answered as for an unknown dashboard or control.
+                if (dashFilter is null) return null;
                 object? collectData = null;
                 try
                 {
@@ -91,7 +94,9 @@ namespace Dashboard.Backend.Service.Controls.Queries.GetFilter
             {
                 // No dashboard matched, so the filter is read from the control.
                 var ctrl = await _controlRepository.GetById(request.ControlID, false);
+                if (ctrl is null) return null;
                 var controlFilter = await ctrl.GetFilterById(request.FilterID, _filterRepository);
+                if (controlFilter is null) return null;
                 object collectData = null;
                 try
                 {
