@@ -64,6 +64,17 @@ public class ControlTests(BackendFactory factory) : IClassFixture<BackendFactory
         await _client.Call($"Control/GetControlFiltersData?ControlID={Guid.NewGuid()}", new[] { filters["Region"] }, HttpStatusCode.NoContent);
     }
 
+    [Fact]
+    public async Task GetControlFiltersData_gives_no_date_for_a_date_filter_with_neither_a_date_type_nor_default_days()
+    {
+        await Board(); // made first, and the filter deleted at the end, so that the board keeps the stream's own filters
+        var filter = new { FilterType = 8, DynamicStreamId = await _client.SalesStream(), NameEn = "Any date", NameAr = "Any date ar", IsActive = true, ColumnName = "SaleDate", DateFilterCondition = 3, DateFilterType = 0 };
+        var id = (Guid)(await _client.Call("Filter/CreateFilter", filter))["guid"];
+        var dated = await _client.Dashboard("Dated", await _client.SalesComponent("Dated"));
+        try { Assert.Empty(Assert.Single(await _client.Call($"Control/GetControlFiltersData?ControlID={dated}", new[] { id }))["values"]); }
+        finally { await _client.Call("Filter/DeleteFilter", id); }
+    }
+
     /// <summary>A client signed in as the user: a bearer token whose name is the user's GUID.</summary>
     HttpClient As(Guid user)
     {

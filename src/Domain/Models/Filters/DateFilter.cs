@@ -23,6 +23,9 @@ public class DateFilter : Filter,IFilterData
                     return Task.FromResult<object>(new List<string[]> { new[] { DateTime.Now.AddMonths(-44).ToString("dd-MMM-yyyy") } });
                 case DateTypeEnum.EndDate:
                     return Task.FromResult<object>(new List<string[]> { new[] { DateTime.Now.AddMonths(0).ToString("dd-MMM-yyyy") } });
+                default:
+                    // Neither a start nor an end date and no days to subtract: no default date.
+                    return Task.FromResult<object>(new List<string[]>());
             }
         }
         
