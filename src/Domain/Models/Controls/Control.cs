@@ -46,9 +46,9 @@ public class Control : Entity, IActive, IHasCreationMetaData, IFilter
     public virtual Task<ControlConfigurationSwitchDto?> GetModes()
     {
         // A null Configuration or Options makes the lifted comparison false, so the code falls
-        // back to TempConfiguration. That must be JSON with a Switch section, and Newtonsoft
-        // throws on a null string.
-        var result = Configuration?.Options?.Count > 0 ? JsonConvert.DeserializeObject<ControlConfigurationSwitchDto>(JsonConvert.SerializeObject(Configuration), new JsonSerializerSettings()) : JsonConvert.DeserializeObject<ControlConfigurationDto>(TempConfiguration, new JsonSerializerSettings()).Switch;
+        // back to TempConfiguration, read for its Switch section. A null TempConfiguration becomes
+        // an empty string, which Newtonsoft deserializes to null, so the modes are null.
+        var result = Configuration?.Options?.Count > 0 ? JsonConvert.DeserializeObject<ControlConfigurationSwitchDto>(JsonConvert.SerializeObject(Configuration), new JsonSerializerSettings()) : JsonConvert.DeserializeObject<ControlConfigurationDto>(TempConfiguration ?? string.Empty, new JsonSerializerSettings())?.Switch;
         return Task.FromResult(result)!;
 
     }
