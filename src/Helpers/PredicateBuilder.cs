@@ -30,7 +30,8 @@ public static class PredicateBuilder
     public static Expression<Func<T, bool>> OrAssign<T>(this Expression<Func<T, bool>> expr1, Expression<Func<T, bool>> expr2)
     {
         var invokedExpr = Expression.Invoke(expr2, expr1.Parameters.Cast<Expression>());
-        return Expression.Lambda<Func<T, bool>>(Expression.OrAssign(expr1.Body, invokedExpr), expr1.Parameters);
+        // A lambda body cannot be assigned to, so the value of expr1 |= expr2 is built: expr1 | expr2.
+        return Expression.Lambda<Func<T, bool>>(Expression.Or(expr1.Body, invokedExpr), expr1.Parameters);
     }
 
     public static Expression<Func<T, bool>> Or<T>(this Expression<Func<T, bool>> expr1, Expression<Func<T, bool>> expr2)
