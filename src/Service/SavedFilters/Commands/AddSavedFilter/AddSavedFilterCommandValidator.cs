@@ -10,9 +10,12 @@ namespace Dashboard.Backend.Service.SavedFilters.Commands.AddSavedFilter
             // non-empty.
             RuleFor(x => x.UserId).NotEmpty();
             RuleFor(x => x.SavedFilter).NotNull();
-            RuleFor(x => x.SavedFilter.ControlId).NotEmpty();
-            RuleFor(x => x.SavedFilter.FilterName).NotEmpty();
-            RuleFor(x => x.SavedFilter.FilterRules).NotEmpty();
+            When(x => x.SavedFilter != null, () =>
+            {
+                RuleFor(x => x.SavedFilter.ControlId).NotEmpty();
+                RuleFor(x => x.SavedFilter.FilterName).NotEmpty();
+                RuleFor(x => x.SavedFilter.FilterRules).NotEmpty();
+            });
 
 
         }
