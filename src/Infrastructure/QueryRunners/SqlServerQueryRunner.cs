@@ -28,7 +28,7 @@ namespace Dashboard.Backend.Infrastructure.QueryRunners
         public async Task<bool> Validate(IDataComponent item, List<FilterValueDto> filters, string finalQuery, string unitValue)
         {
             bool isValid = false;
-            SqlConnection conn = new SqlConnection(item.DataSource.ConnectionString.Replace("Sample_TEST", "Channels_MAIN2", StringComparison.OrdinalIgnoreCase) + ";TrustServerCertificate=True");
+            SqlConnection conn = new SqlConnection(item.DataSource.ConnectionString);
 
             try
             {
@@ -60,10 +60,6 @@ namespace Dashboard.Backend.Infrastructure.QueryRunners
 
         public async Task<List<(string, Type)>> GetColumns(string finalQuery, string connectionString)
         {
-            if (!connectionString.Contains("Encrypt=false;"))
-            {
-                connectionString += connectionString.EndsWith(";") ? "Encrypt=false;" : ";Encrypt=false;";
-            }
             List<(string, Type)> columns = new List<(string, Type)>();
             await using var conn = new SqlConnection(connectionString);
 
@@ -94,7 +90,7 @@ namespace Dashboard.Backend.Infrastructure.QueryRunners
             {
                 string sql = queries[i];
 
-                SqlConnection conn = new SqlConnection(dataSource.ConnectionString.Replace("Sample_TEST", "Channels_MAIN2", StringComparison.OrdinalIgnoreCase) + ";TrustServerCertificate=True");
+                SqlConnection conn = new SqlConnection(dataSource.ConnectionString);
                 try
                 {
                     await using SqlCommand command = new SqlCommand(sql, conn);
