@@ -40,6 +40,14 @@ public class QueryRunnerTests(BackendFactory factory) : IClassFixture<BackendFac
         Assert.Equal("Region kg", Assert.Single(result.HeadersDisplayName));
     }
 
+    [Fact]
+    public async Task SqlServer_run_keeps_a_semicolon_inside_text_and_takes_a_closing_one()
+    {
+        var result = await _sql.Run(_source, [], "SELECT COUNT(*) FROM Sales WHERE Region <> 'A;B'; SELECT Region FROM Sales WHERE Region IN ('North', 'A;B') ORDER BY Amount;", "");
+        Assert.Equal(5, result.TableCount);
+        Assert.Equal(["North", "North"], result.Data.Select(r => (string)r[0]));
+    }
+
     [Theory]
     [InlineData("sql", "SELECT TOP 5 a FROM (select b FROM T) x ORDER BY a")]
     [InlineData("oracle", "select a FROM (select b FROM T) x ORDER BY a FETCH NEXT 5 ROWS ONLY")]

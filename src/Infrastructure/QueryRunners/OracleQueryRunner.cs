@@ -3,6 +3,7 @@ using System.Data.Common;
 using System.Diagnostics;
 using System.Globalization;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Dashboard.Backend.Domain.Interfaces;
 using Dashboard.Backend.Domain.Interfaces.Resolvers;
 using Dashboard.Backend.Domain.Models;
@@ -70,9 +71,10 @@ public class OracleQueryRunner : IQueryRunner
 
             Console.WriteLine(finalQuery);
 
-            // Statements are split on every ';' and each runs on its own connection. The final
-            // statement supplies rows and headers; the ones before it only supply TableCount.
-            string[] queries = finalQuery.Split(';');
+            // Statements are split on the semicolons outside quoted text, a blank one (after a closing
+            // ';') is dropped, and each runs on its own connection. The final statement supplies rows
+            // and headers; the ones before it only supply TableCount.
+            string[] queries = Regex.Split(finalQuery, @";(?=(?:[^']*'[^']*')*[^']*$)").Where(q => !string.IsNullOrWhiteSpace(q)).ToArray();
             int queriesCount = queries.Length;
             QueryRunnerDto queryRunnerDto = new QueryRunnerDto();
             for (int i = 0; i < queries.Length; i++)
@@ -136,7 +138,7 @@ public class OracleQueryRunner : IQueryRunner
 
         conn.Open();
 
-        string[] queries = finalQuery.Split(';');
+        string[] queries = Regex.Split(finalQuery, @";(?=(?:[^']*'[^']*')*[^']*$)").Where(q => !string.IsNullOrWhiteSpace(q)).ToArray();
 
         foreach (string query in queries)
         {

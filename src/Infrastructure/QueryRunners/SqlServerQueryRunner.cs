@@ -82,7 +82,8 @@ namespace Dashboard.Backend.Infrastructure.QueryRunners
         {
             _logger.LogInformation(finalQuery);
 
-            string[] queries = finalQuery.Split(';');
+            // Split on the semicolons outside quoted text; a blank statement (after a closing ';') is dropped.
+            string[] queries = System.Text.RegularExpressions.Regex.Split(finalQuery, @";(?=(?:[^']*'[^']*')*[^']*$)").Where(q => !string.IsNullOrWhiteSpace(q)).ToArray();
             int queriesCount = queries.Length;
 
             QueryRunnerDto queryRunnerDto = new QueryRunnerDto();
