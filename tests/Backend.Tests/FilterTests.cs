@@ -153,6 +153,8 @@ public class FilterTests(BackendFactory factory) : IClassFixture<BackendFactory>
     [InlineData(DataSourceEnum.Oracle, "{FilterType:8,ColumnName:'SaleDate',DateFilterCondition:4,DateFilterType:2}", "{Values:['2024-01-05']}", "TRUNC(SaleDate) < TRUNC(to_date('05-Jan-24','DD-MON-YY'))")]
     [InlineData(DataSourceEnum.Oracle, "{FilterType:9,SourceColumnId:'Amount',SourceColumnValue:'Region',TargetColumnId:'Amount',TargetColumnValue:'Region',IdTargetColumnType:2,ValueTargetColumnType:1}",
         "{SelectKeyValue:[{Key:'10',Value:'North'},{Key:'20',Value:\"O'Hare\"}]}", "(Amount IN (10,20) Or Region IN ('North','O''Hare'))")]
+    [InlineData(DataSourceEnum.SqlServer, "{FilterType:9,SourceColumnId:'Amount',SourceColumnValue:'Region',TargetColumnId:'Amount',TargetColumnValue:'Region',IdTargetColumnType:2,ValueTargetColumnType:1}",
+        "{SelectKeyValue:[{Key:'10;20',Value:'North'}]}", null)] // a number column takes numbers only
     public async Task The_filter_resolver_turns_a_chosen_value_into_the_condition_of_its_filter_type(DataSourceEnum source, string filter, string value, string expected)
     {
         var chosen = JsonConvert.DeserializeObject<FilterValueDto>(value);
