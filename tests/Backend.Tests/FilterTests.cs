@@ -165,6 +165,9 @@ public class FilterTests(BackendFactory factory) : IClassFixture<BackendFactory>
             Assert.Equal(expected, await Where(source, [chosen]));
     }
 
+    [Fact]
+    public async Task The_filter_resolver_takes_no_filter_list_as_no_filter() => Assert.Equal(" 1=1 ", await Where(DataSourceEnum.SqlServer, null));
+
     [Theory]
     [InlineData(DataSourceEnum.SqlServer, "SaleDate = '' AND Region LIKE '%N%' ")]
     [InlineData(DataSourceEnum.Oracle, "SaleDate IS NULL AND Region LIKE '%N%' ")]

@@ -36,6 +36,7 @@ public class FilterResolver : IFilterResolver
 
     public async Task<(string, List<string>, string)> Resolve(Component component, List<FilterValueDto> filtersValues, DataSourceEnum dataSource, AdvancedFilterDto? advancedFilter = null)
     {
+        filtersValues ??= [];
         var allFilters = await GetAllFilters(component);
         var selectedFiltersDetails = allFilters?.Where(filterDetails =>
             filtersValues != null && filtersValues.Count > 0 && 
