@@ -114,14 +114,14 @@ public class FilterResolver : IFilterResolver
     {
         if (string.IsNullOrWhiteSpace(keysAndValues.Item2) == true && filtersDetail.Filter.FilterType == FilterTypeEnum.Select)
         {
-            if (string.IsNullOrWhiteSpace(filterValueDto?.SelectKeyValue?[0].Value))
+            if (string.IsNullOrWhiteSpace(filterValueDto?.SelectKeyValue?.FirstOrDefault().Value))
             {
                 return where;
             }
 
             var originalString = filtersDetail.FilterQuery.QueryCondition
-                .Replace("[value]", filterValueDto.SelectKeyValue[0].Value)
-                .Replace("[key]", filterValueDto.SelectKeyValue[0].Key);
+                .Replace("[value]", filterValueDto.SelectKeyValue[0].Value.Replace("'", "''"))
+                .Replace("[key]", filterValueDto.SelectKeyValue[0].Key?.Replace("'", "''"));
 
             return where + (where == "" ? originalString : $" AND {originalString} ");
         }

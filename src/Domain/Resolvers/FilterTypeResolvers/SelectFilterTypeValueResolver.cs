@@ -10,7 +10,7 @@ namespace Dashboard.Backend.Domain.Resolvers.FilterTypeResolvers
 
         public (string, string) Resolve(FilterValueDto filterValueDto)
         {
-            if (!string.IsNullOrWhiteSpace(filterValueDto?.SelectKeyValue?[0].Value))
+            if (!string.IsNullOrWhiteSpace(filterValueDto?.SelectKeyValue?.FirstOrDefault().Value))
                 Values = filterValueDto.SelectKeyValue[0].Key;
             return (Keys, Values);
         }
