@@ -24,7 +24,7 @@ public class NewTextFilterTypeQueryResolver : IFilterTypeQueryResolver
             {
                 if (!string.IsNullOrEmpty(valueSplit[i].Trim()))
                     query += TextExpression(filter, valueSplit[i]);
-                if (i != valueSplit.Length - 1 && !string.IsNullOrEmpty(valueSplit[i + 1].Trim()))
+                if (i != valueSplit.Length - 1 && query != "(" && !string.IsNullOrEmpty(valueSplit[i + 1].Trim()))
                     query += " OR ";
             }
 

@@ -24,7 +24,7 @@ public class TextFilterTypeQueryResolver : IFilterTypeQueryResolver
             {
                 if (!string.IsNullOrEmpty(valueSplit[i].Trim()))
                     query += filter.FilterQuery.QueryCondition.Replace("[value]", (valueSplit[i].Trim().Replace("'", "''")));
-                if (i != valueSplit.Length - 1 && !string.IsNullOrEmpty(valueSplit[i + 1].Trim()))
+                if (i != valueSplit.Length - 1 && query != "(" && !string.IsNullOrEmpty(valueSplit[i + 1].Trim()))
                     query += " OR ";
             }
 
