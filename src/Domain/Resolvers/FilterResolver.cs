@@ -36,6 +36,7 @@ public class FilterResolver : IFilterResolver
 
     public async Task<(string, List<string>, string)> Resolve(Component component, List<FilterValueDto> filtersValues, DataSourceEnum dataSource, AdvancedFilterDto? advancedFilter = null)
     {
+        filtersValues ??= [];
         var allFilters = await GetAllFilters(component);
         var selectedFiltersDetails = allFilters?.Where(filterDetails =>
             filtersValues != null && filtersValues.Count > 0 && 
@@ -113,14 +114,14 @@ public class FilterResolver : IFilterResolver
     {
         if (string.IsNullOrWhiteSpace(keysAndValues.Item2) == true && filtersDetail.Filter.FilterType == FilterTypeEnum.Select)
         {
-            if (string.IsNullOrWhiteSpace(filterValueDto?.SelectKeyValue?[0].Value))
+            if (string.IsNullOrWhiteSpace(filterValueDto?.SelectKeyValue?.FirstOrDefault().Value))
             {
                 return where;
             }
 
             var originalString = filtersDetail.FilterQuery.QueryCondition
-                .Replace("[value]", filterValueDto.SelectKeyValue[0].Value)
-                .Replace("[key]", filterValueDto.SelectKeyValue[0].Key);
+                .Replace("[value]", filterValueDto.SelectKeyValue[0].Value.Replace("'", "''"))
+                .Replace("[key]", filterValueDto.SelectKeyValue[0].Key?.Replace("'", "''"));
 
             return where + (where == "" ? originalString : $" AND {originalString} ");
         }
