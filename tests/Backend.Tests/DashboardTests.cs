@@ -52,6 +52,22 @@ public class DashboardTests(BackendFactory factory) : IClassFixture<BackendFacto
         Assert.Equal("margin-before-1 col-lg-4 col-md-12", (string)Assert.Single(await Components(board))["componentWidth"]);
     }
 
+    [Fact]
+    public async Task UpdateDashboard_without_a_configuration_or_with_some_components_left_out_renames_it_and_keeps_the_others_as_they_were()
+    {
+        var board = await _client.Dashboard("Partial", await _client.SalesComponent("Listed"));
+        await Add(board, "Unlisted");
+        var listed = (Guid)(await Components(board)).Single(c => (string)c["name"] == "Listed")["id"];
+        await _client.Call("Dashboard/UpdateDashboard", new { Id = board, NameEn = "Renamed", NameAr = "Renamed ar" });
+        Assert.Contains(await _client.Call("Dashboard/GetUserDashboards"), d => (Guid)d["id"] == board && (string)d["nameEn"] == "Renamed");
+        await _client.Call("Dashboard/UpdateDashboard", new
+        {
+            Id = board, NameEn = "Resized", NameAr = "Resized ar", ComponentConfiguration = new[] { new { Id = listed, Order = 1, Width = 4 } }
+        });
+        Assert.Equal(["Listed col-lg-4 col-md-12", "Unlisted col-lg-6 col-md-12"], (await Components(board)).Select(c => $"{c["name"]} {c["componentWidth"]}").Order());
+        Assert.Contains(await _client.Call("Dashboard/GetUserDashboards"), d => (Guid)d["id"] == board && (string)d["nameEn"] == "Resized");
+    }
+
     [Theory]
     [InlineData("Orphan", false, HttpStatusCode.NoContent)]          // an unknown control: the handler answers nothing
     [InlineData("Ghost", true, HttpStatusCode.NoContent, false)]     // an unknown component on a known control: likewise

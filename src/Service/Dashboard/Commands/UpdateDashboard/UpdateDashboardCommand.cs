@@ -35,12 +35,12 @@ public class UpdateDashboardCommandHandler : IRequestHandler<UpdateDashboardComm
         dashboardDb.UpdatedAt = DateTime.Now;
         foreach (var item in dashboardDb.DashboardComponents.ToList())
         {
-            var itemFromRequest = request.ComponentConfiguration.First(x => x.Id == item.ComponentId);
-            if (itemFromRequest.Order == -1)
+            var itemFromRequest = request.ComponentConfiguration?.FirstOrDefault(x => x.Id == item.ComponentId);
+            if (itemFromRequest?.Order == -1)
             {
                 dashboardDb.DashboardComponents.RemoveAll(x => x.Id == item.Id);
             }
-            else
+            else if (itemFromRequest != null)
             {
                 var itemToUpdate = dashboardDb.DashboardComponents.First(x => itemFromRequest.Id == x.ComponentId);
                 itemToUpdate.Component.Width = GetComponentCssClasses(itemFromRequest.MarginBefore,
