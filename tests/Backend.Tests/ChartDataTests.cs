@@ -49,6 +49,15 @@ public class ChartDataTests(BackendFactory factory) : IClassFixture<BackendFacto
         Assert.Null(await _client.Call($"Component/GetChartData?componentId={id}", new object[0], System.Net.HttpStatusCode.NoContent));
     }
 
+    [Fact]
+    public async Task A_column_charts_tooltip_styles_its_html_and_shows_the_values_with_no_unit()
+    {
+        var id = await _client.SalesComponent("Tooltip");
+        var tooltip = (await _client.Call($"Component/GetChartData?componentId={id}&controlId={StaticData.DashboardCommonControlId}", new object[0]))["componentConfiguration"]["tooltip"];
+        Assert.Equal("<span style=\"font-size:10px\">{point.key}</span><table>", (string)tooltip["headerFormat"]);
+        Assert.Equal("<tr><td style=\"color:{series.color};padding:0\">{series.name}: </td><td style=\"padding:0\"><b>{point.y:.1f}</b></td></tr>", (string)tooltip["pointFormat"]);
+    }
+
     [Theory]
     [InlineData(1, "2024-01-05:10 2024-01-20:5 2024-02-10:20 2024-03-15:7.5 2025-01-02:15")]
     [InlineData(2, "2024-01-1:10 2024-01-3:5 2024-02-2:20 2024-03-3:7.5 2025-01-1:15")] // year-month-week of the month
