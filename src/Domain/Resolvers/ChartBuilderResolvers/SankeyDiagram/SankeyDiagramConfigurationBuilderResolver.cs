@@ -17,18 +17,15 @@ namespace Dashboard.Backend.Domain.Resolvers.ChartBuilderResolvers.SankeyDiagram
     },
 ""tooltip"": {
     ""headerFormat"": null,
-    ""pointFormat"":""{point.fromNode.name} \u2192 {point.toNode.name}: {point.weight:.2f} quads"",
-    ""nodeFormat"": ""{point.name}: {point.sum:.2f} quads""
+    ""pointFormat"":""{point.fromNode.name} \u2192 {point.toNode.name}: {point.weight:.2f}"",
+    ""nodeFormat"": ""{point.name}: {point.sum:.2f}""
 },
     ""exporting"": {
         ""buttons"": {
             ""contextButton"": {
                 ""menuItems"": [
                     {
-                        ""text"": """",
-                        ""<a mat-raised-button color="": ""primary"",
-                        ""onClick="": ""window.PieChartComponent.component.viewChartData({that})"",
-                        "">View Chart Data </a>"": """"
+                        ""text"": ""<a mat-raised-button color=\""primary\"" onClick=\""window.PieChartComponent.component.viewChartData({that})\"">View Chart Data </a>""
                     }
                 ]
             }
