@@ -17,7 +17,7 @@ public enum DateGroupingEnum
     /// The Week SQL expression joins week number and year, so week 5 of 2024 becomes '5-2024'.
     /// </summary>
     [DateFormat("WW-yyyy")]
-    [DateOracleFormat("W-yyyy")]
+    [DateOracleFormat("WW-yyyy")]
     [DateSqlFormat("CAST(DATEPART(WEEK, {x}) AS VARCHAR) + '-' + CAST(YEAR({x}) AS VARCHAR)")]
     [Description("Week")]
     Week = 2,
@@ -32,8 +32,8 @@ public enum DateGroupingEnum
     [Description("Year")]
     Year = 4,
     [DateFormat("dd hh:00 tt")]
-    [DateOracleFormat("dd hh:00:00")]
-    [DateSqlFormat("FORMAT({x}, 'dd hh:00:00')")]
+    [DateOracleFormat("dd HH24:00:00")]
+    [DateSqlFormat("FORMAT({x}, 'dd HH:00:00')")]
     [Description("Hourly")]
     Hourly = 5
 }
