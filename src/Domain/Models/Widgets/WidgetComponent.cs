@@ -33,7 +33,7 @@ public class WidgetComponent : Component, IDataComponent,IChart,IChartConfigurat
         {
             if (figure.IsMeasure)
             {
-                foreach (var measure in DynamicStream.Measures)
+                foreach (var measure in DynamicStream?.Measures ?? [])
                 {
                     query += GetSelectColumn(figure.Calculation, measure.ColumnName, figure.Condition);
                 }
