@@ -16,7 +16,7 @@ namespace Dashboard.Backend.Service.Components.Queries;
 
 /// <summary>
 /// Builds one chart's payload: its data, its chart settings with placeholders filled in, its axis
-/// labels and its drill-down links. Returns null when the control id is unknown.
+/// labels and its drill-down links. Returns null when the control id or the component id is unknown.
 /// </summary>
 public class GetChartDataQueryHandler : IRequestHandler<GetChartDataQuery, ComponentDataDto>
 {
@@ -65,6 +65,7 @@ public class GetChartDataQueryHandler : IRequestHandler<GetChartDataQuery, Compo
                 component = await _controlRepository.GetAnalysisComponentById(component.Id,control.Id);
             }
         }
+        if (component == null) return null;
         
       // Saved control values override request values that share an Id. Example: request ids {1,2}
       // and control ids {2,3} leave the request with 1 plus the control's 2 and 3.
