@@ -18,7 +18,7 @@ public class GetUserDashboardsQueryHandler : IRequestHandler<GetUserDashboardsQu
 
     public async Task<List<DdlDto>> Handle(GetUserDashboardsQuery request, CancellationToken cancellationToken)
     {
-        var dashBoards = await _dashboardRepository.AllAsNoTracking();
+        var dashBoards = await _dashboardRepository.FindBy(x => x.CreatedBy == request.userId);
 
         var model = dashBoards?.Select(x => new DdlDto()
         {
