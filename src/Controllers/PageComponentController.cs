@@ -689,9 +689,16 @@ namespace Dashboard.Backend.Controllers
         }
 
         [HttpPost("updateorder")]
-        public PageComponentResponse updateorder([FromBody] PageComponentModel component)
+        public async Task<PageComponentResponse> updateorder([FromBody] PageComponentModel component)
         {
             PageComponentResponse pageComponentResponse = new PageComponentResponse();
+            var sessionUserId = await _authManager.GetUserIdFromTokenAsync(Request);
+            if (sessionUserId == null || !sessionUserId.success)
+            {
+                pageComponentResponse.status = false;
+                pageComponentResponse.message = "Unauthorized";
+                return pageComponentResponse;
+            }
 
             try
             {
@@ -714,6 +721,7 @@ namespace Dashboard.Backend.Controllers
 
                 var current = components.FirstOrDefault(t =>  t.PCOM_ID == component.id);
                 current.PCOM_Order = component.order;
+                pageId = current.PCOM_PageID;
                 _pageComponentService.Update(current);
 
                 pageComponentResponse.status = true;

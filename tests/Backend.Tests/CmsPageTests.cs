@@ -188,6 +188,24 @@ public class CmsPageTests : IClassFixture<CmsStubsFactory>
     }
 
     [Fact]
+    public async Task Update_order_needs_a_sign_in_and_clears_the_pages_container_list()
+    {
+        var c = await _factory.SignIn();
+        var (_, type) = await c.Template("uo");
+        var page = await c.Page(type, "uo-page");
+        var main = (await c.Pcoms(page)).Single();
+        var row = (int)main["childComponents"]![1]!["id"]!;
+        object Move(int order) => new { id = row, parentID = (int)main["id"]!, order };
+
+        Assert.Equal("Unauthorized", (string)(await _factory.CreateClient().Post("/PageComponent/updateorder", Move(1)))["message"]);
+        Assert.Equal(new[] { "uo-title", "uo-row" }, (await c.Pcoms(page)).Single()["childComponents"]!.Select(p => (string)p["name"]!));
+
+        await c.Containers(page);
+        Assert.True((bool)(await c.Post("/PageComponent/updateorder", Move(5)))["status"]!);
+        Assert.False(_factory.Services.GetRequiredService<IMemoryCache>().TryGetValue($"containerlist_{page}", out _));
+    }
+
+    [Fact]
     public async Task Components_are_created_edited_listed_copied_and_deleted()
     {
         var c = await _factory.SignIn();
