@@ -11,6 +11,7 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc;
 using AutoMapper;
 using Microsoft.Extensions.Logging;
+using Newtonsoft.Json;
 
 namespace Dashboard.Backend.Controllers
 {
@@ -120,6 +121,7 @@ namespace Dashboard.Backend.Controllers
                 //Log
                 _logService.AddLog(currentUser.data.ToString(), "PGT_PAGE_TYPE", "ADD", dto.PGT_ID, true, LogType.PageType, ipAddress, null, dto);
                 response.success = pageType.Success;
+                response.data = _mapper.Map<Dashboard.Backend.DAL.Entity.PageType, PageTypeDto>(dto);
             }
             catch (Exception ex)
             {
@@ -258,7 +260,7 @@ namespace Dashboard.Backend.Controllers
                 var pcom = _PageComponentService.GetList();
                 //tbl_pagetype's record in where pgt_id
                 var oldvalue = _PageTypeService.GetById(pageType.Id);
-                var oldtype = oldvalue;
+                var oldtype = JsonConvert.DeserializeObject<Dashboard.Backend.DAL.Entity.PageType>(JsonConvert.SerializeObject(oldvalue));
                 //tbl_pagetype's components property list
                 List<string> part1 = oldvalue.PGT_Components?.Split(',').ToList();
                 //submitted pagetype components properties

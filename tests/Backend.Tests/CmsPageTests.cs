@@ -68,6 +68,20 @@ public class CmsPageTypeTests : IClassFixture<CmsStubsFactory>
         Assert.True((bool)(await c.Get($"/PageType/delete?id={type}"))["success"]!);
         Assert.Empty((await c.Get("/PageType/list"))["data"]!);
     }
+
+    [Fact]
+    public async Task Page_type_create_answers_the_new_type_and_edit_logs_the_name_it_had()
+    {
+        var c = await _factory.SignIn();
+        var created = await c.Form("/PageType/create", ("Name", "lg"), ("Slug", "lg"), ("Components", ""), ("Status", 1));
+        var id = (int)created["data"]!["id"]!;
+        Assert.Equal((true, "lg"), ((bool)created["success"]!, (string)created["data"]!["name"]!));
+
+        await c.Post("/PageType/edit?userid=0", new { id, name = "lg-edited", slug = "lg", components = "", status = 1 });
+        var log = (await c.Get($"/Log/ListWithFilter?page=1&type={(int)Dashboard.Backend.DAL.Enums.Enums.LogType.PageType}&itemCount=1"))["data"]!["logs"]![0]!;
+        Assert.Equal(("lg", "lg-edited"), ((string)JObject.Parse((string)log["loG_OldValue"]!)["PGT_Name"]!, (string)JObject.Parse((string)log["loG_NewValue"]!)["PGT_Name"]!));
+        Assert.True((bool)(await c.Get($"/PageType/delete?id={id}"))["success"]!);
+    }
 }
 
 [Collection("PageComponent")]
