@@ -327,7 +327,7 @@ namespace Dashboard.Backend.Controllers
                             try
                             {
                                 t = pages.Data.Where(pg => pcom.Data.Where(x => x.PCOM_PageID == pg.PAG_ID).ToList()
-                                    .Where(p => components.Data.FirstOrDefault(x => x.COM_ID == p.PCOM_ComponentID).COM_Slug == comp).Count() > 0
+                                    .Where(p => components.Data.FirstOrDefault(x => x.COM_ID == p.PCOM_ComponentID)?.COM_Slug == comp).Count() > 0
                                     && pg.PAG_TypeID == pageType.Id).ToList();
                             }
                             catch (Exception)
@@ -341,7 +341,7 @@ namespace Dashboard.Backend.Controllers
                                     if (!nonDeleteFromPages.Contains(page.PAG_TypeID.Value))
                                     {
                                         var _comp = pcom.Data.Where(p => p.PCOM_PageID == page.PAG_ID && components.Data.FirstOrDefault(x => x.COM_ID == p.PCOM_ComponentID)
-                                            .COM_Slug == comp).First();
+                                            ?.COM_Slug == comp).First();
                                         var asd = pcom.Data.Where(p => p.PCOM_ParentID == _comp.PCOM_ID);
                                         foreach (var subcomp in asd)
                                         {
@@ -386,7 +386,7 @@ namespace Dashboard.Backend.Controllers
                 _logService.AddLog(currentUser.data.ToString(), "PGT_PAGE_TYPE", "ADD", pageType.Id, false, LogType.PageType, ipAddress, new { message = ex.Message }, pageType);
                 _logger.LogError(ex, "Error in PageType/Edit");
                 response.message = "Bir hata oluştu";
-                response.data = true;
+                response.data = false;
                 return response;
             }
         }
