@@ -878,9 +878,9 @@ namespace Dashboard.Backend.Controllers
             string requestIpAddress = GenericHelper.GetIPAddress(Request);
             string userId = sessionUserId.data.ToString();
 
-            componentGuncelle(_component, userId, requestIpAddress);
             try
             {
+                componentGuncelle(_component, userId, requestIpAddress);
                 _memoryCache.Remove($"containerlist_{_component.pageID}");
                 response.success = true;
             }
@@ -994,7 +994,7 @@ namespace Dashboard.Backend.Controllers
             try
             {
                 var oc = _pageComponentService.GetById(component.id).Data;
-                var oldata = oc;
+                var oldata = JsonConvert.DeserializeObject<PageComponent>(JsonConvert.SerializeObject(oc));
                 oc.PCOM_Name = component.componentName;
                 _pageComponentService.Update(oc);
 
