@@ -29,21 +29,27 @@ namespace Dashboard.Backend.Controllers
     [ApiController]
     public partial class PageComponentController : ControllerBase
     {
-        static IPageService _PageService;
-        static IPageComponentService _pageComponentService;
-        static IComponentService _componentService;
+        // The nested models and getChildComponent read these four, so they stay static, but each
+        // request's async flow keeps the ones its own constructor set.
+        static readonly AsyncLocal<IPageService> _pageServiceOfRequest = new AsyncLocal<IPageService>();
+        static IPageService _PageService { get => _pageServiceOfRequest.Value; set => _pageServiceOfRequest.Value = value; }
+        static readonly AsyncLocal<IPageComponentService> _pageComponentServiceOfRequest = new AsyncLocal<IPageComponentService>();
+        static IPageComponentService _pageComponentService { get => _pageComponentServiceOfRequest.Value; set => _pageComponentServiceOfRequest.Value = value; }
+        IComponentService _componentService;
 
-        public static IWebHostEnvironment _webHostEnvironment;
+        public IWebHostEnvironment _webHostEnvironment;
         IUserService _userService;
         private readonly IMemoryCache _memoryCache;
         private readonly IContainerService _containerService;
         private readonly IPageTypeService _pageTypeService;
-        static IComponentRepository _componentRepository;
-        static IComponentTypeRepository _componentTypeRepository;
+        static readonly AsyncLocal<IComponentRepository> _componentRepositoryOfRequest = new AsyncLocal<IComponentRepository>();
+        static IComponentRepository _componentRepository { get => _componentRepositoryOfRequest.Value; set => _componentRepositoryOfRequest.Value = value; }
+        static readonly AsyncLocal<IComponentTypeRepository> _componentTypeRepositoryOfRequest = new AsyncLocal<IComponentTypeRepository>();
+        static IComponentTypeRepository _componentTypeRepository { get => _componentTypeRepositoryOfRequest.Value; set => _componentTypeRepositoryOfRequest.Value = value; }
         private readonly IAuthManager _authManager;
         private readonly ILogger<PageComponentController> _logger;
         ILogService _logService;
-        static IConfiguration Configuration;
+        IConfiguration Configuration;
 
         public PageComponentController(
             IWebHostEnvironment webHostEnvironment,

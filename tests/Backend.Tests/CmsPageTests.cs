@@ -35,7 +35,6 @@ static class Site
         (await c.Get($"/Container/containerlist?pageID={page}&showpassives={passives}"))["data"]!;
 }
 
-// PageComponentController keeps its services in static fields: two programs must not serve it at once.
 [Collection("PageComponent")]
 public class CmsPageTypeTests : IClassFixture<CmsStubsFactory>
 {
