@@ -260,8 +260,8 @@ public class MenuController : ControllerBase
 
             var dto = _mapper.Map<MenuDto, Menu>(vm.MenuDto);
             // Image is set after mapping, so the value sent overrides whatever the mapping
-            // produced. It is stored as given.
-            dto.MNU_Image = vm.MenuDto.Image;
+            // produced. An empty Image, or the literal text "null", is stored as null, as in Update.
+            dto.MNU_Image = !string.IsNullOrEmpty(vm.MenuDto.Image) && vm.MenuDto.Image != "null" ? vm.MenuDto.Image : null;
 
             var addResult = await _menuService.Add(dto);
             if (!addResult.Success)
