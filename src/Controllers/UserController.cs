@@ -171,7 +171,7 @@ public class UserController : ControllerBase
         }
         catch (Exception ex)
         {
-            _logger.LogError("Error in User/Edit");
+            _logger.LogError(ex, "Error in User/Edit");
             res.message = "Bir hata oluştu";
             return res;
         }
