@@ -11,6 +11,7 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc;
 using AutoMapper;
 using Microsoft.Extensions.Logging;
+using Newtonsoft.Json;
 
 namespace Dashboard.Backend.Controllers
 {
@@ -120,6 +121,7 @@ namespace Dashboard.Backend.Controllers
                 //Log
                 _logService.AddLog(currentUser.data.ToString(), "PGT_PAGE_TYPE", "ADD", dto.PGT_ID, true, LogType.PageType, ipAddress, null, dto);
                 response.success = pageType.Success;
+                response.data = _mapper.Map<Dashboard.Backend.DAL.Entity.PageType, PageTypeDto>(dto);
             }
             catch (Exception ex)
             {
@@ -258,7 +260,7 @@ namespace Dashboard.Backend.Controllers
                 var pcom = _PageComponentService.GetList();
                 //tbl_pagetype's record in where pgt_id
                 var oldvalue = _PageTypeService.GetById(pageType.Id);
-                var oldtype = oldvalue;
+                var oldtype = JsonConvert.DeserializeObject<Dashboard.Backend.DAL.Entity.PageType>(JsonConvert.SerializeObject(oldvalue));
                 //tbl_pagetype's components property list
                 List<string> part1 = oldvalue.PGT_Components?.Split(',').ToList();
                 //submitted pagetype components properties
@@ -325,7 +327,7 @@ namespace Dashboard.Backend.Controllers
                             try
                             {
                                 t = pages.Data.Where(pg => pcom.Data.Where(x => x.PCOM_PageID == pg.PAG_ID).ToList()
-                                    .Where(p => components.Data.FirstOrDefault(x => x.COM_ID == p.PCOM_ComponentID).COM_Slug == comp).Count() > 0
+                                    .Where(p => components.Data.FirstOrDefault(x => x.COM_ID == p.PCOM_ComponentID)?.COM_Slug == comp).Count() > 0
                                     && pg.PAG_TypeID == pageType.Id).ToList();
                             }
                             catch (Exception)
@@ -339,7 +341,7 @@ namespace Dashboard.Backend.Controllers
                                     if (!nonDeleteFromPages.Contains(page.PAG_TypeID.Value))
                                     {
                                         var _comp = pcom.Data.Where(p => p.PCOM_PageID == page.PAG_ID && components.Data.FirstOrDefault(x => x.COM_ID == p.PCOM_ComponentID)
-                                            .COM_Slug == comp).First();
+                                            ?.COM_Slug == comp).First();
                                         var asd = pcom.Data.Where(p => p.PCOM_ParentID == _comp.PCOM_ID);
                                         foreach (var subcomp in asd)
                                         {
@@ -384,7 +386,7 @@ namespace Dashboard.Backend.Controllers
                 _logService.AddLog(currentUser.data.ToString(), "PGT_PAGE_TYPE", "ADD", pageType.Id, false, LogType.PageType, ipAddress, new { message = ex.Message }, pageType);
                 _logger.LogError(ex, "Error in PageType/Edit");
                 response.message = "Bir hata oluştu";
-                response.data = true;
+                response.data = false;
                 return response;
             }
         }

@@ -35,7 +35,6 @@ static class Site
         (await c.Get($"/Container/containerlist?pageID={page}&showpassives={passives}"))["data"]!;
 }
 
-// PageComponentController keeps its services in static fields: two programs must not serve it at once.
 [Collection("PageComponent")]
 public class CmsPageTypeTests : IClassFixture<CmsStubsFactory>
 {
@@ -67,6 +66,20 @@ public class CmsPageTypeTests : IClassFixture<CmsStubsFactory>
         await c.Get($"/Page/delete?pageID={page}&isHardDelete=true");
         Assert.True((bool)(await c.Get($"/PageType/delete?id={type}"))["success"]!);
         Assert.Empty((await c.Get("/PageType/list"))["data"]!);
+    }
+
+    [Fact]
+    public async Task Page_type_create_answers_the_new_type_and_edit_logs_the_name_it_had()
+    {
+        var c = await _factory.SignIn();
+        var created = await c.Form("/PageType/create", ("Name", "lg"), ("Slug", "lg"), ("Components", ""), ("Status", 1));
+        var id = (int)created["data"]!["id"]!;
+        Assert.Equal((true, "lg"), ((bool)created["success"]!, (string)created["data"]!["name"]!));
+
+        await c.Post("/PageType/edit?userid=0", new { id, name = "lg-edited", slug = "lg", components = "", status = 1 });
+        var log = (await c.Get($"/Log/ListWithFilter?page=1&type={(int)Dashboard.Backend.DAL.Enums.Enums.LogType.PageType}&itemCount=1"))["data"]!["logs"]![0]!;
+        Assert.Equal(("lg", "lg-edited"), ((string)JObject.Parse((string)log["loG_OldValue"]!)["PGT_Name"]!, (string)JObject.Parse((string)log["loG_NewValue"]!)["PGT_Name"]!));
+        Assert.True((bool)(await c.Get($"/PageType/delete?id={id}"))["success"]!);
     }
 }
 
@@ -185,6 +198,24 @@ public class CmsPageTests : IClassFixture<CmsStubsFactory>
         Assert.True((bool)(await c.Get($"/PageComponent/delete?containerId={container}&pageComponentID={id}"))["success"]!);
         Assert.Equal("Bileşen bulunamadı", (string)(await c.Get($"/PageComponent/delete?containerId={container}&pageComponentID={id}"))["message"]);
         Assert.Equal(3, (await c.Pcoms(page)).Count());
+    }
+
+    [Fact]
+    public async Task Update_order_needs_a_sign_in_and_clears_the_pages_container_list()
+    {
+        var c = await _factory.SignIn();
+        var (_, type) = await c.Template("uo");
+        var page = await c.Page(type, "uo-page");
+        var main = (await c.Pcoms(page)).Single();
+        var row = (int)main["childComponents"]![1]!["id"]!;
+        object Move(int order) => new { id = row, parentID = (int)main["id"]!, order };
+
+        Assert.Equal("Unauthorized", (string)(await _factory.CreateClient().Post("/PageComponent/updateorder", Move(1)))["message"]);
+        Assert.Equal(new[] { "uo-title", "uo-row" }, (await c.Pcoms(page)).Single()["childComponents"]!.Select(p => (string)p["name"]!));
+
+        await c.Containers(page);
+        Assert.True((bool)(await c.Post("/PageComponent/updateorder", Move(5)))["status"]!);
+        Assert.False(_factory.Services.GetRequiredService<IMemoryCache>().TryGetValue($"containerlist_{page}", out _));
     }
 
     [Fact]
