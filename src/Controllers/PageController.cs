@@ -842,6 +842,13 @@ namespace Dashboard.Backend.Controllers
         public async Task<GenericResponse<bool>> Delete(int pageID, bool isHardDelete = false)
         {
             var response = new GenericResponse<bool>();
+            var user = await _authManager.GetUserIdFromTokenAsync(Request);
+            if (user == null || !user.success)
+            {
+                response.success = false;
+                response.message = "Unauthorized";
+                return response;
+            }
             try
             {
                 var page = _PageService.GetById(pageID,false);
@@ -852,6 +859,24 @@ namespace Dashboard.Backend.Controllers
                     return response;
                 }
                 var Page = page.Data;
+                var allowedPage = this.HttpContext.User.Claims.Where(t => t.Type == "Pages").Select(s => s.Value).ToList();
+                if (allowedPage.Count > 0)
+                {
+                    if (Page.PAG_ParentID == null)
+                    {
+                        response.success = false;
+                        response.message = "Sadece yetkiniz olan sayfalarda silme yapabilirsiniz.";
+                        return response;
+                    }
+
+                    Page? parentControl = _PageService.UserLevelAllowedPageDetail((int)Page.PAG_ParentID, allowedPage);
+                    if (parentControl == null)
+                    {
+                        response.success = false;
+                        response.message = "Sadece yetkiniz olan sayfalarda silme yapabilirsiniz.";
+                        return response;
+                    }
+                }
                 var lang = Page.PAG_Lang;
                 if (!isHardDelete)
                 {
@@ -921,9 +946,10 @@ namespace Dashboard.Backend.Controllers
                 map.Languages = JsonConvert.DeserializeObject<List<Language>>(Page.PAG_Language);
                 var lang = Page.PAG_Lang;
                 map.Status = 1;
-                await Edit(map);
-                response.success = true;
-                response.data = true;
+                var edited = await Edit(map);
+                response.success = edited.success;
+                response.data = edited.success;
+                response.message = edited.success ? null : edited.message;
                 return response;
             }
             catch (Exception ex)

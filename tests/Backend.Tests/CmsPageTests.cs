@@ -140,6 +140,26 @@ public class CmsPageTests : IClassFixture<CmsStubsFactory>
     }
 
     [Fact]
+    public async Task A_user_limited_by_page_claims_deletes_and_recovers_only_below_its_pages()
+    {
+        var c = await _factory.SignIn();
+        var (_, type) = await c.Template("lm");
+        var top = await c.Page(type, "lm-top");
+        var mine = await c.Page(type, "lm-mine", top);
+        var sub = await c.Page(type, "lm-sub", mine);
+        await c.Post("/User/Add", new { name = "Lm", email = "lm@cms.local", password = "Limit123!", pages = $"{mine}" });
+        var limited = await _factory.SignIn("lm@cms.local", "Limit123!");
+
+        Assert.Equal("Unauthorized", (string)(await _factory.CreateClient().Get($"/Page/delete?pageID={sub}"))["message"]);
+        Assert.Equal("Sadece yetkiniz olan sayfalarda silme yapabilirsiniz.", (string)(await limited.Get($"/Page/delete?pageID={top}&isHardDelete=true"))["message"]);
+        Assert.True((bool)(await limited.Get($"/Page/delete?pageID={sub}"))["success"]!);
+        Assert.True((bool)(await limited.Get($"/Page/recoverpage?pageID={sub}"))["success"]!);
+        await c.Get($"/Page/delete?pageID={top}");
+        Assert.False((bool)(await limited.Get($"/Page/recoverpage?pageID={top}"))["success"]!);
+        Assert.Equal(-1, (int)(await c.Get($"/Page/getbyid?id={top}"))["status"]!);
+    }
+
+    [Fact]
     public async Task Page_components_add_create_edit_rename_reorder_convert_and_delete()
     {
         var c = await _factory.SignIn();
