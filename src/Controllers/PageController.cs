@@ -574,21 +574,21 @@ namespace Dashboard.Backend.Controllers
                 if (!string.IsNullOrEmpty(page.OnlineDate))
                 {
                     var paramonline = page.OnlineDate.Split(".").ToList();
-                    viewModel.Page.PAG_OnlineDate = new DateTime(Int32.Parse(paramonline[0].Split(" ").FirstOrDefault()),
+                    viewModel.Page.PAG_OnlineDate = new DateTime(Int32.Parse(paramonline[2].Split(" ").FirstOrDefault()),
                         Int32.Parse(paramonline[1].Split(" ").FirstOrDefault()),
-                        Int32.Parse(paramonline[2].Split(" ").FirstOrDefault()));
+                        Int32.Parse(paramonline[0].Split(" ").FirstOrDefault()));
                 }
                 viewModel.Page.PAG_OfflineDate = null;
                 if (!string.IsNullOrEmpty(page.OfflineDate))
                 {
                     var paramoffline = page.OfflineDate.Split(".").ToList();
-                    viewModel.Page.PAG_OfflineDate = new DateTime(Int32.Parse(paramoffline[0].Split(" ").FirstOrDefault()),
+                    viewModel.Page.PAG_OfflineDate = new DateTime(Int32.Parse(paramoffline[2].Split(" ").FirstOrDefault()),
                         Int32.Parse(paramoffline[1].Split(" ").FirstOrDefault()),
-                        Int32.Parse(paramoffline[2].Split(" ").FirstOrDefault()));
+                        Int32.Parse(paramoffline[0].Split(" ").FirstOrDefault()));
                 }
                 viewModel.Page.PAG_Status = page.Status;
                 viewModel.Page.PAG_TypeID = page.TypeId;
-                if (page.ParentId != page.Id)
+                if (page.ParentId != page.Id && (page.ParentId == null || _PageService.UserLevelAllowedPageDetail((int)page.ParentId, new List<string> { page.Id.ToString() }) == null))
                 {
                     viewModel.Page.PAG_ParentID = page.ParentId;
                 }
@@ -681,6 +681,12 @@ namespace Dashboard.Backend.Controllers
                     {
                         response.success = false;
                         response.message = "Kendi, kendinin üst sayfası olamaz!";
+                        return response;
+                    }
+                    if (_PageService.UserLevelAllowedPageDetail((int)parentID, new List<string> { pageID.ToString() }) != null)
+                    {
+                        response.success = false;
+                        response.message = "Kendi alt sayfası, üst sayfası olamaz!";
                         return response;
                     }
                     pageResult.Data.PAG_ParentID = parentID;

@@ -140,6 +140,22 @@ public class CmsPageTests : IClassFixture<CmsStubsFactory>
     }
 
     [Fact]
+    public async Task Pages_stay_out_of_their_own_subtree_and_edit_reads_dates_as_add_does()
+    {
+        var c = await _factory.SignIn();
+        var (_, type) = await c.Template("tr");
+        var top = await c.Page(type, "tr-top");
+        var sub = await c.Page(type, "tr-sub", await c.Page(type, "tr-mid", top));
+        Assert.Equal("Kendi alt sayfası, üst sayfası olamaz!", (string)(await c.Get($"/Page/move?pageID={top}&parentID={sub}"))["message"]);
+        object Edit(int parentId) => new { id = top, title = "tr-top", slug = "tr-top", typeId = type, status = 1, parentId, onlineDate = "05.03.2026", offlineDate = "20.04.2026", languages = new[] { new { lang = "tr", id = top } } };
+        Assert.True((bool)(await c.Post("/Page/edit", Edit(sub)))["success"]!);
+        await c.Get($"/Page/delete?pageID={top}");
+        await c.Get($"/Page/recoverpage?pageID={top}");
+        var read = await c.Get($"/Page/getbyid?id={top}");
+        Assert.Equal((1, null, "05.03.2026", "20.04.2026"), ((int)read["status"]!, (int?)read["parentId"], (string)read["onlineDate"]!, (string)read["offlineDate"]!));
+    }
+
+    [Fact]
     public async Task A_user_limited_by_page_claims_deletes_and_recovers_only_below_its_pages()
     {
         var c = await _factory.SignIn();

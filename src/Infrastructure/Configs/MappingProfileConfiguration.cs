@@ -92,7 +92,7 @@ namespace Dashboard.Backend.Infrastructure.Configs
             #region Page Mapping
             // ReverseMap here also builds a Page from a PageDto. The explicit PageDto to Page map
             // that follows sets the members used in that direction. OnlineDate and OfflineDate are
-            // written year first ("yyyy.MM.dd"), the form Page/edit reads back.
+            // written day first ("dd.MM.yyyy"), the form Page/Add and Page/edit read.
             CreateMap<Page, PageDto>()
                 .ForMember(dest => dest.Id, opt => opt.MapFrom(src => src.PAG_ID))
                 .ForMember(dest => dest.Lang, opt => opt.MapFrom(src => src.PAG_Lang))
@@ -108,8 +108,8 @@ namespace Dashboard.Backend.Infrastructure.Configs
                 .ForMember(dest => dest.ShowInSearch, opt => opt.MapFrom(src => src.PAG_ShowInSearch))
                 .ForMember(dest => dest.CssClass, opt => opt.MapFrom(src => src.PAG_CssClass))
                 .ForMember(dest => dest.ParentId, opt => opt.MapFrom(src => src.PAG_ParentID))
-                .ForPath(destination => destination.OnlineDate, member => member.MapFrom(source => source.PAG_OnlineDate.HasValue ? source.PAG_OnlineDate.Value.ToString("yyyy.MM.dd") : null))
-                .ForPath(destination => destination.OfflineDate, member => member.MapFrom(source => source.PAG_OfflineDate.HasValue ? source.PAG_OfflineDate.Value.ToString("yyyy.MM.dd") : null))
+                .ForPath(destination => destination.OnlineDate, member => member.MapFrom(source => source.PAG_OnlineDate.HasValue ? source.PAG_OnlineDate.Value.ToString("dd.MM.yyyy") : null))
+                .ForPath(destination => destination.OfflineDate, member => member.MapFrom(source => source.PAG_OfflineDate.HasValue ? source.PAG_OfflineDate.Value.ToString("dd.MM.yyyy") : null))
                 .ForMember(dest => dest.Preview, opt => opt.MapFrom(src => src.Preview))
                 .ForMember(dest => dest.HasSubPage, opt => opt.MapFrom(src => src.HasSubPage))
                 .ForMember(dest => dest.TypeId, opt => opt.MapFrom(src => src.PAG_TypeID))
