@@ -121,9 +121,8 @@ namespace Dashboard.Backend.Infrastructure.Configs
                 .ForMember(dest => dest.PublishStatus, opt => opt.MapFrom(src => src.PAG_PublishStatus))
                 .ReverseMap();
 
-            // Only OnlineDate is mapped back here. OfflineDate has no rule in this direction, so
-            // it is copied only if a Page member has the same name. PageSubDto and PageListDto
-            // fill PageSub and PageSubList, and those need maps for their element types.
+            // PageSubDto and PageListDto fill PageSub and PageSubList, and those need maps for
+            // their element types.
             CreateMap<PageDto, Page>()
                 .ForMember(dest => dest.PageSub, opt => opt.MapFrom(src => src.PageSubDto))
                 .ForMember(dest => dest.PageSubList, opt => opt.MapFrom(src => src.PageListDto))
@@ -141,8 +140,12 @@ namespace Dashboard.Backend.Infrastructure.Configs
                 .ForMember(dest => dest.PAG_CreateDate, opt => opt.MapFrom(src => src.CreateDate))
                 .ForMember(dest => dest.PAG_ShowInSearch, opt => opt.MapFrom(src => src.ShowInSearch))
                 .ForMember(dest => dest.PAG_CssClass, opt => opt.MapFrom(src => src.CssClass))
+                .ForMember(dest => dest.PAG_ExtraMetaTag, opt => opt.MapFrom(src => src.ExtraMetaTag))
+                .ForMember(dest => dest.PAG_RedirectUrl, opt => opt.MapFrom(src => src.RedirectUrl))
+                .ForMember(dest => dest.PAG_ShowInSitemap, opt => opt.MapFrom(src => src.ShowInSitemap))
 				.ForMember(dest => dest.PAG_ParentID, opt => opt.MapFrom(src => src.ParentId))
 				.ForPath(destination => destination.PAG_OnlineDate, member => member.MapFrom(source => source.OnlineDate))
+				.ForPath(destination => destination.PAG_OfflineDate, member => member.MapFrom(source => source.OfflineDate))
 				.ForMember(dest => dest.Preview, opt => opt.MapFrom(src => src.Preview))
 				.ForMember(dest => dest.HasSubPage, opt => opt.MapFrom(src => src.HasSubPage))
                 .ForMember(dest => dest.PAG_PublishStatus, opt => opt.MapFrom(src => src.PublishStatus));
