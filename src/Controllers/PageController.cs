@@ -574,21 +574,21 @@ namespace Dashboard.Backend.Controllers
                 if (!string.IsNullOrEmpty(page.OnlineDate))
                 {
                     var paramonline = page.OnlineDate.Split(".").ToList();
-                    viewModel.Page.PAG_OnlineDate = new DateTime(Int32.Parse(paramonline[0].Split(" ").FirstOrDefault()),
+                    viewModel.Page.PAG_OnlineDate = new DateTime(Int32.Parse(paramonline[2].Split(" ").FirstOrDefault()),
                         Int32.Parse(paramonline[1].Split(" ").FirstOrDefault()),
-                        Int32.Parse(paramonline[2].Split(" ").FirstOrDefault()));
+                        Int32.Parse(paramonline[0].Split(" ").FirstOrDefault()));
                 }
                 viewModel.Page.PAG_OfflineDate = null;
                 if (!string.IsNullOrEmpty(page.OfflineDate))
                 {
                     var paramoffline = page.OfflineDate.Split(".").ToList();
-                    viewModel.Page.PAG_OfflineDate = new DateTime(Int32.Parse(paramoffline[0].Split(" ").FirstOrDefault()),
+                    viewModel.Page.PAG_OfflineDate = new DateTime(Int32.Parse(paramoffline[2].Split(" ").FirstOrDefault()),
                         Int32.Parse(paramoffline[1].Split(" ").FirstOrDefault()),
-                        Int32.Parse(paramoffline[2].Split(" ").FirstOrDefault()));
+                        Int32.Parse(paramoffline[0].Split(" ").FirstOrDefault()));
                 }
                 viewModel.Page.PAG_Status = page.Status;
                 viewModel.Page.PAG_TypeID = page.TypeId;
-                if (page.ParentId != page.Id)
+                if (page.ParentId != page.Id && (page.ParentId == null || _PageService.UserLevelAllowedPageDetail((int)page.ParentId, new List<string> { page.Id.ToString() }) == null))
                 {
                     viewModel.Page.PAG_ParentID = page.ParentId;
                 }
@@ -681,6 +681,12 @@ namespace Dashboard.Backend.Controllers
                     {
                         response.success = false;
                         response.message = "Kendi, kendinin üst sayfası olamaz!";
+                        return response;
+                    }
+                    if (_PageService.UserLevelAllowedPageDetail((int)parentID, new List<string> { pageID.ToString() }) != null)
+                    {
+                        response.success = false;
+                        response.message = "Kendi alt sayfası, üst sayfası olamaz!";
                         return response;
                     }
                     pageResult.Data.PAG_ParentID = parentID;
@@ -842,6 +848,13 @@ namespace Dashboard.Backend.Controllers
         public async Task<GenericResponse<bool>> Delete(int pageID, bool isHardDelete = false)
         {
             var response = new GenericResponse<bool>();
+            var user = await _authManager.GetUserIdFromTokenAsync(Request);
+            if (user == null || !user.success)
+            {
+                response.success = false;
+                response.message = "Unauthorized";
+                return response;
+            }
             try
             {
                 var page = _PageService.GetById(pageID,false);
@@ -852,6 +865,24 @@ namespace Dashboard.Backend.Controllers
                     return response;
                 }
                 var Page = page.Data;
+                var allowedPage = this.HttpContext.User.Claims.Where(t => t.Type == "Pages").Select(s => s.Value).ToList();
+                if (allowedPage.Count > 0)
+                {
+                    if (Page.PAG_ParentID == null)
+                    {
+                        response.success = false;
+                        response.message = "Sadece yetkiniz olan sayfalarda silme yapabilirsiniz.";
+                        return response;
+                    }
+
+                    Page? parentControl = _PageService.UserLevelAllowedPageDetail((int)Page.PAG_ParentID, allowedPage);
+                    if (parentControl == null)
+                    {
+                        response.success = false;
+                        response.message = "Sadece yetkiniz olan sayfalarda silme yapabilirsiniz.";
+                        return response;
+                    }
+                }
                 var lang = Page.PAG_Lang;
                 if (!isHardDelete)
                 {
@@ -921,9 +952,10 @@ namespace Dashboard.Backend.Controllers
                 map.Languages = JsonConvert.DeserializeObject<List<Language>>(Page.PAG_Language);
                 var lang = Page.PAG_Lang;
                 map.Status = 1;
-                await Edit(map);
-                response.success = true;
-                response.data = true;
+                var edited = await Edit(map);
+                response.success = edited.success;
+                response.data = edited.success;
+                response.message = edited.success ? null : edited.message;
                 return response;
             }
             catch (Exception ex)

@@ -153,6 +153,42 @@ public class CmsPageTests : IClassFixture<CmsStubsFactory>
     }
 
     [Fact]
+    public async Task Pages_stay_out_of_their_own_subtree_and_edit_reads_dates_as_add_does()
+    {
+        var c = await _factory.SignIn();
+        var (_, type) = await c.Template("tr");
+        var top = await c.Page(type, "tr-top");
+        var sub = await c.Page(type, "tr-sub", await c.Page(type, "tr-mid", top));
+        Assert.Equal("Kendi alt sayfası, üst sayfası olamaz!", (string)(await c.Get($"/Page/move?pageID={top}&parentID={sub}"))["message"]);
+        object Edit(int parentId) => new { id = top, title = "tr-top", slug = "tr-top", typeId = type, status = 1, parentId, onlineDate = "05.03.2026", offlineDate = "20.04.2026", languages = new[] { new { lang = "tr", id = top } } };
+        Assert.True((bool)(await c.Post("/Page/edit", Edit(sub)))["success"]!);
+        await c.Get($"/Page/delete?pageID={top}");
+        await c.Get($"/Page/recoverpage?pageID={top}");
+        var read = await c.Get($"/Page/getbyid?id={top}");
+        Assert.Equal((1, null, "05.03.2026", "20.04.2026"), ((int)read["status"]!, (int?)read["parentId"], (string)read["onlineDate"]!, (string)read["offlineDate"]!));
+    }
+
+    [Fact]
+    public async Task A_user_limited_by_page_claims_deletes_and_recovers_only_below_its_pages()
+    {
+        var c = await _factory.SignIn();
+        var (_, type) = await c.Template("lm");
+        var top = await c.Page(type, "lm-top");
+        var mine = await c.Page(type, "lm-mine", top);
+        var sub = await c.Page(type, "lm-sub", mine);
+        await c.Post("/User/Add", new { name = "Lm", email = "lm@cms.local", password = "Limit123!", pages = $"{mine}" });
+        var limited = await _factory.SignIn("lm@cms.local", "Limit123!");
+
+        Assert.Equal("Unauthorized", (string)(await _factory.CreateClient().Get($"/Page/delete?pageID={sub}"))["message"]);
+        Assert.Equal("Sadece yetkiniz olan sayfalarda silme yapabilirsiniz.", (string)(await limited.Get($"/Page/delete?pageID={top}&isHardDelete=true"))["message"]);
+        Assert.True((bool)(await limited.Get($"/Page/delete?pageID={sub}"))["success"]!);
+        Assert.True((bool)(await limited.Get($"/Page/recoverpage?pageID={sub}"))["success"]!);
+        await c.Get($"/Page/delete?pageID={top}");
+        Assert.False((bool)(await limited.Get($"/Page/recoverpage?pageID={top}"))["success"]!);
+        Assert.Equal(-1, (int)(await c.Get($"/Page/getbyid?id={top}"))["status"]!);
+    }
+
+    [Fact]
     public async Task Page_components_add_create_edit_rename_reorder_convert_and_delete()
     {
         var c = await _factory.SignIn();
