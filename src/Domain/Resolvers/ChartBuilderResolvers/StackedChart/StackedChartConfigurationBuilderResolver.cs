@@ -28,8 +28,8 @@ namespace Dashboard.Backend.Domain.Resolvers.ChartBuilderResolvers.StackedChart
         }
     },
     ""tooltip"": {
-        ""headerFormat"": ""<span style=\""\""font-size:10px\""\"">{point.key}</span><table>"",
-        ""pointFormat"": ""<tr><td style=\""\""color:{series.color};padding:0\""\"">{series.name}: </td><td style=\""\""padding:0\""\""><b>{point.y:.1f} mm</b></td></tr>"",
+        ""headerFormat"": ""<span style=\""font-size:10px\"">{point.key}</span><table>"",
+        ""pointFormat"": ""<tr><td style=\""color:{series.color};padding:0\"">{series.name}: </td><td style=\""padding:0\""><b>{point.y:.1f}</b></td></tr>"",
         ""footerFormat"": ""</table>"",
         ""shared"": true,
         ""useHTML"": true
@@ -39,10 +39,7 @@ namespace Dashboard.Backend.Domain.Resolvers.ChartBuilderResolvers.StackedChart
             ""contextButton"": {
                 ""menuItems"": [
                     {
-                        ""text"": """",
-                        ""<a mat-raised-button color="": ""primary"",
-                        ""onClick="": ""window.PieChartComponent.component.viewChartData({that})"",
-                        "">View Chart Data </a>"": """"
+                        ""text"": ""<a mat-raised-button color=\""primary\"" onClick=\""window.PieChartComponent.component.viewChartData({that})\"">View Chart Data </a>""
                     }
                 ]
             }
