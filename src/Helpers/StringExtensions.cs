@@ -9,4 +9,13 @@ public static class StringExtensions
     {
         return string.IsNullOrEmpty(value) ? defaultValue : value;
     }
+
+    /// <summary>
+    /// The statements of a batch: split at the semicolons outside quoted text, blank ones (after a
+    /// closing ';') dropped.
+    /// </summary>
+    public static string[] SplitStatements(this string sql)
+    {
+        return System.Text.RegularExpressions.Regex.Split(sql, @";(?=(?:[^']*'[^']*')*[^']*$)").Where(q => !string.IsNullOrWhiteSpace(q)).ToArray();
+    }
 }

@@ -3,8 +3,8 @@ using System.Data.Common;
 using System.Diagnostics;
 using System.Globalization;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using Dashboard.Backend.Domain.Interfaces;
+using Dashboard.Backend.Helpers;
 using Dashboard.Backend.Domain.Interfaces.Resolvers;
 using Dashboard.Backend.Domain.Models;
 using Dashboard.Backend.Domain.Models.Enums;
@@ -74,7 +74,7 @@ public class OracleQueryRunner : IQueryRunner
             // Statements are split on the semicolons outside quoted text, a blank one (after a closing
             // ';') is dropped, and each runs on its own connection. The final statement supplies rows
             // and headers; the ones before it only supply TableCount.
-            string[] queries = Regex.Split(finalQuery, @";(?=(?:[^']*'[^']*')*[^']*$)").Where(q => !string.IsNullOrWhiteSpace(q)).ToArray();
+            string[] queries = finalQuery.SplitStatements();
             int queriesCount = queries.Length;
             QueryRunnerDto queryRunnerDto = new QueryRunnerDto();
             for (int i = 0; i < queries.Length; i++)
@@ -138,7 +138,7 @@ public class OracleQueryRunner : IQueryRunner
 
         conn.Open();
 
-        string[] queries = Regex.Split(finalQuery, @";(?=(?:[^']*'[^']*')*[^']*$)").Where(q => !string.IsNullOrWhiteSpace(q)).ToArray();
+        string[] queries = finalQuery.SplitStatements();
 
         foreach (string query in queries)
         {

@@ -1,4 +1,5 @@
 using Dashboard.Backend.Domain.Interfaces;
+using Dashboard.Backend.Helpers;
 using Dashboard.Backend.Domain.Interfaces.Resolvers;
 using Dashboard.Backend.Domain.Models;
 using Dashboard.Backend.Domain.Models.Enums;
@@ -83,7 +84,7 @@ namespace Dashboard.Backend.Infrastructure.QueryRunners
             _logger.LogInformation(finalQuery);
 
             // Split on the semicolons outside quoted text; a blank statement (after a closing ';') is dropped.
-            string[] queries = System.Text.RegularExpressions.Regex.Split(finalQuery, @";(?=(?:[^']*'[^']*')*[^']*$)").Where(q => !string.IsNullOrWhiteSpace(q)).ToArray();
+            string[] queries = finalQuery.SplitStatements();
             int queriesCount = queries.Length;
 
             QueryRunnerDto queryRunnerDto = new QueryRunnerDto();
