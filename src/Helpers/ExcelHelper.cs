@@ -147,7 +147,7 @@ public static class ExcelHelper
             }
         }
 
-        model.PreviewData = ListOfRows.Select(x => x.Select(a => (string)a.ColumnName).ToList()).ToList();
+        model.PreviewData = ListOfRows.Select(x => x.Select(a => a.ColumnName).ToList()).ToList();
 
         return model;
     }

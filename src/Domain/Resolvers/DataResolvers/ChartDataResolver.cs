@@ -52,7 +52,7 @@ public class ChartDataResolver : IDataResolver
 
         var queryResolver = _queryResolverStrategy.Create(getDataResolverDto.Item.DataSourceEnum);
         var data = await queryResolver.Run(getDataResolverDto.Item, getDataResolverDto.Filters, query, getDataResolverDto.UnitValue);
-        return (List<object[]>)data.Data;
+        return data.Data;
     }
     public async Task<bool> ValidateQuery(IDataComponent item, List<Dto.Filters.FilterValueDto> filters, bool isArchiving, int? oracleControlId, string unitValue,
     string sortedColumn, string sortedDir, int? pageNumber, int? pageSize)

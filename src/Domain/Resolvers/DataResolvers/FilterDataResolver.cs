@@ -23,7 +23,7 @@ public class FilterDataResolver : Interfaces.Resolvers.IDataResolver
 
         var queryResolver = _queryResolverStrategy.Create(getDataResolverDto.Item.DataSourceEnum);
         var data = await queryResolver.Run(getDataResolverDto.Item, getDataResolverDto.Filters, query, getDataResolverDto.UnitValue);
-        return (List<object[]>)data.Data;
+        return data.Data;
     }
 
     public Task<bool> ValidateQuery(IDataComponent item, List<Dto.Filters.FilterValueDto> filters, bool isArchiving, int? oracleControlId, string unitValue,
