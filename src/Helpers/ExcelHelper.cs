@@ -317,7 +317,7 @@ public static class ExcelHelper
     /// </summary>
     public static ColumnTypeEnumDto GetCellType(IXLCell cell)
     {
-        var cellValueType = cell.DataType switch
+        return cell.DataType switch
         {
             XLDataType.Text => ColumnTypeEnumDto.StringType,
             XLDataType.Number => ColumnTypeEnumDto.NumericType,
@@ -325,7 +325,5 @@ public static class ExcelHelper
             XLDataType.Blank => ColumnTypeEnumDto.Empty,
             _ => throw new NotSupportedException($"Unsupported cell type {cell.DataType}")
         };
-
-        return cellValueType;
     }
 }

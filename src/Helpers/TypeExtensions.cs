@@ -9,13 +9,11 @@ public static class TypeExtensions
     /// </summary>
     public static ColumnTypeEnumDto ToColumnTypeEnum(this Type type)
     {
-        var typeOfDto = type.Name.ToLower() switch
+        return type.Name.ToLower() switch
         {
             "int16" or "int32" or "int64" or "float" or "double" or "decimal" => ColumnTypeEnumDto.NumericType,
             "datetime" or "date" => ColumnTypeEnumDto.DateTimeType,
             _ => ColumnTypeEnumDto.StringType
         };
-
-        return typeOfDto;
     }
 }

@@ -62,10 +62,7 @@ public class AnalysisComponent : Component, IDataComponent, IChart, IChartConfig
             LimitResultMode = LimitResultMode
         };
 
-        var result = builderStrategy.GenerateQuery(builder);
-
-
-        return result;
+        return builderStrategy.GenerateQuery(builder);
     }
 
     /// <summary>
@@ -74,8 +71,7 @@ public class AnalysisComponent : Component, IDataComponent, IChart, IChartConfig
     public string GetChartConfiguration()
     {
         var strategy = StaticData.ChartBuilderStrategy.CreateConfigurationBuilder(ChartType);
-        var result = strategy.GenerateConfiguration();
-        return result;
+        return strategy.GenerateConfiguration();
     }
 
     /// <summary>

@@ -34,9 +34,7 @@ public class Control : Entity, IActive, IHasCreationMetaData, IFilter
     public virtual Task<List<Component>?> GetComponents(IFilterRepository filterRepository)
     {
 
-        var result = DirectComponents;
-
-        return Task.FromResult(result)!;
+        return Task.FromResult(DirectComponents)!;
     }
 
     /// <summary>
@@ -48,8 +46,7 @@ public class Control : Entity, IActive, IHasCreationMetaData, IFilter
         // A null Configuration or Options makes the lifted comparison false, so the code falls
         // back to TempConfiguration, read for its Switch section. A null TempConfiguration becomes
         // an empty string, which Newtonsoft deserializes to null, so the modes are null.
-        var result = Configuration?.Options?.Count > 0 ? JsonConvert.DeserializeObject<ControlConfigurationSwitchDto>(JsonConvert.SerializeObject(Configuration), new JsonSerializerSettings()) : JsonConvert.DeserializeObject<ControlConfigurationDto>(TempConfiguration ?? string.Empty, new JsonSerializerSettings())?.Switch;
-        return Task.FromResult(result)!;
+        return Task.FromResult(Configuration?.Options?.Count > 0 ? JsonConvert.DeserializeObject<ControlConfigurationSwitchDto>(JsonConvert.SerializeObject(Configuration), new JsonSerializerSettings()) : JsonConvert.DeserializeObject<ControlConfigurationDto>(TempConfiguration ?? string.Empty, new JsonSerializerSettings())?.Switch)!;
 
     }
 
@@ -69,14 +66,12 @@ public class Control : Entity, IActive, IHasCreationMetaData, IFilter
 
     public async Task<List<ComponentFilter>> GetComponentFilters(Guid componentId, IFilterRepository filterRepository)
     {
-        var filters = await filterRepository.GetComponentFilters(componentId);
-        return filters;
+        return await filterRepository.GetComponentFilters(componentId);
     }
 
     public virtual async Task<List<ControlFilter>> GetControlFilters(IFilterRepository filterRepository)
     {
-        var filters = await filterRepository.GetControlFilters(Id);
-        return filters;
+        return await filterRepository.GetControlFilters(Id);
     }
 
     /// <summary>
@@ -85,8 +80,7 @@ public class Control : Entity, IActive, IHasCreationMetaData, IFilter
     /// </summary>
     public virtual async Task<Component?> GetComponentById(Guid componentId, IControlRepository controlRepository)
     {
-        var component = await controlRepository.GetComponentById(componentId, Id);
-        return component;
+        return await controlRepository.GetComponentById(componentId, Id);
     }
 
     /// <summary>
@@ -94,8 +88,7 @@ public class Control : Entity, IActive, IHasCreationMetaData, IFilter
     /// </summary>
     public virtual async Task<ControlFilter?> GetFilterById(Guid filterId, IFilterRepository filterRepository)
     {
-        var controlFilter = await filterRepository.GetControlFilterByComponentAndControlId(filterId, Id);
-        return controlFilter;
+        return await filterRepository.GetControlFilterByComponentAndControlId(filterId, Id);
     }
 
     /// <summary>
@@ -103,8 +96,7 @@ public class Control : Entity, IActive, IHasCreationMetaData, IFilter
     /// </summary>
     public virtual async Task<List<ControlFilter>> GetFiltersById(List<Guid> filterIds, IFilterRepository filterRepository)
     {
-        var controlFilter = await filterRepository.GetControlFiltersByControlId(filterIds, Id);
-        return controlFilter;
+        return await filterRepository.GetControlFiltersByControlId(filterIds, Id);
     }
 
     public Guid CreatedBy { get; set; }

@@ -112,8 +112,6 @@ public class WidgetComponent : Component, IDataComponent,IChart,IChartConfigurat
 
     private string GetWhere()
     {
-        var where = Where != null ? Where : " Where [where]";
-
-        return where;
+        return Where != null ? Where : " Where [where]";
     }
 }
