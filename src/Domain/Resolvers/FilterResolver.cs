@@ -56,8 +56,7 @@ public class FilterResolver : IFilterResolver
             // Replacement using regex to extract the desired part for 'TO_CHAR'
             string afterTreatTimestamp = Regex.Replace(advancedFilter.Sql, regexPattern, match =>
             {
-                string value = match.Groups[1].Value;
-                return value;
+                return match.Groups[1].Value;
             });
 
             string result = afterTreatTimestamp

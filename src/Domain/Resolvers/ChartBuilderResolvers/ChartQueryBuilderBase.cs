@@ -81,14 +81,12 @@ namespace Dashboard.Backend.Domain.Resolvers.ChartBuilderResolvers
             }
             else
             {
-                var Result = QueryBuilderModel.LimitResultMode switch
+                return QueryBuilderModel.LimitResultMode switch
                 {
                     TopOptionModeEnum.Default => GenerateTopQueryDefaultMode(),
                     TopOptionModeEnum.OldMode => GenerateTopQueryOldMode(),
                     _ => throw new NotSupportedException("Limit mode is not supported"),
                 };
-
-                return Result;
             }
         }
         /// <summary>
@@ -245,8 +243,7 @@ namespace Dashboard.Backend.Domain.Resolvers.ChartBuilderResolvers
                 // Strip the TO_CHAR function and keep only its parameter
                 var SourceFilterConditionResult = Regex.Replace(QueryBuilderModel.SourceFilterCondition, @"TO_CHAR\(([^)]+)\)", match =>
                 {
-                    string column = match.Groups[1].Value;
-                    return column;
+                    return match.Groups[1].Value;
                 })
                 .Replace("IS EMPTY", _queryRunner.StringEmptyValue(true), StringComparison.OrdinalIgnoreCase)
                 .Replace("IS NOT EMPTY", _queryRunner.StringEmptyValue(false), StringComparison.OrdinalIgnoreCase);

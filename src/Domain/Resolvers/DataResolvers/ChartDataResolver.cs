@@ -77,8 +77,7 @@ public class ChartDataResolver : IDataResolver
         SetCurrentUser(userId, userId, ref query);
 
         var queryResolver = _queryResolverStrategy.Create(item.DataSourceEnum);
-        var data = await queryResolver.Validate(item, filters, query, unitValue);
-        return data;
+        return await queryResolver.Validate(item, filters, query, unitValue);
     }
     void SetWhere(string whereStatement, ref string query)
     {

@@ -9,8 +9,7 @@ public class MultiHavingFilterTypeQueryResolver : IFilterTypeQueryResolver
 {
     public string Resolve(FilterDetailsDataDto filter, string values, string keys, DataSourceEnum dataSource)
     {
-        string query = "";
-        return query;
+        return "";
     }
 
     public string ResolveHaving(FilterDetailsDataDto filter, List<FilterValueDto> filtersValues)

@@ -15,8 +15,7 @@ public class OtherFilterTypeQueryResolver : IFilterTypeQueryResolver
             return "";
         }
 
-        string query = filter.FilterQuery.QueryCondition.Replace("[value]", (values.Trim().Replace("'", "''")));
-        return query;
+        return filter.FilterQuery.QueryCondition.Replace("[value]", (values.Trim().Replace("'", "''")));
     }
 
     public string ResolveHaving(FilterDetailsDataDto filter, List<FilterValueDto> filtersValues)
