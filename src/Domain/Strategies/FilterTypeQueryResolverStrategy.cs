@@ -10,15 +10,15 @@ namespace Dashboard.Backend.Domain.Strategies;
 
 public class FilterTypeQueryResolverStrategy : IFilterTypeQueryResolverStrategy
 {
-    private readonly IEnumerable<IFilterTypeQueryResolverFactory> _resolverStrategies;
-    public FilterTypeQueryResolverStrategy(IEnumerable<IFilterTypeQueryResolverFactory> resolverStrategies)
+    private readonly IEnumerable<IFilterTypeQueryResolverFactory> _resolverFactories;
+    public FilterTypeQueryResolverStrategy(IEnumerable<IFilterTypeQueryResolverFactory> resolverFactories)
     {
-        _resolverStrategies = resolverStrategies;
+        _resolverFactories = resolverFactories;
     }
 
     public IFilterTypeQueryResolver Create(FilterTypeEnum type)
     {
-        var factory = _resolverStrategies.FirstOrDefault(factory => factory.AppliesTo(type));
+        var factory = _resolverFactories.FirstOrDefault(factory => factory.AppliesTo(type));
         if (factory == null)
         {
             throw new InvalidOperationException($"{type} not registered");

@@ -10,15 +10,15 @@ namespace Dashboard.Backend.Domain.Strategies;
 
 public class FilterTypeValueResolverStrategy : IFilterTypeValueResolverStrategy
 {
-    private readonly IEnumerable<IFilterTypeValueResolverFactory> _resolverStrategies;
-    public FilterTypeValueResolverStrategy(IEnumerable<IFilterTypeValueResolverFactory> resolverStrategies)
+    private readonly IEnumerable<IFilterTypeValueResolverFactory> _resolverFactories;
+    public FilterTypeValueResolverStrategy(IEnumerable<IFilterTypeValueResolverFactory> resolverFactories)
     {
-        _resolverStrategies = resolverStrategies;
+        _resolverFactories = resolverFactories;
     }
 
     public IFilterTypeValueResolver Create(FilterTypeEnum type)
     {
-        var factory = _resolverStrategies.FirstOrDefault(factory => factory.AppliesTo(type));
+        var factory = _resolverFactories.FirstOrDefault(factory => factory.AppliesTo(type));
 
         if (factory == null)
         {
