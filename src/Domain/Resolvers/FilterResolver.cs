@@ -23,12 +23,12 @@ public class FilterResolver : IFilterResolver
     private readonly IControlRepository _controlRepository;
     private readonly IFilterRepository _filterRepository;
 
-    public FilterResolver(IFilterTypeValueResolverStrategy valueResolverFactory, 
+    public FilterResolver(IFilterTypeValueResolverStrategy filterTypeValueResolverStrategy, 
                           IFilterTypeQueryResolverStrategy filterTypeQueryResolverStrategy,
                           IControlRepository controlRepository,
                           IFilterRepository filterRepository)
     {
-        _filterTypeValueResolverStrategy = valueResolverFactory;
+        _filterTypeValueResolverStrategy = filterTypeValueResolverStrategy;
         _filterTypeQueryResolverStrategy = filterTypeQueryResolverStrategy;
         _controlRepository = controlRepository;
         _filterRepository = filterRepository;
