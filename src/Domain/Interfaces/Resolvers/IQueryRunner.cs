@@ -74,7 +74,7 @@ public interface IQueryRunner
         /// <summary>
         /// The FilterColumnTypeEnum argument gives the column type of the listed values.
         /// </summary>
-        public string GenerateInCondition(string identifierName, Dashboard.Backend.Domain.Models.Enums.FilterColumnTypeEnum number, List<string> streamTransactions);
+        public string GenerateInCondition(string identifierName, Dashboard.Backend.Domain.Models.Enums.FilterColumnTypeEnum columnType, List<string> streamTransactions);
 
         public string StringEmptyValue(bool IsEmpty);
 
