@@ -43,15 +43,15 @@ public class AnalysisComponent : Component, IDataComponent, IChart, IChartConfig
         var builderStrategy = StaticData.ChartBuilderStrategy.CreateQueryBuilder(ChartType);
         // ToList makes a copy, so adding YAxis never changes YAxisModes. For example, modes [A, B]
         // and YAxis C give [A, B, C], with YAxis always last.
-        var y1Axises = YAxisModes?.ToList() ?? new List<ColumnField>();
+        var yAxises = YAxisModes?.ToList() ?? new List<ColumnField>();
         if (YAxis is not null)
-            y1Axises.Add(YAxis);
+            yAxises.Add(YAxis);
         var builder = new QueryBuilderDto
         {
             DataSource = DataSourceEnum,
             FirstXAxis = FirstXAxis,
             SecondXAxis = SecondXAxis,
-            YAxises = y1Axises,
+            YAxises = yAxises,
             AggregationFunction = MeasureCalculation,
             DateGrouping = DateGrouping,
             WhereCondition = GetWhere(),
