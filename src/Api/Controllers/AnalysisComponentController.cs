@@ -21,77 +21,65 @@ namespace Dashboard.Backend.Api.Controllers
         public async Task<AnalysisComponentDto> CreateAnalysisComponent
             ([FromBody] CreateAnalysisComponentDto model)
         {
-            var data = await _mediator.Send(new CreateAnalysisComponentCommand
+            return await _mediator.Send(new CreateAnalysisComponentCommand
                 (
                     model.DynamicStreamId,
                     model.NameAr,
                     model.NameEn,
                     model.ChartType
                 ));
-
-            return data;
         }
 
         [HttpPost("DuplicateAnalysisComponent")]
         public async Task<AnalysisComponentDto> DuplicateAnalysisComponent
             ([FromBody] DuplicateAnalysisComponentDto model)
         {
-            var data = await _mediator.Send(new DuplicateAnalysisComponentQuery
+            return await _mediator.Send(new DuplicateAnalysisComponentQuery
                 (
                     model.NameEn,
                     model.NameAr,
                     model.ComponentId
                 ));
-
-            return data;
         }
 
         [HttpPost("UpdateAnalysisComponent")]
         public async Task<AnalysisComponentDto> UpdateAnalysisComponent
             ([FromBody] AnalysisComponentDetailsDto analysisComponent)
         {
-            var data = await _mediator.Send(new UpdateAnalysisComponentCommand
+            return await _mediator.Send(new UpdateAnalysisComponentCommand
                 (
                     analysisComponent
                 ));
-
-            return data;
         }
 
         [HttpPost("DeleteAnalysisComponent")]
         public async Task<BooleanDto> DeleteAnalysisComponent
             ([FromBody] Guid streamID)
         {
-            var data = await _mediator.Send(new DeleteAnalysisComponentCommand
+            return await _mediator.Send(new DeleteAnalysisComponentCommand
                 (
                     streamID
                 ));
-
-            return data;
         }
 
         [HttpGet("GetStreamAnalysisByStreamId/{streamID:Guid}")]
         public async Task<List<AnalysisComponentDto>> GetStreamAnalysisByStreamId
             (Guid streamID)
         {
-            var data = await _mediator.Send(new GetStreamAnalysisComponentsQuery
+            return await _mediator.Send(new GetStreamAnalysisComponentsQuery
                 (
                     streamID
                 ));
-
-            return data;
         }
 
         [HttpGet("GetStreamAnalysisByComponentId/{ID:Guid}")]
         public async Task<AnalysisComponentDetailsDto> GetStreamAnalysisByComponentId
             (Guid ID)
         {
-            var data = await _mediator.Send(new GetAnalysisByComponentIdQuery
+            return await _mediator.Send(new GetAnalysisByComponentIdQuery
                 (
                     ID
                 ));
-
-            return data;
 
         }
 
@@ -99,12 +87,10 @@ namespace Dashboard.Backend.Api.Controllers
         public async Task<ControlWithComponentsDto> GetAnalysisControlByComponentId
             (Guid ID)
         {
-            var data = await _mediator.Send(new GetAnalysisControlByComponentIdQuery
+            return await _mediator.Send(new GetAnalysisControlByComponentIdQuery
                 (
                     ID
                 ));
-
-            return data;
 
         }
 

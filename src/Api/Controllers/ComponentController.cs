@@ -21,7 +21,7 @@ public class ComponentController(IMediator mediator) : ControllerBase
         Guid controlId = new Guid()
         )
     {
-        var data = await _mediator.Send(new GetChartDataQuery
+        return await _mediator.Send(new GetChartDataQuery
         (
             new DataComponentRequestDto()
             {
@@ -32,7 +32,5 @@ public class ComponentController(IMediator mediator) : ControllerBase
                 controlId = controlId
 
             }));
-
-        return data;
     }
 }

@@ -17,38 +17,32 @@ namespace Dashboard.Backend.Api.Controllers
         public async Task<IActionResult> GetFilter
             (Guid ControlID, Guid FilterID, string OracleControlID, string UnitValue = "")
         {
-            GetFilterDto ret = await _mediator.Send(new GetFilterQuery
+            return Ok(await _mediator.Send(new GetFilterQuery
                 (
                     ControlID,
                     FilterID,
                     OracleControlID,
                     UnitValue
-                ));
-
-            return Ok(ret);
+                )));
         }
 
         [HttpGet("GetControlComponentsFilters")]
         public async Task<ActionResult<GetControlComponentsFiltersDto>>
             GetControlComponentsFilters(Guid Id)
         {
-            var ret = await _mediator.Send(new GetControlComponentsFiltersQuery(Id));
-
-            return Ok(ret);
+            return Ok(await _mediator.Send(new GetControlComponentsFiltersQuery(Id)));
         }
 
         [HttpPost("GetControlFiltersData")]
         public async Task<IActionResult> GetControlFiltersData
             (Guid ControlID, [FromBody] List<Guid> FilterIDs, string UnitValue = "")
         {
-            List<GetFilterDto> ret = await _mediator.Send(new GetControlFiltersDataQuery
+            return Ok(await _mediator.Send(new GetControlFiltersDataQuery
                 (
                     ControlID,
                     FilterIDs,
                     UnitValue
-                ));
-
-            return Ok(ret);
+                )));
         }
     }
 }

@@ -19,8 +19,7 @@ public class DashboardController(IMediator mediator) : ControllerBase
     [HttpGet("GetUserDashboards")]
     public async Task<List<DdlDto>> GetUserDashboards()
     {
-        var data = await _mediator.Send(new GetUserDashboardsQuery(this.HttpContext.GetUserGuid()));
-        return data;
+        return await _mediator.Send(new GetUserDashboardsQuery(this.HttpContext.GetUserGuid()));
     }
 
     [HttpPost("CreateDashBoardWithComponent")]
@@ -39,7 +38,7 @@ public class DashboardController(IMediator mediator) : ControllerBase
         if (newDashboard is null) return newDashboard;
 
         // Add Component To The new Dashboard
-        var addComponentToDashboard = await _mediator.Send(new AddDashboardComponentCommand
+        return await _mediator.Send(new AddDashboardComponentCommand
         (
             Guid.Parse(newDashboard.Message),
             model.ComponentId, 
@@ -47,8 +46,6 @@ public class DashboardController(IMediator mediator) : ControllerBase
             HttpContext.GetUserGuid(),
             model.ControlId
         ));
-
-        return addComponentToDashboard;
     }
 
     // Add To an old dashboard
@@ -56,7 +53,7 @@ public class DashboardController(IMediator mediator) : ControllerBase
     public async Task<ActionResult<BooleanDto>> AddDashboardComponent
         ([FromBody] AddDashboardComponentDto model)
     {
-        var addComponentToDashboard = await _mediator.Send(new AddDashboardComponentCommand
+        return await _mediator.Send(new AddDashboardComponentCommand
         (
             model.DashboardId,
             model.ComponentId, 
@@ -64,15 +61,13 @@ public class DashboardController(IMediator mediator) : ControllerBase
             HttpContext.GetUserGuid(),
             model.ControlId
         ));
-
-        return addComponentToDashboard;
     }
 
     [HttpPost("UpdateDashboard")]
     public async Task<ActionResult<BooleanDto>> UpdateDashboard
         ([FromBody] UpdateDashboardDto Model)
     {
-        var addComponentToDashboard = await _mediator.Send(new UpdateDashboardCommand
+        return await _mediator.Send(new UpdateDashboardCommand
         (
             Model.Id,
             Model.NameEn,
@@ -80,7 +75,5 @@ public class DashboardController(IMediator mediator) : ControllerBase
             Model.ComponentConfiguration,
             HttpContext.GetUserGuid()
         ));
-
-        return addComponentToDashboard;
     }
 }

@@ -24,13 +24,11 @@ namespace Dashboard.Backend.Api.Controllers
         public async Task<GetNewFiltersDetailsDto> GetFiltersByDynamicStreamId
             (Guid dynamicStreamId, bool GetFiltersData = false)
         {
-            var data = await _mediator.Send(new GetFiltersByDynamicStreamIdQuery
+            return await _mediator.Send(new GetFiltersByDynamicStreamIdQuery
                 (
                     dynamicStreamId,
                     GetFiltersData
                 ));
-
-            return data;
         }
 
 
@@ -66,12 +64,10 @@ namespace Dashboard.Backend.Api.Controllers
         public async Task<BooleanDto> DeleteFilter
             ([FromBody] Guid filterId)
         {
-            var data = await _mediator.Send(new DeleteFilterCommand
+            return await _mediator.Send(new DeleteFilterCommand
                 (
                     filterId
                 ));
-
-            return data;
         }
 
     }

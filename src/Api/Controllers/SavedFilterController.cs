@@ -17,40 +17,34 @@ namespace Dashboard.Backend.Api.Controllers
         public async Task<List<SavedFilterDto>> GetTableSavedFilter
             (Guid Id, bool IsAdvancedFilter)
         {
-            var data = await _mediator.Send(new GetSavedFilterQuery
+            return await _mediator.Send(new GetSavedFilterQuery
                 (
                     HttpContext.GetUserGuid(),
                     Id,
                     IsAdvancedFilter
                 ));
-
-            return data;
         }
 
         [HttpPost("NewSavedFilter")]
         public async Task<SavedFilterDto> NewSavedTableFilter
             ([FromBody] NewSavedFilterDto model)
         {
-            var data = await _mediator.Send(new AddSavedFilterCommand
+            return await _mediator.Send(new AddSavedFilterCommand
                 (
                     HttpContext.GetUserGuid(),
                     model
                 ));
-
-            return data;
         }
 
         [HttpPost("DeleteSavedFilter")]
         public async Task<BooleanDto> DeleteSavedTableFilter
             ([FromBody] GuidDto model)
         {
-            var data = await _mediator.Send(new DeleteSavedFilterCommand
+            return await _mediator.Send(new DeleteSavedFilterCommand
                 (
                     HttpContext.GetUserGuid(),
                     model.Guid
                 ));
-
-            return data;
         }
     }
 }

@@ -52,8 +52,7 @@ namespace Dashboard.Backend.Api.Controllers
         [HttpGet("GetTableColumns/{tableName}/{datasource}")]
         public async Task<List<TableColumnsDto>> GetTableColumns(string tableName, Guid datasource)
         {
-            var data = await _mediator.Send(new GetColumnsQuery(tableName, datasource));
-            return data;
+            return await _mediator.Send(new GetColumnsQuery(tableName, datasource));
         }
 
         /// <summary>
@@ -63,58 +62,49 @@ namespace Dashboard.Backend.Api.Controllers
         [HttpGet("GetColumnsByStreamId/{StreamId:Guid}")]
         public async Task<List<TableColumnsDto>> GetColumnsByStreamId(Guid StreamId)
         {
-            var data = await _mediator.Send(new GetColumnsByStreamIdQuery(StreamId));
-            return data;
+            return await _mediator.Send(new GetColumnsByStreamIdQuery(StreamId));
         }
 
         [HttpGet("GetTableSuggestions/{tableName}/{datasource}")]
         public async Task<List<TableColumnSuggestionDto>> GetTableSuggestions(string tableName, Guid datasource)
         {
-            var data = await _mediator.Send(new GetTableSuggestionsQuery(tableName, datasource));
-
-            return data;
+            return await _mediator.Send(new GetTableSuggestionsQuery(tableName, datasource));
         }
 
         [HttpGet("GetDataSources")]
         public async Task<List<DdlDto>> GetDataSources()
         {
-            var data = await _mediator.Send(new GetDataSourcesQuery());
-            return data;
+            return await _mediator.Send(new GetDataSourcesQuery());
         }
 
         [HttpPost("CreateStream")]
         public async Task<DynamicStreamDto> CreateStream([FromBody] DynamicStreamDetailsDto stream)
         {
-            var data = await _mediator.Send(new CreateStreamCommand(stream));
-            return data;
+            return await _mediator.Send(new CreateStreamCommand(stream));
         }
 
         [HttpGet("GetStreams")]
         public async Task<List<DynamicStreamDto>> GetStreams()
         {
-            var data = await _mediator.Send(new GetStreamsQuery());
-            return data;
+            return await _mediator.Send(new GetStreamsQuery());
         }
 
         [HttpGet("GetStreamMinimal/{streamID:Guid}")]
         public async Task<DynamicStreamDto> GetStreamMinimal(Guid streamID)
         {
-            var data = await _mediator.Send(new GetStreamMinimalQuery(streamID));
-            return data;
+            return await _mediator.Send(new GetStreamMinimalQuery(streamID));
         }
 
         [HttpGet("GetStreamDetails/{streamID:Guid}")]
         public async Task<DynamicStreamDetailsDto> GetStreamDetails(Guid streamID)
         {
-            var data = await _mediator.Send(new GetStreamsDetailsQuery(streamID));
-            return data;
+            return await _mediator.Send(new GetStreamsDetailsQuery(streamID));
         }
 
         [HttpPost("UpdateStream")]
         public async Task<DynamicStreamDto> UpdateStream([FromBody] DynamicStreamDetailsDto stream)
         {
-            var data = await _mediator.Send(new UpdateStreamCommand(stream));
-            return data;
+            return await _mediator.Send(new UpdateStreamCommand(stream));
         }
 
         /// <summary>
@@ -123,8 +113,7 @@ namespace Dashboard.Backend.Api.Controllers
         [HttpPost("DeleteStream")]
         public async Task<BooleanDto> DeleteStream([FromBody] Guid streamID)
         {
-            var data = await _mediator.Send(new DeleteStreamCommand(streamID));
-            return data;
+            return await _mediator.Send(new DeleteStreamCommand(streamID));
         }
         #endregion
 
@@ -138,11 +127,9 @@ namespace Dashboard.Backend.Api.Controllers
         public async Task<StreamFilePreviewDto> UploadStreamFile(IFormFile File)
         {
             // The controller opens the upload stream but does not dispose it.
-            UploadStreamFileCommand uploadStreamFileCommand = new(File.FileName, File.OpenReadStream());
-            StreamFilePreviewDto data = await _mediator.Send(
-                    uploadStreamFileCommand
+            return await _mediator.Send(
+                    new UploadStreamFileCommand(File.FileName, File.OpenReadStream())
                     );
-            return data;
         }
 
         /// <summary>
@@ -151,10 +138,9 @@ namespace Dashboard.Backend.Api.Controllers
         [HttpPost("CreateStreamFromFile")]
         public async Task<DynamicStreamDto> CreateStreamFromFile([FromBody] CreateStreamFromFileUploadDto Model)
         {
-            DynamicStreamDto data = await _mediator.Send(
+            return await _mediator.Send(
                     new CreateStreamFromFileCommand(Model)
                     );
-            return data;
         }
 
         #endregion
