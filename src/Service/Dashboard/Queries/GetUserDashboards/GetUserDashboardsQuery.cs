@@ -20,10 +20,9 @@ public class GetUserDashboardsQueryHandler : IRequestHandler<GetUserDashboardsQu
     {
         var dashBoards = await _dashboardRepository.FindBy(x => x.CreatedBy == request.userId);
 
-        var model = dashBoards?.Select(x => new DdlDto()
+        return dashBoards?.Select(x => new DdlDto()
         {
             Id = x.Id, NameEn = x.Name, NameAr = x.NameAr
         })?.ToList() ?? new List<DdlDto>();
-        return model;
     }
 }

@@ -55,14 +55,13 @@ namespace Dashboard.Backend.Service.SavedFilters.Commands.AddSavedFilter
 
             // The DTO is built after Insert and carries the Id as it stands once the row is
             // stored; IsAdvancedFilter and IsPrivate are not echoed back.
-            var model = new SavedFilterDto
+            return new SavedFilterDto
             {
                 FilterId = newFilter.Id,
                 FilterName = newFilter.FilterName,
                 FilterRules = newFilter.FilterRules,
                 UserId = newFilter.UserId
             };
-            return model;
         }
 
     }

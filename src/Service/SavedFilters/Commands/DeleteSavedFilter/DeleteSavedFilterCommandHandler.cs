@@ -37,12 +37,10 @@ namespace Dashboard.Backend.Service.SavedFilters.Commands.DeleteSavedFilter
             await _savedTableFilterRepository.Delete(request.Id);
 
             // IsSuccess is only ever true, because every failure path throws instead.
-            var model = new BooleanDto()
+            return new BooleanDto()
             {
                 IsSuccess = true
             };
-
-            return model;
 
 
 

@@ -28,15 +28,13 @@ namespace Dashboard.Backend.Service.SavedFilters.Queries.GetSavedTableFilter
                 return [];
             }
 
-            var model = filters.Select(x => new SavedFilterDto
+            return filters.Select(x => new SavedFilterDto
             {
                 FilterId = x.Id,
                 UserId = x.UserId,
                 FilterName = x.FilterName,
                 FilterRules = x.FilterRules
-            });
-
-            return model.ToList();
+            }).ToList();
         }
 
     }

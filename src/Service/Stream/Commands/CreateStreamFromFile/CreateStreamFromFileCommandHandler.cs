@@ -138,9 +138,7 @@ END;");
             };
 
             // Create new dynamic stream
-            var dynamicStream = await _mediator.Send(new CreateStreamCommand(newStreamModel));
-
-            return dynamicStream;
+            return await _mediator.Send(new CreateStreamCommand(newStreamModel));
 
         }
         catch (Exception)

@@ -12,8 +12,7 @@ namespace Dashboard.Backend.Service.Stream.Commands.UplaodStreamFile
         {
             // The preview is read back from the saved path, so the file must be written first.
             var filePath = ExcelHelper.CreateExcelFromStream(request.FileName, "UploadStream", request.FileStream, false);
-            var fileModel = ExcelHelper.GetExcelPreviewFromPath(filePath, 5);
-            return Task.FromResult(fileModel);
+            return Task.FromResult(ExcelHelper.GetExcelPreviewFromPath(filePath, 5));
         }
     }
 }

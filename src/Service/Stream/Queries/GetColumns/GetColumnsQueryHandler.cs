@@ -47,13 +47,11 @@ namespace Dashboard.Backend.Service.Stream.Queries.GetColumns
 
 
             // Item1 is the column name and Item2 its type, mapped by ToColumnTypeEnum.
-            var model = colRet.Select(x => new TableColumnsDto
+            return colRet.Select(x => new TableColumnsDto
             {
                 ColumnType = x.Item2.ToColumnTypeEnum(),
                 ColumnName = x.Item1
             }).ToList();
-            
-            return model;
         }
     }
 }

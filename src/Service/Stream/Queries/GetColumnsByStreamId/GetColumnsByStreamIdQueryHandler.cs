@@ -46,13 +46,11 @@ namespace Dashboard.Backend.Service.Stream.Queries.GetColumnsByStreamId
             var query = $"SELECT * FROM {streamRet.TableName} WHERE 1<>1";
             var colRet = await queryRunner.GetColumns(query, streamRet.DataSource.ConnectionString);
 
-            var model = colRet.Select(x => new TableColumnsDto
+            return colRet.Select(x => new TableColumnsDto
             {
                 ColumnType = x.Item2.ToColumnTypeEnum(),
                 ColumnName = x.Item1
             }).ToList();
-            
-            return model;
         }
     }
 }

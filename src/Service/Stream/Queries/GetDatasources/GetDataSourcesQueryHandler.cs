@@ -29,14 +29,12 @@ namespace Dashboard.Backend.Service.Stream.Queries.GetDatasources
             }
 
             // A data source has a single name, so both language fields carry the same value.
-            var ret = datasourceDb.Select(x => new DdlDto
+            return datasourceDb.Select(x => new DdlDto
             {
                 Id = x.Id, // حفظ الـ ID الأصلي
                 NameAr = x.Name,
                 NameEn = x.Name
             }).ToList();
-
-            return ret;
         }
     }
 }

@@ -24,7 +24,6 @@ public class GetStreamsQueryHandler : IRequestHandler<GetStreamsQuery, List<Dyna
             throw new Exception("Error database");
         }
 
-        var ret = streams.Select(x => x.ToDto()).ToList();
-        return ret;
+        return streams.Select(x => x.ToDto()).ToList();
     }
 }

@@ -161,7 +161,7 @@ public class GetTableSuggestionsQueryHandler : IRequestHandler<GetTableSuggestio
         // Labels are in input order, so each index maps back to the same item in Values.
         var categories = kmeans.Compute(data);
 
-        var ret = categories
+        return categories
             .Select((label, index) => new
             {
                 Label = label,
@@ -172,6 +172,5 @@ public class GetTableSuggestionsQueryHandler : IRequestHandler<GetTableSuggestio
             .Select(x => 
                 new List<KeyValuePair<string, double>>(x.Select(y => new KeyValuePair<string, double>(y.KeyValue.Key, y.KeyValue.Value)))
                 );
-        return ret;
     }
 }

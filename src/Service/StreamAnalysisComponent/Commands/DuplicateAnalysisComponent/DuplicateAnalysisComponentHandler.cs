@@ -74,15 +74,13 @@ namespace Dashboard.Backend.Service.StreamAnalysisComponent.Commands.DuplicateAn
                 await _analysisComponentRepository.Insert(newComponent);
 
                 // Built from newComponent, so the caller receives the copy's id, not the source's.
-                AnalysisComponentDto analysisComponentResult = new()
+                return new AnalysisComponentDto
                 {
                     Id = newComponent.Id,
                     NameEn = newComponent.Name,
                     NameAr = newComponent.NameAr,
                     ChartType = newComponent.ChartType
                 };
-
-                return analysisComponentResult;
             }
             catch (Exception ex)
             {

@@ -56,15 +56,13 @@ namespace Dashboard.Backend.Service.StreamAnalysisComponent.Commands.UpdateAnaly
                 // One save runs after all assignments, so the edits are stored together.
                 await _analysisComponentRepository.SaveChangesAsync();
 
-                AnalysisComponentDto analysisComponentResult = new()
+                return new AnalysisComponentDto
                 {
                     Id = component.Id,
                     NameEn = component.Name,
                     NameAr = component.NameAr,
                     ChartType = component.ChartType
                 };
-
-                return analysisComponentResult;
             }
             catch (Exception ex)
             {

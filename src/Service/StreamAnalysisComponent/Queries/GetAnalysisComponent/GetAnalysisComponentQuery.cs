@@ -37,7 +37,7 @@ namespace Dashboard.Backend.Service.StreamAnalysisComponent.Queries.GetAnalysisC
             // DynamicStreamId must be set, or .Value throws. A missing second axis is returned as
             // Guid.Empty. Null Colors and null StreamFilters become empty lists, so the client
             // never gets null for them.
-            var component = new AnalysisComponentDetailsDto()
+            return new AnalysisComponentDetailsDto()
             {
                 Id = analysisComponent.Id,
                 NameEn = analysisComponent.Name,
@@ -65,8 +65,6 @@ namespace Dashboard.Backend.Service.StreamAnalysisComponent.Queries.GetAnalysisC
                     Type = f.Type
                 }).ToList()?? new List<FilterValueDto>()
             };
-
-            return component;
         }
     }
 }

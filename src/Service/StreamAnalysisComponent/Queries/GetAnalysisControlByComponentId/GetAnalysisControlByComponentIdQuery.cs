@@ -34,7 +34,7 @@ namespace Dashboard.Backend.Service.StreamAnalysisComponent.Queries.GetAnalysisC
 
             // Configuration is parsed from TempConfiguration, not from a saved configuration. A
             // null TempConfiguration makes Newtonsoft throw.
-            var control = new ControlWithComponentsDto()
+            return new ControlWithComponentsDto()
             {
                 Id = component.Control.Id,
                 Name = component.Control.Name,
@@ -64,7 +64,6 @@ namespace Dashboard.Backend.Service.StreamAnalysisComponent.Queries.GetAnalysisC
                         }
                     } 
             };
-            return control;
         }
     }
 }

@@ -25,14 +25,13 @@ namespace Dashboard.Backend.Service.StreamAnalysisComponent.Queries.GetStreamAna
             }
             // A missing CreatedAt sorts as DateTime.MinValue, so undated components always come
             // after dated ones. The sort runs in memory on the loaded list.
-            var ret = analysisComponents.OrderByDescending(x => x.CreatedAt.HasValue ? x.CreatedAt.Value : DateTime.MinValue).Select(x => new AnalysisComponentDto()
+            return analysisComponents.OrderByDescending(x => x.CreatedAt.HasValue ? x.CreatedAt.Value : DateTime.MinValue).Select(x => new AnalysisComponentDto()
             {
                 Id = x.Id,
                 NameEn = x.Name,
                 NameAr = x.NameAr,
                 ChartType = x.ChartType
             }).ToList();
-            return ret;
         }
     }
 }
