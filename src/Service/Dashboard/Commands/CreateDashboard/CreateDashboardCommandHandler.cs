@@ -67,8 +67,7 @@ namespace Dashboard.Backend.Service.Dashboard.Commands.CreateDashboard
             var component = await control.GetComponentById(request.ComponentId, _controlRepository);
             if (component != null)
             {
-                string dashboardConfiguration = component?.Control.TempConfiguration;
-                newDashboard.TempConfiguration = dashboardConfiguration;
+                newDashboard.TempConfiguration = component?.Control.TempConfiguration;
             }
             else return null;
 
