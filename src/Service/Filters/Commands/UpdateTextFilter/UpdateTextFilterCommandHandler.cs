@@ -1,4 +1,5 @@
 using Dashboard.Backend.Domain.Interfaces.Repositeries;
+using Dashboard.Backend.Domain.Models.Enums;
 using Dashboard.Backend.Domain.Models.Filters;
 using Dashboard.Dto.ApiResponse;
 using MediatR; 
@@ -26,7 +27,7 @@ public class UpdateTextFilterCommandHandler(IRepository<TextFilter> textFilterRe
                 x.Title.Equals(request.TextFilterDto.NameEn) &&
                 x.TitleAr.Equals(request.TextFilterDto.NameAr) &&
                 x.ColumnName.Equals(request.TextFilterDto.ColumnName) &&
-                (int)x.FilterType == 7);
+                x.FilterType == FilterTypeEnum.NewText);
             // The filter being edited is excluded, so saving it with unchanged names does not
             // count as a clash.
             var filterExist = textFilterByNameRet?.FirstOrDefault(x => x.Id != textFilterDbRet.Id);
