@@ -49,7 +49,7 @@ public class GetChartDataQueryHandler : IRequestHandler<GetChartDataQuery, Compo
         {
             component = await _componentRepository.FindByKey(request.DataComponentRequestDto.ComponentId
             ,nameof(Domain.Models.Controls.Control));
-            if (component is AnalysisComponent a)
+            if (component is AnalysisComponent analysis)
             {
                 component = await _controlRepository.GetAnalysisComponentById(component.Id,component.ControlId);
             }
@@ -59,8 +59,8 @@ public class GetChartDataQueryHandler : IRequestHandler<GetChartDataQuery, Compo
             component = await control.GetComponentById(request.DataComponentRequestDto.ComponentId,_controlRepository);
             // Other controls reload an analysis component only when FirstXAxis is not loaded. The
             // label code below reads FirstXAxis without a null check.
-            if (component is AnalysisComponent a )
-            if (a.FirstXAxis == null)
+            if (component is AnalysisComponent analysis )
+            if (analysis.FirstXAxis == null)
             {
                 component = await _controlRepository.GetAnalysisComponentById(component.Id,control.Id);
             }
@@ -71,9 +71,9 @@ public class GetChartDataQueryHandler : IRequestHandler<GetChartDataQuery, Compo
       // and control ids {2,3} leave the request with 1 plus the control's 2 and 3.
       if (control.FilterValues?.Count>0)
       {
-         var filterVal = request.DataComponentRequestDto.FilterValues.Select(f=>f.Id).ToList();
-         var string_filterVal = control.FilterValues.Where(f=>filterVal.Contains(f.Id)).Select(f=>f.Id).ToList();
-         foreach (var id in string_filterVal)
+         var requestFilterIds = request.DataComponentRequestDto.FilterValues.Select(f=>f.Id).ToList();
+         var sharedFilterIds = control.FilterValues.Where(f=>requestFilterIds.Contains(f.Id)).Select(f=>f.Id).ToList();
+         foreach (var id in sharedFilterIds)
       {
        var match= request.DataComponentRequestDto.FilterValues.Find(match=>match.Id.Equals(id));
         request.DataComponentRequestDto.FilterValues.Remove(match);
