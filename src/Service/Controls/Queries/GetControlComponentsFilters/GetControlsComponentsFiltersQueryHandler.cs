@@ -22,11 +22,11 @@ public class GetControlComponentsFiltersQueryHandler : IRequestHandler<GetContro
 
         // Each send is awaited in turn, so the filters query starts only after the control query
         // completes. If the control query throws, no filters query is sent.
-        var getControlTask = await _mediator.Send(new GetControlByIdQuery(request.ControlId));
-        var getFiltersTask = await _mediator.Send(new GetControlFiltersQuery(request.ControlId));
+        var controlComponents = await _mediator.Send(new GetControlByIdQuery(request.ControlId));
+        var componentFilters = await _mediator.Send(new GetControlFiltersQuery(request.ControlId));
 
-        controlComponentsFilters.ControlComponents = getControlTask;
-        controlComponentsFilters.ComponentFilters = getFiltersTask;
+        controlComponentsFilters.ControlComponents = controlComponents;
+        controlComponentsFilters.ComponentFilters = componentFilters;
 
         return controlComponentsFilters;
     }
