@@ -50,15 +50,14 @@ namespace Dashboard.Backend.Service.Filters.Queries.GetFiltersByDynamicStreamId
             };
             foreach (var item in filterListModel!)
             {
-                var filterT = item.FilterType;
                 // Each case casts to the subclass that matches FilterType, so a type code that
                 // disagrees with the stored subclass throws InvalidCastException. Every filter is
                 // also assumed to have a DynamicStreamId.
-                switch (filterT)
+                switch (item.FilterType)
                 {
                     case Domain.Models.Enums.FilterTypeEnum.NewText:
                         {
-                            NewTextFilterDto temp = new()
+                            NewTextFilterDto textFilterDto = new()
                             {
                                 Id = item.Id,
                                 SourceFilterId = item.SourceFilterId,
@@ -71,12 +70,12 @@ namespace Dashboard.Backend.Service.Filters.Queries.GetFiltersByDynamicStreamId
                                 ColumnType = ((TextFilter)item).ColumnType,
                                 ColumnName = ((TextFilter)item).ColumnName
                             };
-                            filters.TextFilters.Add(temp);
+                            filters.TextFilters.Add(textFilterDto);
                             break;
                         }
                     case Domain.Models.Enums.FilterTypeEnum.NewDate:
                         {
-                            NewDateFilterDto temp = new()
+                            NewDateFilterDto dateFilterDto = new()
                             {
                                 Id = item.Id,
                                 SourceFilterId = item.SourceFilterId,
@@ -91,12 +90,12 @@ namespace Dashboard.Backend.Service.Filters.Queries.GetFiltersByDynamicStreamId
                                 DateFilterCondition = (DateFilterConditionEnumDto)((DateFilter)item).DateCondition,
                                 DefaultSubtractDays = ((DateFilter)item).DefaultSubtractDays
                             };
-                            filters.DateFilters.Add(temp);
+                            filters.DateFilters.Add(dateFilterDto);
                             break;
                         }
                     case Domain.Models.Enums.FilterTypeEnum.NewMulti:
                         {
-                            NewMultiSelectFilterDto temp = new()
+                            NewMultiSelectFilterDto multiSelectFilterDto = new()
                             {
                                 Id = item.Id,
                                 SourceFilterId = item.SourceFilterId,
@@ -122,16 +121,16 @@ namespace Dashboard.Backend.Service.Filters.Queries.GetFiltersByDynamicStreamId
                                 // column 1 becomes Value, and a null cell becomes "". For example,
                                 // the row {7, null} gives Id "7", Value "". A row with fewer than
                                 // two columns throws. A null result leaves Values null.
-                                var temp2 = await ((IFilterData)item).GetData(dynamicStreamRepository, queryRunnerStrategy);
-                                temp.Values = temp2 != null
-                                    ? ((List<object[]>)temp2).Select(x => new SelectListDto
+                                var data = await ((IFilterData)item).GetData(dynamicStreamRepository, queryRunnerStrategy);
+                                multiSelectFilterDto.Values = data != null
+                                    ? ((List<object[]>)data).Select(x => new SelectListDto
                                     {
                                         Id = (x[0])?.ToString() ?? "",
                                         Value = (x[1])?.ToString() ?? ""
                                     }).ToList()
                                     : null;
                             }
-                            filters.MultiSelectFilters.Add(temp);
+                            filters.MultiSelectFilters.Add(multiSelectFilterDto);
                             break;
                         }
                     // One unrecognised filter type fails the whole query, not just that filter.
