@@ -40,9 +40,9 @@ public class GetTableSuggestionsQueryHandler : IRequestHandler<GetTableSuggestio
 
         var queryRunner = _queryRunnerStrategy.Create(dbRet.DataSourceEnum);
         // The condition 1<>1 matches no rows, so this query yields only column names and types.
-        var qr = "SELECT * FROM " + request.TableName + " WHERE 1<>1";
+        var query = "SELECT * FROM " + request.TableName + " WHERE 1<>1";
 
-        var colRet = await queryRunner.GetColumns(qr, dbRet.ConnectionString);
+        var colRet = await queryRunner.GetColumns(query, dbRet.ConnectionString);
 
         var columnMapped = colRet.Select(x => new TableColumnsDto()
         {
