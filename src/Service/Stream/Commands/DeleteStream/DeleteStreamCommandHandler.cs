@@ -8,11 +8,11 @@ namespace Dashboard.Backend.Service.Stream.Commands.DeleteStream
     /// A false result from DeleteById and any thrown exception both yield IsSuccess false, so
     /// callers never receive an exception from this handler.
     /// </summary>
-    public class DeleteControlCommandHandler : IRequestHandler<DeleteStreamCommand, BooleanDto>
+    public class DeleteStreamCommandHandler : IRequestHandler<DeleteStreamCommand, BooleanDto>
     {
 
         private readonly IDynamicStreamRepository _dynamicStreamRepository;
-        public DeleteControlCommandHandler(
+        public DeleteStreamCommandHandler(
             IDynamicStreamRepository dynamicStreamRepository
             )
         {
