@@ -40,9 +40,9 @@ public class GetTableSuggestionsQueryHandler : IRequestHandler<GetTableSuggestio
 
         var queryRunner = _queryRunnerStrategy.Create(dbRet.DataSourceEnum);
         // The condition 1<>1 matches no rows, so this query yields only column names and types.
-        var qr = "SELECT * FROM " + request.TableName + " WHERE 1<>1";
+        var query = "SELECT * FROM " + request.TableName + " WHERE 1<>1";
 
-        var colRet = await queryRunner.GetColumns(qr, dbRet.ConnectionString);
+        var colRet = await queryRunner.GetColumns(query, dbRet.ConnectionString);
 
         var columnMapped = colRet.Select(x => new TableColumnsDto()
         {
@@ -161,7 +161,7 @@ public class GetTableSuggestionsQueryHandler : IRequestHandler<GetTableSuggestio
         // Labels are in input order, so each index maps back to the same item in Values.
         var categories = kmeans.Compute(data);
 
-        var ret = categories
+        return categories
             .Select((label, index) => new
             {
                 Label = label,
@@ -172,6 +172,5 @@ public class GetTableSuggestionsQueryHandler : IRequestHandler<GetTableSuggestio
             .Select(x => 
                 new List<KeyValuePair<string, double>>(x.Select(y => new KeyValuePair<string, double>(y.KeyValue.Key, y.KeyValue.Value)))
                 );
-        return ret;
     }
 }
