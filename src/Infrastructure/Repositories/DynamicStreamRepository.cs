@@ -73,14 +73,14 @@ public class DynamicStreamRepository(EfDashboardDbContext context) : IDynamicStr
         return DynamicStreams;
     }
 
-    public async Task<DynamicStream?> GetByIdNoTracking(Guid DynamicStreamsId)
+    public async Task<DynamicStream?> GetByIdNoTracking(Guid dynamicStreamId)
     {
         // Loads neither DataSource nor Filters, unlike the tracked lookups.
         var DynamicStreams = await Context.DynamicStreams
             .Include(x => x.Dimensions).ThenInclude(x => x.ChildDrilldownColumns)
             .Include(x => x.Measures)
             .Include(x => x.DateDimensions)
-            .Where(x => x.Id == DynamicStreamsId)
+            .Where(x => x.Id == dynamicStreamId)
             .AsNoTracking()
             .FirstOrDefaultAsync();
 
@@ -132,9 +132,9 @@ public class DynamicStreamRepository(EfDashboardDbContext context) : IDynamicStr
         // keep its own name, but "Sales" conflicts with another live stream's "sales".
         return await Context.DynamicStreams.AnyAsync(x => x.TableName.ToLower() == tableName.ToLower() && x.Id != streamId && !x.IsDeleted);
     }
-    public async Task Insert(DynamicStream DynamicStreams)
+    public async Task Insert(DynamicStream dynamicStream)
     {
-        await Context.DynamicStreams.AddAsync(DynamicStreams);
+        await Context.DynamicStreams.AddAsync(dynamicStream);
         await Context.SaveChangesAsync();
     }
 
@@ -156,10 +156,10 @@ public class DynamicStreamRepository(EfDashboardDbContext context) : IDynamicStr
         return true;
     }
 
-    public async Task<bool> Update(DynamicStream newDynamicStreams)
+    public async Task<bool> Update(DynamicStream newDynamicStream)
     {
         // Marks the passed graph as modified and saves immediately.
-        Context.DynamicStreams.Update(newDynamicStreams);
+        Context.DynamicStreams.Update(newDynamicStream);
 
         await Context.SaveChangesAsync();
 
