@@ -53,43 +53,37 @@ public class DynamicStreamRepository(EfDashboardDbContext context) : IDynamicStr
 
     public async Task<List<DynamicStream?>> GetDynamicStreamsByIds(List<Guid> DynamicStreamsIds)
     {
-        var DynamicStreams = await Context.DynamicStreams.Where(x => DynamicStreamsIds.Contains(x.Id))
+        return await Context.DynamicStreams.Where(x => DynamicStreamsIds.Contains(x.Id))
             .Include(x => x.DataSource)
             .Include(x => x.Filters)
             .Include(x => x.Dimensions).ThenInclude(x => x.ChildDrilldownColumns)
             .Include(x => x.Measures)
             .Include(x => x.DateDimensions)
             .ToListAsync();
-
-        return DynamicStreams;
     }
 
     public async Task<List<DynamicStream>> GetDynamicStreamsByIdsNoInclude(List<Guid> DynamicStreamsIds)
     {
-        var DynamicStreams = await Context.DynamicStreams.Where(x => DynamicStreamsIds.Contains(x.Id))
+        return await Context.DynamicStreams.Where(x => DynamicStreamsIds.Contains(x.Id))
            .IgnoreAutoIncludes()
            .ToListAsync();
-
-        return DynamicStreams;
     }
 
     public async Task<DynamicStream?> GetByIdNoTracking(Guid dynamicStreamId)
     {
         // Loads neither DataSource nor Filters, unlike the tracked lookups.
-        var DynamicStreams = await Context.DynamicStreams
+        return await Context.DynamicStreams
             .Include(x => x.Dimensions).ThenInclude(x => x.ChildDrilldownColumns)
             .Include(x => x.Measures)
             .Include(x => x.DateDimensions)
             .Where(x => x.Id == dynamicStreamId)
             .AsNoTracking()
             .FirstOrDefaultAsync();
-
-        return DynamicStreams;
     }
 
     public async Task<DynamicStream?> GetDynamicStreamsMeasuresAndDimensionsById(Guid id)
     {
-        var stream = await Context.DynamicStreams
+        return await Context.DynamicStreams
             .Include(x => x.DataSource)
             .Include(x => x.Filters)
             .Include(x => x.Dimensions).ThenInclude(x => x.ChildDrilldownColumns)
@@ -97,17 +91,13 @@ public class DynamicStreamRepository(EfDashboardDbContext context) : IDynamicStr
             .Include(x => x.DateDimensions)
             .Where(x => x.Id == id)
             .FirstOrDefaultAsync();
-
-        return stream;
     }
     public async Task<ColumnField?> GetColumnByColumnId(Guid id)
     {
-        var columnField = await Context.ColumnFields
+        return await Context.ColumnFields
             .Where(x => x.Id == id)
             .AsNoTracking()
             .FirstOrDefaultAsync();
-
-        return columnField;
     }
 
     public async Task<bool> Exists(Guid dateModelDynamicStreamsId)
@@ -178,22 +168,18 @@ public class DynamicStreamRepository(EfDashboardDbContext context) : IDynamicStr
     public async Task<DynamicStream> GetStreamsByTableName(string tableName)
     {
         // Exact, case-sensitive match that also considers soft-deleted streams.
-        var DynamicStreams = await Context.DynamicStreams.Where(x => x.TableName == tableName)
+        return await Context.DynamicStreams.Where(x => x.TableName == tableName)
             .Include(x => x.Dimensions).ThenInclude(x => x.ChildDrilldownColumns)
             .Include(x => x.Measures)
             .Include(x => x.DateDimensions)
             .AsNoTracking()
             .FirstOrDefaultAsync();
-
-        return DynamicStreams;
     }
 
     public async Task<List<DynamicStream>> FindBy(System.Linq.Expressions.Expression<Func<DynamicStream, bool>> predicate)
     {
-        var DynamicStreams = await Context.DynamicStreams.Where(predicate)
+        return await Context.DynamicStreams.Where(predicate)
             .ToListAsync();
-
-        return DynamicStreams;
     }
     public async Task<List<DynamicStream>> AllStreamsWithAttributesAndDateDimensionsMinimal()
     {
@@ -213,7 +199,7 @@ public class DynamicStreamRepository(EfDashboardDbContext context) : IDynamicStr
 
     public async Task<DynamicStream?> GetDynamicStreamMeasuresAndDimensionsById(Guid id)
     {
-        var stream = await Context.DynamicStreams
+        return await Context.DynamicStreams
             .Include(x => x.DataSource)
             .Include(x => x.Filters)
             .Include(x => x.Dimensions).ThenInclude(x => x.ChildDrilldownColumns)
@@ -221,7 +207,5 @@ public class DynamicStreamRepository(EfDashboardDbContext context) : IDynamicStr
             .Include(x => x.DateDimensions)
             .Where(x => x.Id == id)
             .FirstOrDefaultAsync();
-
-        return stream;
     }
 }
