@@ -51,8 +51,7 @@ public class ControlRepository : IControlRepository
         if (loadComponents)
             controlQueryable = controlQueryable.Include(x => x.DirectComponents);
 
-        var control = await controlQueryable.FirstOrDefaultAsync();
-        return control;
+        return await controlQueryable.FirstOrDefaultAsync();
     }
 
 
@@ -173,7 +172,7 @@ public class ControlRepository : IControlRepository
 
     public async Task<List<AnalysisComponent?>?> GetAnalysisComponentsByStreamId(Guid requestStreamId)
     {
-        var components = await _context.AnalysisComponents
+        return await _context.AnalysisComponents
             .AsNoTracking()
             .Where(x => x.DynamicStreamId == requestStreamId && !x.IsDeleted)
             .Include(x => x.FirstXAxis)
@@ -181,7 +180,5 @@ public class ControlRepository : IControlRepository
             .Include(x => x.SecondXAxis)
             .Include(x => x.DrillDownControlFilters)
             .ToListAsync();
-
-        return components;
     }
 }
