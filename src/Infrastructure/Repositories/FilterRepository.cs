@@ -44,11 +44,10 @@ public class FilterRepository:IFilterRepository
     /// </summary>
     public Task<List<Filter>> GetFiltersByStreamId(Guid streamId)
     {
-        var filters = Context.Filters.Where(x =>
+        return Context.Filters.Where(x =>
                 x.DynamicStreamId == streamId &&
                 x.FilterReferenceType == FilterReferenceTypeEnum.StreamConfigurationFilter)
             .ToListAsync();
-        return filters;
     }
 
     /// <summary>
@@ -69,28 +68,26 @@ public class FilterRepository:IFilterRepository
     {
         // Results are not tracked and auto-includes are skipped, so only Filter and FilterQuery
         // are loaded, and edits to these objects are not saved by SaveChanges.
-        var componentFilters = await Context.ComponentFilters
+        return await Context.ComponentFilters
             .AsNoTracking()
             .IgnoreAutoIncludes()
             .Where(x => x.ComponentId == componentId)
             .Include(x => x.Filter)
             .Include(x=>x.FilterQuery)
             .ToListAsync();
-        return  componentFilters;
 
     }
     
     public async Task<List<ControlFilter>> GetControlFilters(Guid controlId)
     {
         
-        var controlFilters=await Context.ControlFilters
+        return await Context.ControlFilters
             .AsNoTracking()
             .IgnoreAutoIncludes()
             .Where(x => x.ControlId == controlId)
             .Include(x => x.Filter)
             .Include(x=>x.FilterQuery)
             .ToListAsync();
-        return controlFilters;
     }
     
     /// <summary>
@@ -98,25 +95,23 @@ public class FilterRepository:IFilterRepository
     /// </summary>
     public async Task<ControlFilter> GetControlFilterByComponentAndControlId(Guid filterId,Guid id)
     {
-        var filter = await Context.ControlFilters
+        return await Context.ControlFilters
             .Where(x => x.ControlId == id && x.FilterId==filterId)
             .Include(x => x.Filter)
             .Include(x => x.FilterQuery)
             .ThenInclude(x => x.DataSource)
             .FirstOrDefaultAsync();
-        return filter;
     }
     
     public async Task<List<ControlFilter>> GetControlFiltersByControlId(List<Guid> filterIds,Guid id)
     {
         // An empty filterIds list matches no rows and gives an empty list.
-        var filters = await Context.ControlFilters
+        return await Context.ControlFilters
             .Where(x => x.ControlId == id &&  filterIds.Contains(x.FilterId))
             .Include(x => x.Filter)
             .Include(x => x.FilterQuery)
             .ThenInclude(x => x.DataSource)
             .ToListAsync();
-        return filters;
     }
 
     public async Task<List<Filter>>GetFilterByIds(List<Guid>filterIds,bool loadDynamicStream=false)
