@@ -101,8 +101,7 @@ public class OracleQueryRunner : IQueryRunner
 
                 if (i == queriesCount - 1)
                 {
-                    var model = dt.AsEnumerable().Select(x => x.ItemArray).ToList();
-                    queryRunnerDto.Data = model.ToList();
+                    queryRunnerDto.Data = dt.AsEnumerable().Select(x => x.ItemArray).ToList();
                     queryRunnerDto.Headers = dt.Columns.Cast<DataColumn>().Select(x => x.ColumnName).ToList();
                     queryRunnerDto.HeadersDisplayName = queryRunnerDto.Headers
                         .Select(h => h.Replace("UNITVALUEKEYWORD", unitValue)).ToList();
@@ -227,8 +226,7 @@ public class OracleQueryRunner : IQueryRunner
         {
             while (reader.Read())
             {
-                var obj = MapToObject<T>(reader);
-                model.Add(obj);
+                model.Add(MapToObject<T>(reader));
             }
         }
 
@@ -463,9 +461,7 @@ public class OracleQueryRunner : IQueryRunner
         }
 
         // An empty value list yields just "()", so callers must pass at least one value.
-        string Statement = $"({string.Join(" OR ", sqlStatements)})";
-
-        return Statement;
+        return $"({string.Join(" OR ", sqlStatements)})";
     }
 
     private static string FormatNumericLiteral(string value)

@@ -112,9 +112,7 @@ namespace Dashboard.Backend.Infrastructure.QueryRunners
                         // Last query is actual data .. rest are table counts
                         if (i == (queriesCount - 1))
                         {
-                            var modeldt = dt.AsEnumerable().Select(x => x.ItemArray).ToList();
-
-                            queryRunnerDto.Data = modeldt.ToList();
+                            queryRunnerDto.Data = dt.AsEnumerable().Select(x => x.ItemArray).ToList();
                             queryRunnerDto.Headers = dt.Columns.Cast<DataColumn>().Select(x => x.ColumnName).ToList();
                             queryRunnerDto.HeadersDisplayName = queryRunnerDto.Headers.Select(h => h.Replace("UNITVALUEKEYWORD", unitValue)).ToList();
                         }
