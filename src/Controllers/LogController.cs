@@ -37,9 +37,7 @@ namespace Dashboard.Backend.Controllers
 
             try
             {
-                var result = await _logManager.GetLogsAsync();
-
-                return result;
+                return await _logManager.GetLogsAsync();
             }
             catch (Exception e)
             {
@@ -65,9 +63,7 @@ namespace Dashboard.Backend.Controllers
 
             try
             {
-                var result = await _logManager.GetLogsWithFilter(page, type, date, dateEnd, itemCount, pageid, pcomid);
-
-                return result;
+                return await _logManager.GetLogsWithFilter(page, type, date, dateEnd, itemCount, pageid, pcomid);
             }
             catch (Exception e)
             {
@@ -87,9 +83,7 @@ namespace Dashboard.Backend.Controllers
             try
             {
                 // An id missing from the query binds to 0 and is still passed to the manager.
-                var result = await _logManager.GetByIdAsync(id);
-
-                return result;
+                return await _logManager.GetByIdAsync(id);
             }
             catch (Exception e)
             {
