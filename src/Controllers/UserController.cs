@@ -110,8 +110,7 @@ public class UserController : ControllerBase
                 return res;
             }
 
-            var actionResult = await _userManager.GetUserByIdAsync(id, userRes.data);
-            return actionResult;
+            return await _userManager.GetUserByIdAsync(id, userRes.data);
         }
         catch (Exception ex)
         {
@@ -138,8 +137,7 @@ public class UserController : ControllerBase
                 res.message = "Kullanıcı bulunamadı";
                 return res;
             }
-            var actionResult = await _userManager.DeleteUserAsync(userId, userRes.data, Request);
-            return actionResult;
+            return await _userManager.DeleteUserAsync(userId, userRes.data, Request);
         }
         catch (Exception ex)
         {
@@ -166,8 +164,7 @@ public class UserController : ControllerBase
                 res.message = "Kullanıcı bulunamadı";
                 return res;
             }
-            var actionResult = await _userManager.EditUserAsync(userDto, userRes.data, Request);
-            return actionResult;
+            return await _userManager.EditUserAsync(userDto, userRes.data, Request);
         }
         catch (Exception ex)
         {
@@ -194,8 +191,7 @@ public class UserController : ControllerBase
                 res.message = "Kullanıcı bulunamadı";
                 return res;
             }
-            var actionResult = await _userManager.AddUserAsync(request, userRes.data, Request);
-            return actionResult;
+            return await _userManager.AddUserAsync(request, userRes.data, Request);
         }
         catch (Exception ex)
         {
