@@ -417,8 +417,7 @@ namespace Dashboard.Backend.Controllers
                             bool shouldSkip = ShouldSkipFile(key, values, onlyContainsFile);
                             if (!shouldSkip)
                             {
-                                string v = i < values.Count ? values[i] : string.Empty;
-                                formDto.Data.Add(new FormDataItem { name = key, value = v });
+                                formDto.Data.Add(new FormDataItem { name = key, value = i < values.Count ? values[i] : string.Empty });
                             }
                         }
 
@@ -520,8 +519,7 @@ namespace Dashboard.Backend.Controllers
 
                             data.NotContainsFileCount = data.TotalCount - data.ContainsFileCount;
 
-                            string v = i < values.Count ? values[i] : string.Empty;
-                            formDto.Data.Add(new FormDataItem { name = key, value = v });
+                            formDto.Data.Add(new FormDataItem { name = key, value = i < values.Count ? values[i] : string.Empty });
                         }
 
                         formDto.Data.Add(new FormDataItem { name = "KAYIT TARİHİ", value = item.FRM_Date.ToShortDateString() });
@@ -701,8 +699,7 @@ namespace Dashboard.Backend.Controllers
                     // Only the first value of a repeated field is exported, unlike List which
                     // emits one row per repeated value. A missing field produces an empty cell
                     // because the null value concatenates to ";".
-                    string v = CsvField(item.FormDatas.FirstOrDefault(t => t.FDT_Name.ToUpper() == data)?.FDT_Value) + ";";
-                    builder.Append(v);
+                    builder.Append(CsvField(item.FormDatas.FirstOrDefault(t => t.FDT_Name.ToUpper() == data)?.FDT_Value) + ";");
                 }
                 builder.Append(item.FRM_Date.ToShortDateString() + ";");
                 builder.Append("\n");
