@@ -282,10 +282,10 @@ namespace Dashboard.Backend.Controllers
                 {
                     // Pre-production requests are answered entirely from the production service
                     // with isPreprod forced to false, so the remote call does not redirect again.
-                    var hasData = _prodService.HttpGetClient($"/form/list?typeId={typeId}&isPreprod=false&startDate={startDate}&endDate={endDate}&", "", "", "");
-                    if (!string.IsNullOrEmpty(hasData))
+                    var responseJson = _prodService.HttpGetClient($"/form/list?typeId={typeId}&isPreprod=false&startDate={startDate}&endDate={endDate}&", "", "", "");
+                    if (!string.IsNullOrEmpty(responseJson))
                     {
-                        data = JsonSerializer.Deserialize<FormResponseDto<FormDataDto>>(hasData, new JsonSerializerOptions(JsonSerializerDefaults.Web));
+                        data = JsonSerializer.Deserialize<FormResponseDto<FormDataDto>>(responseJson, new JsonSerializerOptions(JsonSerializerDefaults.Web));
                         response.success = true;
                         response.data = data;
                         return response;
