@@ -275,8 +275,7 @@ namespace Dashboard.Backend.Controllers
         [Authorize]
         public async Task<GenericResponse<SyncResult<object>>> Approve(ApproveInput input)
 		{
-            GenericResponse<SyncResult<object>> response = await ApproveAsync(input);
-            return response;
+            return await ApproveAsync(input);
         }
         private async Task<GenericResponse<SyncResult<object>>> ApproveAsync(ApproveInput input)
         {
