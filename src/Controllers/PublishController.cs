@@ -887,8 +887,8 @@ namespace Dashboard.Backend.Controllers
 
             if (menu.parentID is not null)
             {
-                var m = _menuService.GetById(menu.parentID.Value);
-                if (m.Data is null)
+                var parentMenu = _menuService.GetById(menu.parentID.Value);
+                if (parentMenu.Data is null)
                 {
                     result.status = false;
                     result.error = Messages.PublishNotConfirmedParent;
@@ -1152,8 +1152,8 @@ namespace Dashboard.Backend.Controllers
                 {
                     if (!file.isPublishPackage)  _logService.AddLog("30", "SIBLINGS1", "SIBLINGS1", null, true, LogType.File, userIp, null, file);
                     string _altercom = "";
-					var zday = _fileTypeService.GetById(file.typeModel.id).Data;
-                    if (zday is null)
+					var fileType = _fileTypeService.GetById(file.typeModel.id).Data;
+                    if (fileType is null)
                     {
 						_altercom += $"SET IDENTITY_INSERT [dbo].[FLT_FILETYPE] ON;"
 								+ $"INSERT INTO [dbo].[FLT_FILETYPE] ([FLT_ID], [FLT_Name]) VALUES ({file.typeModel.id}, N'{file.typeModel.name?.Replace("'", "''")}');"
@@ -1454,8 +1454,8 @@ namespace Dashboard.Backend.Controllers
 
 			if (model.parentId != null)
 			{
-				var z = await _publishService.GetPageByIdAsync((int)model.parentId);
-				if (z.Data is null)
+				var parentPage = await _publishService.GetPageByIdAsync((int)model.parentId);
+				if (parentPage.Data is null)
 				{
 					result.error = "Üst sayfası onaylanmayan bir sayfa yayına alınamaz, önce üst sayfasını onaylayınız!";
 					return result;
@@ -1605,8 +1605,8 @@ namespace Dashboard.Backend.Controllers
 
 							if (!string.IsNullOrEmpty(serverResp))
 							{
-								var defres = JsonConvert.DeserializeObject<SyncResult<object>>(serverResp);
-								result.error += defres.error;
+								var siblingResult = JsonConvert.DeserializeObject<SyncResult<object>>(serverResp);
+								result.error += siblingResult.error;
 							}
 						}
 					}
@@ -1629,8 +1629,8 @@ namespace Dashboard.Backend.Controllers
 		[NonAction]
 		private void PcomAdd(PcomModel pcom, StringBuilder _inserts,List<int> AddedNewComIds, StringBuilder insertNewComp)
 		{
-			var emptyP = _componentService.IsExist(pcom.componentId);
-			if(!emptyP.Success && !AddedNewComIds.Contains(pcom.componentId))
+			var componentExists = _componentService.IsExist(pcom.componentId);
+			if(!componentExists.Success && !AddedNewComIds.Contains(pcom.componentId))
 			{
 				AddedNewComIds.Add(pcom.componentId);
 				insertNewComp.Append(ComponentModel.AddComponentQuery(pcom.componentModel));
@@ -1787,8 +1787,8 @@ namespace Dashboard.Backend.Controllers
 		[NonAction]
 		private void ContainerAdd(PContainerModel container,List<int> AddedNewContIds, StringBuilder insertNewCont)
 		{
-			var emptyC = _containerService.GetById(container.Id);
-			if (emptyC == null || emptyC.Data == null)
+			var existingContainer = _containerService.GetById(container.Id);
+			if (existingContainer == null || existingContainer.Data == null)
 			{
 				AddedNewContIds.Add(container.Id);
                 insertNewCont.Append(PContainerModel.InsertScriptFromContainerModel(container, _baseConfig));
