@@ -331,18 +331,18 @@ namespace Dashboard.Backend.Controllers
                     {
                         //Sayfa için bir önceki paket bilgisini al
                         ServiceResult<Package> lastApprovedPack = await _publishService.GetLastApprovedPackageByPageIdAsync(pack.PACK_PageID.GetValueOrDefault());
-						Package pack2;
+						Package restorePack;
                         if (lastApprovedPack.Data is null)
                         {
-                            PageModel page1 = JsonConvert.DeserializeObject<PageModel>(pack.PACK_Object);
-                            page1.status = 0;
+                            PageModel passivePage = JsonConvert.DeserializeObject<PageModel>(pack.PACK_Object);
+                            passivePage.status = 0;
 
-                            pack2 = new Package(pack);
-                            pack2.PACK_Object = JsonConvert.SerializeObject(page1);
+                            restorePack = new Package(pack);
+                            restorePack.PACK_Object = JsonConvert.SerializeObject(passivePage);
                         }
-                        else pack2 = lastApprovedPack.Data;
+                        else restorePack = lastApprovedPack.Data;
 
-                        PageModel page = JsonConvert.DeserializeObject<PageModel>(pack2.PACK_Object);
+                        PageModel page = JsonConvert.DeserializeObject<PageModel>(restorePack.PACK_Object);
                         string serverResp = HttpPostClient(nextServer + "/publish/syncpage", page, publishusername, publishpassword);
                         if (!string.IsNullOrEmpty(serverResp))
                             result = JsonConvert.DeserializeObject<SyncResult<object>>(serverResp);
@@ -361,18 +361,18 @@ namespace Dashboard.Backend.Controllers
 					{
 						//Menü için bir önceki paket bilgisini al
 						ServiceResult<Package> lastApprovedPack = await _publishService.GetLastApprovedPackageByMenuIdAsync(pack.PACK_MenuID.GetValueOrDefault());
-						Package pack2;
+						Package restorePack;
 						if (lastApprovedPack.Data is null)
 						{
-							MenuModel menu1 = JsonConvert.DeserializeObject<MenuModel>(pack.PACK_Object);
-							menu1.status = 0;
+							MenuModel passiveMenu = JsonConvert.DeserializeObject<MenuModel>(pack.PACK_Object);
+							passiveMenu.status = 0;
 
-							pack2 = new Package(pack);
-							pack2.PACK_Object = JsonConvert.SerializeObject(menu1);
+							restorePack = new Package(pack);
+							restorePack.PACK_Object = JsonConvert.SerializeObject(passiveMenu);
 						}
-						else pack2 = lastApprovedPack.Data;
+						else restorePack = lastApprovedPack.Data;
 
-						MenuModel menu = JsonConvert.DeserializeObject<MenuModel>(pack2.PACK_Object);
+						MenuModel menu = JsonConvert.DeserializeObject<MenuModel>(restorePack.PACK_Object);
 						string serverResp = HttpPostClient(nextServer + "/publish/syncMenu", menu, publishusername, publishpassword);
 						if (!string.IsNullOrEmpty(serverResp))
 							result = JsonConvert.DeserializeObject<SyncResult<object>>(serverResp);
@@ -381,18 +381,18 @@ namespace Dashboard.Backend.Controllers
 					{
 						//Dosya için bir önceki paket bilgisini al
 						ServiceResult<Package> lastApprovedPack = await _publishService.GetLastApprovedPackageByFileIdAsync(pack.PACK_FileID.GetValueOrDefault());
-						Package pack2;
+						Package restorePack;
 						if (lastApprovedPack.Data is null)
 						{
-							FileModel file1 = JsonConvert.DeserializeObject<FileModel>(pack.PACK_Object);
-							file1.status = 0;
+							FileModel passiveFile = JsonConvert.DeserializeObject<FileModel>(pack.PACK_Object);
+							passiveFile.status = 0;
 
-							pack2 = new Package(pack);
-							pack2.PACK_Object = JsonConvert.SerializeObject(file1);
+							restorePack = new Package(pack);
+							restorePack.PACK_Object = JsonConvert.SerializeObject(passiveFile);
 						}
-						else pack2 = lastApprovedPack.Data;
+						else restorePack = lastApprovedPack.Data;
 
-						FileModel file = JsonConvert.DeserializeObject<FileModel>(pack2.PACK_Object);
+						FileModel file = JsonConvert.DeserializeObject<FileModel>(restorePack.PACK_Object);
 						string serverResp = HttpPostClient(nextServer + "/publish/syncfile", file, publishusername, publishpassword);
 						if (!string.IsNullOrEmpty(serverResp))
 							result = JsonConvert.DeserializeObject<SyncResult<object>>(serverResp);
@@ -401,18 +401,18 @@ namespace Dashboard.Backend.Controllers
 					{
 						//Ayar için bir önceki paket bilgisini al
 						ServiceResult<Package> lastApprovedPack = await _publishService.GetLastApprovedPackageBySettingIdAsync(pack.PACK_SettingID.GetValueOrDefault());
-						Package pack2;
+						Package restorePack;
 						if (lastApprovedPack.Data is null)
 						{
-							SettingModel setting1 = JsonConvert.DeserializeObject<SettingModel>(pack.PACK_Object);
-							setting1.status = 0;
+							SettingModel passiveSetting = JsonConvert.DeserializeObject<SettingModel>(pack.PACK_Object);
+							passiveSetting.status = 0;
 
-							pack2 = new Package(pack);
-							pack2.PACK_Object = JsonConvert.SerializeObject(setting1);
+							restorePack = new Package(pack);
+							restorePack.PACK_Object = JsonConvert.SerializeObject(passiveSetting);
 						}
-						else pack2 = lastApprovedPack.Data;
+						else restorePack = lastApprovedPack.Data;
 
-						SettingModel setting = JsonConvert.DeserializeObject<SettingModel>(pack2.PACK_Object);
+						SettingModel setting = JsonConvert.DeserializeObject<SettingModel>(restorePack.PACK_Object);
 						string serverResp = HttpPostClient(nextServer + "/publish/syncsetting", setting, publishusername, publishpassword);
 						if (!string.IsNullOrEmpty(serverResp))
 							result = JsonConvert.DeserializeObject<SyncResult<object>>(serverResp);
@@ -421,18 +421,18 @@ namespace Dashboard.Backend.Controllers
 					{
 						//Bileşen için bir önceki paket bilgisini al
 						ServiceResult<Package> lastApprovedPack = await _publishService.GetLastApprovedPackageByPcomIdAsync(pack.PACK_PcomID.GetValueOrDefault());
-						Package pack2;
+						Package restorePack;
 						if (lastApprovedPack.Data is null)
 						{
-							PcomModel pcom1 = JsonConvert.DeserializeObject<PcomModel>(pack.PACK_Object);
-							pcom1.status = 0;
+							PcomModel passivePcom = JsonConvert.DeserializeObject<PcomModel>(pack.PACK_Object);
+							passivePcom.status = 0;
 
-							pack2 = new Package(pack);
-							pack2.PACK_Object = JsonConvert.SerializeObject(pcom1);
+							restorePack = new Package(pack);
+							restorePack.PACK_Object = JsonConvert.SerializeObject(passivePcom);
 						}
-						else pack2 = lastApprovedPack.Data;
+						else restorePack = lastApprovedPack.Data;
 
-						PcomModel pcom = JsonConvert.DeserializeObject<PcomModel>(pack2.PACK_Object);
+						PcomModel pcom = JsonConvert.DeserializeObject<PcomModel>(restorePack.PACK_Object);
 						string serverResp = HttpPostClient(nextServer + "/publish/syncpcom", pcom, publishusername, publishpassword);
 						if (!string.IsNullOrEmpty(serverResp))
 							result = JsonConvert.DeserializeObject<SyncResult<object>>(serverResp);
