@@ -1013,18 +1013,18 @@ namespace Dashboard.Backend.Controllers
             var setting = _settingService.GetById(id).Result.Data;
             if (setting != null)
             {
-                SettingModel s = new SettingModel(setting);
+                SettingModel settingModel = new SettingModel(setting);
                 string nextServer = _baseConfig.NextServer;
                 if (!string.IsNullOrEmpty(nextServer))
                 {
                     string url = "";
                     if(nextServer.EndsWith("/")) url = nextServer + "publish/syncsetting";
                     else url = nextServer + "/publish/syncsetting";
-                    string serverResp = HttpPostClient(url, s, credentails);
+                    string serverResp = HttpPostClient(url, settingModel, credentails);
                     if (!string.IsNullOrEmpty(serverResp))
                     {
                         string userIp = _httpContextAccessor.HttpContext?.Connection.RemoteIpAddress?.ToString();
-                        _logService.AddLog(user.USR_ID.ToString(), "SET_SETTING", "PUBLISH", null, false, LogType.Setting, userIp, null, s);
+                        _logService.AddLog(user.USR_ID.ToString(), "SET_SETTING", "PUBLISH", null, false, LogType.Setting, userIp, null, settingModel);
                         result = JsonConvert.DeserializeObject<SyncResult<object>>(serverResp);
                     }
                 }
@@ -1049,10 +1049,10 @@ namespace Dashboard.Backend.Controllers
                 if (setting is not null)
                 {
                     string lastScript = "";
-					var s = await _settingService.GetById(setting.id);
-                    if (s.Success && s is not null)
+					var existingSetting = await _settingService.GetById(setting.id);
+                    if (existingSetting.Success && existingSetting is not null)
                     {
-						string _deleteComed = SettingModel.DeleteScriptFromSET_SETTING(s.Data.SET_ID);
+						string _deleteComed = SettingModel.DeleteScriptFromSET_SETTING(existingSetting.Data.SET_ID);
                         if (!string.IsNullOrEmpty(_deleteComed))
                         {
 							await _publishService.CommandAsync(_deleteComed);
@@ -1103,18 +1103,18 @@ namespace Dashboard.Backend.Controllers
             var file = _fileService.GetById(id).Data;
             if (file is not null)
             {
-                FileModel f = new FileModel(file);
+                FileModel fileModel = new FileModel(file);
                 string nextServer = _baseConfig.NextServer;
                 if (!string.IsNullOrEmpty(nextServer))
                 {
 					string url = "";
 					if (nextServer.EndsWith("/")) url = nextServer + "publish/syncfile";
 					else url = nextServer + "/publish/syncfile";
-					string serverResp = HttpPostClient(url, f, credentails);
+					string serverResp = HttpPostClient(url, fileModel, credentails);
                     if (!string.IsNullOrEmpty(serverResp))
                     {
                         string userIp = _httpContextAccessor.HttpContext?.Connection.RemoteIpAddress?.ToString();
-                        _logService.AddLog(user.USR_ID.ToString(), "FL_FILE", "PUBLISH", null, true, LogType.File, userIp, null, f);
+                        _logService.AddLog(user.USR_ID.ToString(), "FL_FILE", "PUBLISH", null, true, LogType.File, userIp, null, fileModel);
                         result = JsonConvert.DeserializeObject<SyncResult<object>>(serverResp);
                     }
                 }
