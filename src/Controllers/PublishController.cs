@@ -1826,9 +1826,9 @@ namespace Dashboard.Backend.Controllers
 			var publishResults = new Dictionary<string, SyncResult<object>>();
 			if (userCheck)
 			{
-				var credentails1 = Request.Headers[HeaderNames.Authorization].ToString().Replace("Bearer ", "");
+				var credentails = Request.Headers[HeaderNames.Authorization].ToString().Replace("Bearer ", "");
 				var handler = new System.IdentityModel.Tokens.Jwt.JwtSecurityTokenHandler();
-				var jwtSecurityToken = handler.ReadJwtToken(credentails1);
+				var jwtSecurityToken = handler.ReadJwtToken(credentails);
 				var mail = jwtSecurityToken.Claims.First(claim => claim.Type == "email").Value;
 
 				User user = _userService.GetByMail(mail);
@@ -1865,10 +1865,10 @@ namespace Dashboard.Backend.Controllers
 		{
 			SyncResult<object> result = new SyncResult<object>();
 			result.status = false;
-			var credentails1 = Request.Headers[HeaderNames.Authorization].ToString().Replace("Bearer ", "");
+			var credentails = Request.Headers[HeaderNames.Authorization].ToString().Replace("Bearer ", "");
 
 			var handler = new System.IdentityModel.Tokens.Jwt.JwtSecurityTokenHandler();
-			var jwtSecurityToken = handler.ReadJwtToken(credentails1);
+			var jwtSecurityToken = handler.ReadJwtToken(credentails);
 			var mail = jwtSecurityToken.Claims.First(claim => claim.Type == "email").Value;
 
 			User user = _userService.GetByMail(mail);
@@ -1884,7 +1884,7 @@ namespace Dashboard.Backend.Controllers
 				string url = "";
 				if (nextServer.EndsWith("/")) url = $"{nextServer}publish/syncallpage?id={id}&userCheck=false&note=";
 				else url = $"{nextServer}/publish/syncallpage?id={id}&userCheck=false&note=";
-				string serverResp = HttpGetClient(url, credentails1);
+				string serverResp = HttpGetClient(url, credentails);
 
 				if (!string.IsNullOrEmpty(serverResp))
 				{
@@ -1985,12 +1985,12 @@ namespace Dashboard.Backend.Controllers
 
                 smtp.EnableSsl = (smtpSsl.SET_Value == "1" || smtpSsl.SET_Value == "true");
 
-                System.Net.NetworkCredential basicCredential1 = new
+                System.Net.NetworkCredential basicCredential = new
                 System.Net.NetworkCredential(smtpUserName.SET_Value, smtpPassword.SET_Value);
 
                 smtp.DeliveryMethod = SmtpDeliveryMethod.Network;
                 smtp.UseDefaultCredentials = false;
-                smtp.Credentials = basicCredential1;
+                smtp.Credentials = basicCredential;
 
                 smtp.Send(mailMessage);
             }
@@ -2052,8 +2052,8 @@ namespace Dashboard.Backend.Controllers
                     client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", userToken);
                     client.BaseAddress = new Uri(serviceUrl);
                     string jsonRequest = JsonConvert.SerializeObject(request);
-                    var content2 = new StringContent(jsonRequest, System.Text.Encoding.UTF8, "application/json");
-                    HttpResponseMessage response = client.PostAsync(serviceUrl, content2).Result;
+                    var requestContent = new StringContent(jsonRequest, System.Text.Encoding.UTF8, "application/json");
+                    HttpResponseMessage response = client.PostAsync(serviceUrl, requestContent).Result;
                     sonuc = response.Content.ReadAsStringAsync().Result;
                 }
             }
@@ -2064,15 +2064,15 @@ namespace Dashboard.Backend.Controllers
         private string HttpGetClient(string serviceUrl, string userToken, string username = "", string password = "")
         {
             string sonuc = string.Empty;
-            string basicAuthHeader1 = "";
+            string basicAuthHeader = "";
 
             using (var client = _clientFactory.CreateClient("HttpClientWithSSLUntrusted"))
             {
                 if (!string.IsNullOrEmpty(username) && !string.IsNullOrEmpty(password))
                 {
-                    var byteArray1 = Encoding.ASCII.GetBytes(username + ":" + password);
-                    basicAuthHeader1 = Convert.ToBase64String(byteArray1);
-                    client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", basicAuthHeader1);
+                    var byteArray = Encoding.ASCII.GetBytes(username + ":" + password);
+                    basicAuthHeader = Convert.ToBase64String(byteArray);
+                    client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", basicAuthHeader);
                 }
                 if (!string.IsNullOrWhiteSpace(userToken))
                 {
