@@ -275,8 +275,7 @@ namespace Dashboard.Backend.Controllers
         [Authorize]
         public async Task<GenericResponse<SyncResult<object>>> Approve(ApproveInput input)
 		{
-            GenericResponse<SyncResult<object>> response = await ApproveAsync(input);
-            return response;
+            return await ApproveAsync(input);
         }
         private async Task<GenericResponse<SyncResult<object>>> ApproveAsync(ApproveInput input)
         {
@@ -332,18 +331,18 @@ namespace Dashboard.Backend.Controllers
                     {
                         //Sayfa için bir önceki paket bilgisini al
                         ServiceResult<Package> lastApprovedPack = await _publishService.GetLastApprovedPackageByPageIdAsync(pack.PACK_PageID.GetValueOrDefault());
-						Package pack2;
+						Package restorePack;
                         if (lastApprovedPack.Data is null)
                         {
-                            PageModel page1 = JsonConvert.DeserializeObject<PageModel>(pack.PACK_Object);
-                            page1.status = 0;
+                            PageModel passivePage = JsonConvert.DeserializeObject<PageModel>(pack.PACK_Object);
+                            passivePage.status = 0;
 
-                            pack2 = new Package(pack);
-                            pack2.PACK_Object = JsonConvert.SerializeObject(page1);
+                            restorePack = new Package(pack);
+                            restorePack.PACK_Object = JsonConvert.SerializeObject(passivePage);
                         }
-                        else pack2 = lastApprovedPack.Data;
+                        else restorePack = lastApprovedPack.Data;
 
-                        PageModel page = JsonConvert.DeserializeObject<PageModel>(pack2.PACK_Object);
+                        PageModel page = JsonConvert.DeserializeObject<PageModel>(restorePack.PACK_Object);
                         string serverResp = HttpPostClient(nextServer + "/publish/syncpage", page, publishusername, publishpassword);
                         if (!string.IsNullOrEmpty(serverResp))
                             result = JsonConvert.DeserializeObject<SyncResult<object>>(serverResp);
@@ -362,18 +361,18 @@ namespace Dashboard.Backend.Controllers
 					{
 						//Menü için bir önceki paket bilgisini al
 						ServiceResult<Package> lastApprovedPack = await _publishService.GetLastApprovedPackageByMenuIdAsync(pack.PACK_MenuID.GetValueOrDefault());
-						Package pack2;
+						Package restorePack;
 						if (lastApprovedPack.Data is null)
 						{
-							MenuModel menu1 = JsonConvert.DeserializeObject<MenuModel>(pack.PACK_Object);
-							menu1.status = 0;
+							MenuModel passiveMenu = JsonConvert.DeserializeObject<MenuModel>(pack.PACK_Object);
+							passiveMenu.status = 0;
 
-							pack2 = new Package(pack);
-							pack2.PACK_Object = JsonConvert.SerializeObject(menu1);
+							restorePack = new Package(pack);
+							restorePack.PACK_Object = JsonConvert.SerializeObject(passiveMenu);
 						}
-						else pack2 = lastApprovedPack.Data;
+						else restorePack = lastApprovedPack.Data;
 
-						MenuModel menu = JsonConvert.DeserializeObject<MenuModel>(pack2.PACK_Object);
+						MenuModel menu = JsonConvert.DeserializeObject<MenuModel>(restorePack.PACK_Object);
 						string serverResp = HttpPostClient(nextServer + "/publish/syncMenu", menu, publishusername, publishpassword);
 						if (!string.IsNullOrEmpty(serverResp))
 							result = JsonConvert.DeserializeObject<SyncResult<object>>(serverResp);
@@ -382,18 +381,18 @@ namespace Dashboard.Backend.Controllers
 					{
 						//Dosya için bir önceki paket bilgisini al
 						ServiceResult<Package> lastApprovedPack = await _publishService.GetLastApprovedPackageByFileIdAsync(pack.PACK_FileID.GetValueOrDefault());
-						Package pack2;
+						Package restorePack;
 						if (lastApprovedPack.Data is null)
 						{
-							FileModel file1 = JsonConvert.DeserializeObject<FileModel>(pack.PACK_Object);
-							file1.status = 0;
+							FileModel passiveFile = JsonConvert.DeserializeObject<FileModel>(pack.PACK_Object);
+							passiveFile.status = 0;
 
-							pack2 = new Package(pack);
-							pack2.PACK_Object = JsonConvert.SerializeObject(file1);
+							restorePack = new Package(pack);
+							restorePack.PACK_Object = JsonConvert.SerializeObject(passiveFile);
 						}
-						else pack2 = lastApprovedPack.Data;
+						else restorePack = lastApprovedPack.Data;
 
-						FileModel file = JsonConvert.DeserializeObject<FileModel>(pack2.PACK_Object);
+						FileModel file = JsonConvert.DeserializeObject<FileModel>(restorePack.PACK_Object);
 						string serverResp = HttpPostClient(nextServer + "/publish/syncfile", file, publishusername, publishpassword);
 						if (!string.IsNullOrEmpty(serverResp))
 							result = JsonConvert.DeserializeObject<SyncResult<object>>(serverResp);
@@ -402,18 +401,18 @@ namespace Dashboard.Backend.Controllers
 					{
 						//Ayar için bir önceki paket bilgisini al
 						ServiceResult<Package> lastApprovedPack = await _publishService.GetLastApprovedPackageBySettingIdAsync(pack.PACK_SettingID.GetValueOrDefault());
-						Package pack2;
+						Package restorePack;
 						if (lastApprovedPack.Data is null)
 						{
-							SettingModel setting1 = JsonConvert.DeserializeObject<SettingModel>(pack.PACK_Object);
-							setting1.status = 0;
+							SettingModel passiveSetting = JsonConvert.DeserializeObject<SettingModel>(pack.PACK_Object);
+							passiveSetting.status = 0;
 
-							pack2 = new Package(pack);
-							pack2.PACK_Object = JsonConvert.SerializeObject(setting1);
+							restorePack = new Package(pack);
+							restorePack.PACK_Object = JsonConvert.SerializeObject(passiveSetting);
 						}
-						else pack2 = lastApprovedPack.Data;
+						else restorePack = lastApprovedPack.Data;
 
-						SettingModel setting = JsonConvert.DeserializeObject<SettingModel>(pack2.PACK_Object);
+						SettingModel setting = JsonConvert.DeserializeObject<SettingModel>(restorePack.PACK_Object);
 						string serverResp = HttpPostClient(nextServer + "/publish/syncsetting", setting, publishusername, publishpassword);
 						if (!string.IsNullOrEmpty(serverResp))
 							result = JsonConvert.DeserializeObject<SyncResult<object>>(serverResp);
@@ -422,18 +421,18 @@ namespace Dashboard.Backend.Controllers
 					{
 						//Bileşen için bir önceki paket bilgisini al
 						ServiceResult<Package> lastApprovedPack = await _publishService.GetLastApprovedPackageByPcomIdAsync(pack.PACK_PcomID.GetValueOrDefault());
-						Package pack2;
+						Package restorePack;
 						if (lastApprovedPack.Data is null)
 						{
-							PcomModel pcom1 = JsonConvert.DeserializeObject<PcomModel>(pack.PACK_Object);
-							pcom1.status = 0;
+							PcomModel passivePcom = JsonConvert.DeserializeObject<PcomModel>(pack.PACK_Object);
+							passivePcom.status = 0;
 
-							pack2 = new Package(pack);
-							pack2.PACK_Object = JsonConvert.SerializeObject(pcom1);
+							restorePack = new Package(pack);
+							restorePack.PACK_Object = JsonConvert.SerializeObject(passivePcom);
 						}
-						else pack2 = lastApprovedPack.Data;
+						else restorePack = lastApprovedPack.Data;
 
-						PcomModel pcom = JsonConvert.DeserializeObject<PcomModel>(pack2.PACK_Object);
+						PcomModel pcom = JsonConvert.DeserializeObject<PcomModel>(restorePack.PACK_Object);
 						string serverResp = HttpPostClient(nextServer + "/publish/syncpcom", pcom, publishusername, publishpassword);
 						if (!string.IsNullOrEmpty(serverResp))
 							result = JsonConvert.DeserializeObject<SyncResult<object>>(serverResp);
@@ -888,8 +887,8 @@ namespace Dashboard.Backend.Controllers
 
             if (menu.parentID is not null)
             {
-                var m = _menuService.GetById(menu.parentID.Value);
-                if (m.Data is null)
+                var parentMenu = _menuService.GetById(menu.parentID.Value);
+                if (parentMenu.Data is null)
                 {
                     result.status = false;
                     result.error = Messages.PublishNotConfirmedParent;
@@ -1014,18 +1013,18 @@ namespace Dashboard.Backend.Controllers
             var setting = _settingService.GetById(id).Result.Data;
             if (setting != null)
             {
-                SettingModel s = new SettingModel(setting);
+                SettingModel settingModel = new SettingModel(setting);
                 string nextServer = _baseConfig.NextServer;
                 if (!string.IsNullOrEmpty(nextServer))
                 {
                     string url = "";
                     if(nextServer.EndsWith("/")) url = nextServer + "publish/syncsetting";
                     else url = nextServer + "/publish/syncsetting";
-                    string serverResp = HttpPostClient(url, s, credentails);
+                    string serverResp = HttpPostClient(url, settingModel, credentails);
                     if (!string.IsNullOrEmpty(serverResp))
                     {
                         string userIp = _httpContextAccessor.HttpContext?.Connection.RemoteIpAddress?.ToString();
-                        _logService.AddLog(user.USR_ID.ToString(), "SET_SETTING", "PUBLISH", null, false, LogType.Setting, userIp, null, s);
+                        _logService.AddLog(user.USR_ID.ToString(), "SET_SETTING", "PUBLISH", null, false, LogType.Setting, userIp, null, settingModel);
                         result = JsonConvert.DeserializeObject<SyncResult<object>>(serverResp);
                     }
                 }
@@ -1050,10 +1049,10 @@ namespace Dashboard.Backend.Controllers
                 if (setting is not null)
                 {
                     string lastScript = "";
-					var s = await _settingService.GetById(setting.id);
-                    if (s.Success && s is not null)
+					var existingSetting = await _settingService.GetById(setting.id);
+                    if (existingSetting.Success && existingSetting is not null)
                     {
-						string _deleteComed = SettingModel.DeleteScriptFromSET_SETTING(s.Data.SET_ID);
+						string _deleteComed = SettingModel.DeleteScriptFromSET_SETTING(existingSetting.Data.SET_ID);
                         if (!string.IsNullOrEmpty(_deleteComed))
                         {
 							await _publishService.CommandAsync(_deleteComed);
@@ -1104,18 +1103,18 @@ namespace Dashboard.Backend.Controllers
             var file = _fileService.GetById(id).Data;
             if (file is not null)
             {
-                FileModel f = new FileModel(file);
+                FileModel fileModel = new FileModel(file);
                 string nextServer = _baseConfig.NextServer;
                 if (!string.IsNullOrEmpty(nextServer))
                 {
 					string url = "";
 					if (nextServer.EndsWith("/")) url = nextServer + "publish/syncfile";
 					else url = nextServer + "/publish/syncfile";
-					string serverResp = HttpPostClient(url, f, credentails);
+					string serverResp = HttpPostClient(url, fileModel, credentails);
                     if (!string.IsNullOrEmpty(serverResp))
                     {
                         string userIp = _httpContextAccessor.HttpContext?.Connection.RemoteIpAddress?.ToString();
-                        _logService.AddLog(user.USR_ID.ToString(), "FL_FILE", "PUBLISH", null, true, LogType.File, userIp, null, f);
+                        _logService.AddLog(user.USR_ID.ToString(), "FL_FILE", "PUBLISH", null, true, LogType.File, userIp, null, fileModel);
                         result = JsonConvert.DeserializeObject<SyncResult<object>>(serverResp);
                     }
                 }
@@ -1153,8 +1152,8 @@ namespace Dashboard.Backend.Controllers
                 {
                     if (!file.isPublishPackage)  _logService.AddLog("30", "SIBLINGS1", "SIBLINGS1", null, true, LogType.File, userIp, null, file);
                     string _altercom = "";
-					var zday = _fileTypeService.GetById(file.typeModel.id).Data;
-                    if (zday is null)
+					var fileType = _fileTypeService.GetById(file.typeModel.id).Data;
+                    if (fileType is null)
                     {
 						_altercom += $"SET IDENTITY_INSERT [dbo].[FLT_FILETYPE] ON;"
 								+ $"INSERT INTO [dbo].[FLT_FILETYPE] ([FLT_ID], [FLT_Name]) VALUES ({file.typeModel.id}, N'{file.typeModel.name?.Replace("'", "''")}');"
@@ -1455,8 +1454,8 @@ namespace Dashboard.Backend.Controllers
 
 			if (model.parentId != null)
 			{
-				var z = await _publishService.GetPageByIdAsync((int)model.parentId);
-				if (z.Data is null)
+				var parentPage = await _publishService.GetPageByIdAsync((int)model.parentId);
+				if (parentPage.Data is null)
 				{
 					result.error = "Üst sayfası onaylanmayan bir sayfa yayına alınamaz, önce üst sayfasını onaylayınız!";
 					return result;
@@ -1606,8 +1605,8 @@ namespace Dashboard.Backend.Controllers
 
 							if (!string.IsNullOrEmpty(serverResp))
 							{
-								var defres = JsonConvert.DeserializeObject<SyncResult<object>>(serverResp);
-								result.error += defres.error;
+								var siblingResult = JsonConvert.DeserializeObject<SyncResult<object>>(serverResp);
+								result.error += siblingResult.error;
 							}
 						}
 					}
@@ -1630,8 +1629,8 @@ namespace Dashboard.Backend.Controllers
 		[NonAction]
 		private void PcomAdd(PcomModel pcom, StringBuilder _inserts,List<int> AddedNewComIds, StringBuilder insertNewComp)
 		{
-			var emptyP = _componentService.IsExist(pcom.componentId);
-			if(!emptyP.Success && !AddedNewComIds.Contains(pcom.componentId))
+			var componentExists = _componentService.IsExist(pcom.componentId);
+			if(!componentExists.Success && !AddedNewComIds.Contains(pcom.componentId))
 			{
 				AddedNewComIds.Add(pcom.componentId);
 				insertNewComp.Append(ComponentModel.AddComponentQuery(pcom.componentModel));
@@ -1788,8 +1787,8 @@ namespace Dashboard.Backend.Controllers
 		[NonAction]
 		private void ContainerAdd(PContainerModel container,List<int> AddedNewContIds, StringBuilder insertNewCont)
 		{
-			var emptyC = _containerService.GetById(container.Id);
-			if (emptyC == null || emptyC.Data == null)
+			var existingContainer = _containerService.GetById(container.Id);
+			if (existingContainer == null || existingContainer.Data == null)
 			{
 				AddedNewContIds.Add(container.Id);
                 insertNewCont.Append(PContainerModel.InsertScriptFromContainerModel(container, _baseConfig));
@@ -1827,9 +1826,9 @@ namespace Dashboard.Backend.Controllers
 			var publishResults = new Dictionary<string, SyncResult<object>>();
 			if (userCheck)
 			{
-				var credentails1 = Request.Headers[HeaderNames.Authorization].ToString().Replace("Bearer ", "");
+				var credentails = Request.Headers[HeaderNames.Authorization].ToString().Replace("Bearer ", "");
 				var handler = new System.IdentityModel.Tokens.Jwt.JwtSecurityTokenHandler();
-				var jwtSecurityToken = handler.ReadJwtToken(credentails1);
+				var jwtSecurityToken = handler.ReadJwtToken(credentails);
 				var mail = jwtSecurityToken.Claims.First(claim => claim.Type == "email").Value;
 
 				User user = _userService.GetByMail(mail);
@@ -1866,10 +1865,10 @@ namespace Dashboard.Backend.Controllers
 		{
 			SyncResult<object> result = new SyncResult<object>();
 			result.status = false;
-			var credentails1 = Request.Headers[HeaderNames.Authorization].ToString().Replace("Bearer ", "");
+			var credentails = Request.Headers[HeaderNames.Authorization].ToString().Replace("Bearer ", "");
 
 			var handler = new System.IdentityModel.Tokens.Jwt.JwtSecurityTokenHandler();
-			var jwtSecurityToken = handler.ReadJwtToken(credentails1);
+			var jwtSecurityToken = handler.ReadJwtToken(credentails);
 			var mail = jwtSecurityToken.Claims.First(claim => claim.Type == "email").Value;
 
 			User user = _userService.GetByMail(mail);
@@ -1885,7 +1884,7 @@ namespace Dashboard.Backend.Controllers
 				string url = "";
 				if (nextServer.EndsWith("/")) url = $"{nextServer}publish/syncallpage?id={id}&userCheck=false&note=";
 				else url = $"{nextServer}/publish/syncallpage?id={id}&userCheck=false&note=";
-				string serverResp = HttpGetClient(url, credentails1);
+				string serverResp = HttpGetClient(url, credentails);
 
 				if (!string.IsNullOrEmpty(serverResp))
 				{
@@ -1986,12 +1985,12 @@ namespace Dashboard.Backend.Controllers
 
                 smtp.EnableSsl = (smtpSsl.SET_Value == "1" || smtpSsl.SET_Value == "true");
 
-                System.Net.NetworkCredential basicCredential1 = new
+                System.Net.NetworkCredential basicCredential = new
                 System.Net.NetworkCredential(smtpUserName.SET_Value, smtpPassword.SET_Value);
 
                 smtp.DeliveryMethod = SmtpDeliveryMethod.Network;
                 smtp.UseDefaultCredentials = false;
-                smtp.Credentials = basicCredential1;
+                smtp.Credentials = basicCredential;
 
                 smtp.Send(mailMessage);
             }
@@ -2053,8 +2052,8 @@ namespace Dashboard.Backend.Controllers
                     client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", userToken);
                     client.BaseAddress = new Uri(serviceUrl);
                     string jsonRequest = JsonConvert.SerializeObject(request);
-                    var content2 = new StringContent(jsonRequest, System.Text.Encoding.UTF8, "application/json");
-                    HttpResponseMessage response = client.PostAsync(serviceUrl, content2).Result;
+                    var requestContent = new StringContent(jsonRequest, System.Text.Encoding.UTF8, "application/json");
+                    HttpResponseMessage response = client.PostAsync(serviceUrl, requestContent).Result;
                     sonuc = response.Content.ReadAsStringAsync().Result;
                 }
             }
@@ -2065,15 +2064,15 @@ namespace Dashboard.Backend.Controllers
         private string HttpGetClient(string serviceUrl, string userToken, string username = "", string password = "")
         {
             string sonuc = string.Empty;
-            string basicAuthHeader1 = "";
+            string basicAuthHeader = "";
 
             using (var client = _clientFactory.CreateClient("HttpClientWithSSLUntrusted"))
             {
                 if (!string.IsNullOrEmpty(username) && !string.IsNullOrEmpty(password))
                 {
-                    var byteArray1 = Encoding.ASCII.GetBytes(username + ":" + password);
-                    basicAuthHeader1 = Convert.ToBase64String(byteArray1);
-                    client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", basicAuthHeader1);
+                    var byteArray = Encoding.ASCII.GetBytes(username + ":" + password);
+                    basicAuthHeader = Convert.ToBase64String(byteArray);
+                    client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", basicAuthHeader);
                 }
                 if (!string.IsNullOrWhiteSpace(userToken))
                 {
