@@ -153,7 +153,7 @@ namespace Dashboard.Backend.Controllers
                 {
                     enumrableList = list.Where(t => t.PAG_Status == 1 && t.PAG_TypeID == typeid && t.PAG_PublishStatus == 0).ToList();
                 }
-                strings = enumrableList.Select(t => (string)$"{t.PAG_ID}|{t.PAG_Title}").ToList();
+                strings = enumrableList.Select(t => $"{t.PAG_ID}|{t.PAG_Title}").ToList();
                 response.data = strings;
                 response.success = true;
                 return response;
@@ -716,7 +716,7 @@ namespace Dashboard.Backend.Controllers
             try
             {
                 var viewModel = new PageViewModel();
-                var pageResult = _PageService.GetListWithType<Page>(t => t.PAG_ID == (int)pageID, _page => new Page()
+                var pageResult = _PageService.GetListWithType<Page>(t => t.PAG_ID == pageID, _page => new Page()
                 {
                     PAG_ID = _page.PAG_ID,
                     PAG_Slug = _page.PAG_Slug,
