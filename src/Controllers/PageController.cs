@@ -120,8 +120,7 @@ namespace Dashboard.Backend.Controllers
 
                     pg.Preview = (uploadpath.EndsWith("/") ? uploadpath.Substring(0, uploadpath.Length - 1) : uploadpath) + "/" + pg.Preview;
                 }
-                var data = _mapper.Map<System.Collections.Generic.List<Page>, System.Collections.Generic.List<PageDto>>(pages);
-                response.data = data;
+                response.data = _mapper.Map<System.Collections.Generic.List<Page>, System.Collections.Generic.List<PageDto>>(pages);
                 response.success = true;
                 return response;
             }
@@ -829,9 +828,8 @@ namespace Dashboard.Backend.Controllers
                     }
                 }
 
-                var obj = state ? Messages.Success : Messages.Error;
                 response.success = state;
-                response.message = obj;
+                response.message = state ? Messages.Success : Messages.Error;
                 return response;
 
             }
