@@ -186,8 +186,7 @@ namespace Dashboard.Backend.Controllers {
                 }
                 // Unlike the folder and upload calls, Delete and Rename still forward Request, but
                 // List, ListForPage and Search do not.
-                var deleteResponse = _fileManager.Delete(userId, input, Request);
-                return deleteResponse;
+                return _fileManager.Delete(userId, input, Request);
             }
             catch (Exception ex) {
                 _logger.LogError(ex, "Error in File/Delete");
@@ -209,8 +208,7 @@ namespace Dashboard.Backend.Controllers {
                     response.message = "Kullanýcý bulunamadý";
                     return response;
                 }
-                var renameResponse = _fileManager.Rename(userId, input, Request);
-                return renameResponse;
+                return _fileManager.Rename(userId, input, Request);
             }
             catch (Exception ex) {
                 _logger.LogError(ex, "Error in File/Rename");
@@ -236,8 +234,7 @@ namespace Dashboard.Backend.Controllers {
                     return response;
                 }
                 // This call is synchronous. The only await in this action is the user id lookup.
-                var listResponse = _fileManager.List(userId, id);
-                return listResponse;
+                return _fileManager.List(userId, id);
             }
             catch (Exception ex) {
                 _logger.LogError(ex, "Error in File/List");
@@ -258,8 +255,7 @@ namespace Dashboard.Backend.Controllers {
                     response.message = "Kullanýcý bulunamadý";
                     return response;
                 }
-                var listResponse = _fileManager.ListForPage(userId, id);
-                return listResponse;
+                return _fileManager.ListForPage(userId, id);
             }
             catch (Exception ex) {
                 _logger.LogError(ex, "Error in File/ListForPage");
@@ -280,8 +276,7 @@ namespace Dashboard.Backend.Controllers {
                     response.message = "Kullanýcý bulunamadý";
                     return response;
                 }
-                var listResponse = _fileManager.Search(userId, key);
-                return listResponse;
+                return _fileManager.Search(userId, key);
             }
             catch (Exception ex) {
                 // In this catch block, only the message is set before the response is returned.
