@@ -1041,8 +1041,7 @@ namespace Dashboard.Backend.Controllers
                 {
                     try
                     {
-                        var temp = new PageComponentModel(comp,showpassives);
-                        response.data.Add(temp);
+                        response.data.Add(new PageComponentModel(comp,showpassives));
                     }
                     catch (Exception e)
                     {
@@ -1073,15 +1072,12 @@ namespace Dashboard.Backend.Controllers
 
             try
             {
-                var temp = _pageComponentService.GetListWithType<ReferansItem>(x => x.PCOM_ParentID == null, t => new ReferansItem()
+                response.data.data = _pageComponentService.GetListWithType<ReferansItem>(x => x.PCOM_ParentID == null, t => new ReferansItem()
                 {
                     pcomid = t.PCOM_ID.ToString(),
                      name = t.Page.PAG_Title + " : " + t.PCOM_Name,
                       pageID = t.PCOM_PageID
                 }).Data;
-
-
-                response.data.data = temp;
 
                 response.success = true;
             }
@@ -1214,8 +1210,7 @@ namespace Dashboard.Backend.Controllers
                             COM_TypeID = subcomp.COM_TypeID
                         };
                     }
-                    var temp = new PageComponentModel(component, showpassives);
-                    resultList.Add(temp);
+                    resultList.Add(new PageComponentModel(component, showpassives));
                 }
             }
 
