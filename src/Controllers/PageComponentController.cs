@@ -402,15 +402,15 @@ namespace Dashboard.Backend.Controllers
                 {
                     try
                     {
-                        var temp = JsonConvert.DeserializeObject<PropertyModelV2>(_value);
-                        description = temp.description;
-                        required = temp.required;
-                        image = temp.image;
-                        maxlength = temp.maxlength;
-                        filetypes = temp.filetypes;
-                        items = temp.items;
-                        imageSize = temp.imageSize;
-                        pagetype = temp.pagetype;
+                        var parsed = JsonConvert.DeserializeObject<PropertyModelV2>(_value);
+                        description = parsed.description;
+                        required = parsed.required;
+                        image = parsed.image;
+                        maxlength = parsed.maxlength;
+                        filetypes = parsed.filetypes;
+                        items = parsed.items;
+                        imageSize = parsed.imageSize;
+                        pagetype = parsed.pagetype;
                     }
                     catch (Exception e) { throw e; }
                 }
@@ -456,10 +456,10 @@ namespace Dashboard.Backend.Controllers
                         _component.ContainerId = allContainers.Data[0].CON_ID;
                     }
                 }
-                var temp = componentEkle(_component, userid, true, null);
+                var addedComponent = componentEkle(_component, userid, true, null);
                 response.success = true;
                 _memoryCache.Remove($"containerlist_{_component.PageID}");
-                response.data = new PageComponentModel(temp, true);
+                response.data = new PageComponentModel(addedComponent, true);
                 _logService.AddLog(userId,"PCOM_PAGE_COMPONENT","ADD", null,true,Enums.LogType.Pcom,requestIpAddress,null,_component);
             }
             catch (Exception ex)
@@ -649,7 +649,7 @@ namespace Dashboard.Backend.Controllers
             var sessionUserIdStr = sessionUserId.data.ToString();
 
 
-            var components2 = _pageComponentService.GetList().Data;
+            var allPageComponents = _pageComponentService.GetList().Data;
             int pageId = 0;
 
             try
@@ -658,17 +658,17 @@ namespace Dashboard.Backend.Controllers
                 {
                     pageId = components[i].pageID;
 
-                    var x = components2.FirstOrDefault(x => x.PCOM_ID == components[i].id && x.PCOM_ContainerID == components[i].containerId);
-                    if (x.PCOM_ParentID is null)
+                    var pageComponent = allPageComponents.FirstOrDefault(x => x.PCOM_ID == components[i].id && x.PCOM_ContainerID == components[i].containerId);
+                    if (pageComponent.PCOM_ParentID is null)
                     {
-                        x.PCOM_Order = i + 1; //order değeri 1 den başlar
+                        pageComponent.PCOM_Order = i + 1; //order değeri 1 den başlar
                     }
                     else
                     {
-                        x.PCOM_Order = components[i].order;
+                        pageComponent.PCOM_Order = components[i].order;
                     }
 
-                    _pageComponentService.Update(x);
+                    _pageComponentService.Update(pageComponent);
                 }
 
                 _logService.AddLog(sessionUserIdStr, "PCOM_PAGE_COMPONENT", "ORDER",null,true,Enums.LogType.Pcom,requestIp,null,null);
@@ -999,13 +999,13 @@ namespace Dashboard.Backend.Controllers
             string userId = sessionUserId.data.ToString();
             try
             {
-                var oc = _pageComponentService.GetById(component.id).Data;
-                var oldata = JsonConvert.DeserializeObject<PageComponent>(JsonConvert.SerializeObject(oc));
-                oc.PCOM_Name = component.componentName;
-                _pageComponentService.Update(oc);
+                var pageComponent = _pageComponentService.GetById(component.id).Data;
+                var oldata = JsonConvert.DeserializeObject<PageComponent>(JsonConvert.SerializeObject(pageComponent));
+                pageComponent.PCOM_Name = component.componentName;
+                _pageComponentService.Update(pageComponent);
 
 
-                var odata = new PageComponentModel(oc, false);
+                var odata = new PageComponentModel(pageComponent, false);
                 _logService.AddLog(userId, "PCOM_PAGE_COMPONENT", "EDIT-NAME", component.id, true, Enums.LogType.Pcom, requestIpAddress, oldata,odata);
                 response.success = true;
                 _memoryCache.Remove($"containerlist_{component.pageID}");
@@ -1127,9 +1127,9 @@ namespace Dashboard.Backend.Controllers
                     response.success = false;
                     return response;
                 }
-                var comp2 = new PageComponentModel(comp,true);
+                var componentModel = new PageComponentModel(comp,true);
                 response.data.data = new List<PageComponentModel>();
-                response.data.data.Add(comp2);
+                response.data.data.Add(componentModel);
 
                 response.success = true;
                 response.data.status = true;
