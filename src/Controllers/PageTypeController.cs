@@ -113,15 +113,15 @@ namespace Dashboard.Backend.Controllers
                     }
                 }
                 
-                var dto = _mapper.Map<PageTypeDto, Dashboard.Backend.DAL.Entity.PageType>(vm);
-                var pageType = await _PageTypeService.Add(dto);
+                var entity = _mapper.Map<PageTypeDto, Dashboard.Backend.DAL.Entity.PageType>(vm);
+                var pageType = await _PageTypeService.Add(entity);
 
 
                 var ipAddress = _httpcontextService.HttpContext.Connection.RemoteIpAddress.ToString();
                 //Log
-                _logService.AddLog(currentUser.data.ToString(), "PGT_PAGE_TYPE", "ADD", dto.PGT_ID, true, LogType.PageType, ipAddress, null, dto);
+                _logService.AddLog(currentUser.data.ToString(), "PGT_PAGE_TYPE", "ADD", entity.PGT_ID, true, LogType.PageType, ipAddress, null, entity);
                 response.success = pageType.Success;
-                response.data = _mapper.Map<Dashboard.Backend.DAL.Entity.PageType, PageTypeDto>(dto);
+                response.data = _mapper.Map<Dashboard.Backend.DAL.Entity.PageType, PageTypeDto>(entity);
             }
             catch (Exception ex)
             {
@@ -151,15 +151,15 @@ namespace Dashboard.Backend.Controllers
                 }
 
                 var oldvalue = _PageTypeService.GetById(vm.PageTypeDto.Id);
-                var dto = _mapper.Map<PageTypeDto, Dashboard.Backend.DAL.Entity.PageType>(vm.PageTypeDto);
-                var pageType = await _PageTypeService.Update(dto);
+                var entity = _mapper.Map<PageTypeDto, Dashboard.Backend.DAL.Entity.PageType>(vm.PageTypeDto);
+                var pageType = await _PageTypeService.Update(entity);
 
                
                     var ipAddress = _httpcontextService.HttpContext.Connection.RemoteIpAddress.ToString();
                     if (pageType.Success)
                     {
                         //Log
-                        _logService.AddLog(currentUser.data.ToString(), "PGT_PAGE_TYPE", "EDIT", vm.PageTypeDto.Id, true, LogType.PageType, ipAddress, oldvalue, dto);
+                        _logService.AddLog(currentUser.data.ToString(), "PGT_PAGE_TYPE", "EDIT", vm.PageTypeDto.Id, true, LogType.PageType, ipAddress, oldvalue, entity);
                         response.success = true;
                         response.data = vm;
                         response.message = pageType.Message;
@@ -168,7 +168,7 @@ namespace Dashboard.Backend.Controllers
                     else
                     {
                         //Log
-                        _logService.AddLog(currentUser.data.ToString(), "PGT_PAGE_TYPE", "ADD", vm.PageTypeDto.Id, false, LogType.PageType, ipAddress, new { message = pageType.Message }, dto);
+                        _logService.AddLog(currentUser.data.ToString(), "PGT_PAGE_TYPE", "ADD", vm.PageTypeDto.Id, false, LogType.PageType, ipAddress, new { message = pageType.Message }, entity);
                     }
                 
             }
@@ -262,15 +262,15 @@ namespace Dashboard.Backend.Controllers
                 var oldvalue = _PageTypeService.GetById(pageType.Id);
                 var oldtype = JsonConvert.DeserializeObject<Dashboard.Backend.DAL.Entity.PageType>(JsonConvert.SerializeObject(oldvalue));
                 //tbl_pagetype's components property list
-                List<string> part1 = oldvalue.PGT_Components?.Split(',').ToList();
+                List<string> oldComponents = oldvalue.PGT_Components?.Split(',').ToList();
                 //submitted pagetype components properties
-                List<string> part2 = pageType.Components?.Split(',').ToList();
+                List<string> newComponents = pageType.Components?.Split(',').ToList();
                 //tbl_pages where pag_typeid = pgt_id
                 var pagesUsingType = pages.Data.Where(x => x.PAG_TypeID == pageType.Id).ToList();
                 int loop = 1;
-                foreach (var item in part2)
+                foreach (var item in newComponents)
                 {
-                    if (!part1.Contains(item))
+                    if (!oldComponents.Contains(item))
                     {
 
                         foreach (var page in pagesUsingType)
@@ -313,47 +313,47 @@ namespace Dashboard.Backend.Controllers
                     else
                     {
                         if (!string.IsNullOrEmpty(item))
-                            part1.Remove(item);
+                            oldComponents.Remove(item);
                     }
                     loop += 1;
                 }
-                if(part1.Count() >0)
+                if(oldComponents.Count() >0)
                 {
-                    foreach (var comp in part1)
+                    foreach (var comp in oldComponents)
                     {
                         if(!string.IsNullOrEmpty(comp))
                         {
-                            List<Page> t = new List<Page>();
+                            List<Page> pagesWithComponent = new List<Page>();
                             try
                             {
-                                t = pages.Data.Where(pg => pcom.Data.Where(x => x.PCOM_PageID == pg.PAG_ID).ToList()
+                                pagesWithComponent = pages.Data.Where(pg => pcom.Data.Where(x => x.PCOM_PageID == pg.PAG_ID).ToList()
                                     .Where(p => components.Data.FirstOrDefault(x => x.COM_ID == p.PCOM_ComponentID)?.COM_Slug == comp).Count() > 0
                                     && pg.PAG_TypeID == pageType.Id).ToList();
                             }
                             catch (Exception)
                             {
 
-                                t = null;
+                                pagesWithComponent = null;
                             }
-                            if (t != null)
-                                foreach (var page in t)
+                            if (pagesWithComponent != null)
+                                foreach (var page in pagesWithComponent)
                                 {
                                     if (!nonDeleteFromPages.Contains(page.PAG_TypeID.Value))
                                     {
                                         var _comp = pcom.Data.Where(p => p.PCOM_PageID == page.PAG_ID && components.Data.FirstOrDefault(x => x.COM_ID == p.PCOM_ComponentID)
                                             ?.COM_Slug == comp).First();
-                                        var asd = pcom.Data.Where(p => p.PCOM_ParentID == _comp.PCOM_ID);
-                                        foreach (var subcomp in asd)
+                                        var subPcoms = pcom.Data.Where(p => p.PCOM_ParentID == _comp.PCOM_ID);
+                                        foreach (var subcomp in subPcoms)
                                         {
-                                            var roo = pcom.Data.Where(p => p.PCOM_ParentID == subcomp.PCOM_ID);
-                                            foreach (var ro in roo)
+                                            var subSubPcoms = pcom.Data.Where(p => p.PCOM_ParentID == subcomp.PCOM_ID);
+                                            foreach (var subSubPcom in subSubPcoms)
                                             {
-                                                _PageComponentService.Delete(ro);
+                                                _PageComponentService.Delete(subSubPcom);
                                             }
                                         }
-                                        foreach (var ro in asd)
+                                        foreach (var subPcom in subPcoms)
                                         {
-                                            _PageComponentService.Delete(ro);
+                                            _PageComponentService.Delete(subPcom);
                                         }
 
                                         _PageComponentService.Delete(_comp);
