@@ -258,12 +258,12 @@ public class MenuController : ControllerBase
                 return response;
             }
 
-            var dto = _mapper.Map<MenuDto, Menu>(vm.MenuDto);
+            var menu = _mapper.Map<MenuDto, Menu>(vm.MenuDto);
             // Image is set after mapping, so the value sent overrides whatever the mapping
             // produced. An empty Image, or the literal text "null", is stored as null, as in Update.
-            dto.MNU_Image = !string.IsNullOrEmpty(vm.MenuDto.Image) && vm.MenuDto.Image != "null" ? vm.MenuDto.Image : null;
+            menu.MNU_Image = !string.IsNullOrEmpty(vm.MenuDto.Image) && vm.MenuDto.Image != "null" ? vm.MenuDto.Image : null;
 
-            var addResult = await _menuService.Add(dto);
+            var addResult = await _menuService.Add(menu);
             if (!addResult.Success)
             {
                 response.message = addResult.Message;
@@ -272,10 +272,10 @@ public class MenuController : ControllerBase
 
             // Mapped from the entity after Add, so the snapshot and the logged MNU_ID reflect
             // whatever Add left on it.
-            MenuDto createdMenu = _mapper.Map<Menu, MenuDto>(dto);
+            MenuDto createdMenu = _mapper.Map<Menu, MenuDto>(menu);
 
             string ipAddr = _httpContextAccessor.HttpContext.Connection.RemoteIpAddress?.ToString();
-            _logService.AddLog(currentUser.data.ToString(), "MNU_MENU", "ADD", dto.MNU_ID, true, Enums.LogType.Dashboard, ipAddr, null, createdMenu);
+            _logService.AddLog(currentUser.data.ToString(), "MNU_MENU", "ADD", menu.MNU_ID, true, Enums.LogType.Dashboard, ipAddr, null, createdMenu);
 
             response.success = true;
             response.data = createdMenu;
@@ -303,15 +303,15 @@ public class MenuController : ControllerBase
                 return response;
             }
 
-            List<Menu> dtos;
+            List<Menu> menus;
             // A null parentId returns only top-level menus. Otherwise it returns the direct
             // children of that parent, not deeper descendants. Both are sorted by MNU_Order.
             if (parentId == null)
-                dtos = result.Data.Where(x => (x.MNU_ParentID == null)).OrderBy(x => x.MNU_Order).ToList();
+                menus = result.Data.Where(x => (x.MNU_ParentID == null)).OrderBy(x => x.MNU_Order).ToList();
             else
-                dtos = result.Data.Where(x => x.MNU_ParentID == parentId).OrderBy(x => x.MNU_Order).ToList();
+                menus = result.Data.Where(x => x.MNU_ParentID == parentId).OrderBy(x => x.MNU_Order).ToList();
 
-            var menuDTO = _mapper.Map<List<Menu>, List<MenuDto>>(dtos);
+            var menuDTO = _mapper.Map<List<Menu>, List<MenuDto>>(menus);
 
             response.success = true;
             response.data = menuDTO;
