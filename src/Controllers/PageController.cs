@@ -905,9 +905,9 @@ namespace Dashboard.Backend.Controllers
                 if (pageComponents != null)
                 {
                     var pcom = pageComponents.OrderByDescending(x => x.PCOM_ID).ToList();
-                    foreach (var per in pcom)
+                    foreach (var pageComponent in pcom)
                     {
-                        componentSil(per.PCOM_ID);
+                        componentSil(pageComponent.PCOM_ID);
                     }
                 }
 
@@ -1024,8 +1024,8 @@ namespace Dashboard.Backend.Controllers
                 {
                     try
                     {
-                        var r = await client.GetAsync($"{urls[i]}/cache/clear-page-cache?token={token}&url={page.PAG_Slug}");
-                        var data = await r.Content.ReadAsStringAsync();
+                        var httpResponse = await client.GetAsync($"{urls[i]}/cache/clear-page-cache?token={token}&url={page.PAG_Slug}");
+                        var data = await httpResponse.Content.ReadAsStringAsync();
                         response = JsonConvert.DeserializeObject<CacheResponseModel>(data);
                         response.Success = true;
                     }
