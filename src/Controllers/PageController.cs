@@ -120,8 +120,7 @@ namespace Dashboard.Backend.Controllers
 
                     pg.Preview = (uploadpath.EndsWith("/") ? uploadpath.Substring(0, uploadpath.Length - 1) : uploadpath) + "/" + pg.Preview;
                 }
-                var data = _mapper.Map<System.Collections.Generic.List<Page>, System.Collections.Generic.List<PageDto>>(pages);
-                response.data = data;
+                response.data = _mapper.Map<System.Collections.Generic.List<Page>, System.Collections.Generic.List<PageDto>>(pages);
                 response.success = true;
                 return response;
             }
@@ -153,7 +152,7 @@ namespace Dashboard.Backend.Controllers
                 {
                     enumrableList = list.Where(t => t.PAG_Status == 1 && t.PAG_TypeID == typeid && t.PAG_PublishStatus == 0).ToList();
                 }
-                strings = enumrableList.Select(t => (string)$"{t.PAG_ID}|{t.PAG_Title}").ToList();
+                strings = enumrableList.Select(t => $"{t.PAG_ID}|{t.PAG_Title}").ToList();
                 response.data = strings;
                 response.success = true;
                 return response;
@@ -716,7 +715,7 @@ namespace Dashboard.Backend.Controllers
             try
             {
                 var viewModel = new PageViewModel();
-                var pageResult = _PageService.GetListWithType<Page>(t => t.PAG_ID == (int)pageID, _page => new Page()
+                var pageResult = _PageService.GetListWithType<Page>(t => t.PAG_ID == pageID, _page => new Page()
                 {
                     PAG_ID = _page.PAG_ID,
                     PAG_Slug = _page.PAG_Slug,
@@ -829,9 +828,8 @@ namespace Dashboard.Backend.Controllers
                     }
                 }
 
-                var obj = state ? Messages.Success : Messages.Error;
                 response.success = state;
-                response.message = obj;
+                response.message = state ? Messages.Success : Messages.Error;
                 return response;
 
             }
@@ -907,9 +905,9 @@ namespace Dashboard.Backend.Controllers
                 if (pageComponents != null)
                 {
                     var pcom = pageComponents.OrderByDescending(x => x.PCOM_ID).ToList();
-                    foreach (var per in pcom)
+                    foreach (var pageComponent in pcom)
                     {
-                        componentSil(per.PCOM_ID);
+                        componentSil(pageComponent.PCOM_ID);
                     }
                 }
 
@@ -1026,8 +1024,8 @@ namespace Dashboard.Backend.Controllers
                 {
                     try
                     {
-                        var r = await client.GetAsync($"{urls[i]}/cache/clear-page-cache?token={token}&url={page.PAG_Slug}");
-                        var data = await r.Content.ReadAsStringAsync();
+                        var httpResponse = await client.GetAsync($"{urls[i]}/cache/clear-page-cache?token={token}&url={page.PAG_Slug}");
+                        var data = await httpResponse.Content.ReadAsStringAsync();
                         response = JsonConvert.DeserializeObject<CacheResponseModel>(data);
                         response.Success = true;
                     }
