@@ -65,8 +65,8 @@ namespace Dashboard.Backend.BLL.Interfaces.Services
 
     public interface IPageService
     {
-        ServiceResult<Page> GetById(int id, bool withSubPages = true, bool withPreview = true, bool withType = true);
-        ServiceResult<List<Page>> GetList(bool withSubPages = true, bool withPreview = true, bool withType = true);
+        ServiceResult<Page> GetById(int id, bool withParent = true, bool withSubPages = true, bool withPreview = true);
+        ServiceResult<List<Page>> GetList(bool withParent = true, bool withSubPages = true, bool withPreview = true);
         ServiceResult<List<T>> GetListWithType<T>(Expression<Func<Page, bool>> predicate, Expression<Func<Page, T>> selector);
         List<T> GetPageListWithPredicateWithSelect<T>(Expression<Func<Page, bool>> predicate, Expression<Func<Page, T>> selector);
         ServiceResult<List<Page>> GetPageListWithPredicate(Expression<Func<Page, bool>> predicate);
