@@ -344,16 +344,16 @@ namespace Dashboard.Backend.Controllers
                 foreach (var item in forms)
                 {
                     item.FormDatas = _formDataService.GetList(x => x.FDT_FormID == item.FRM_ID).Data;
-                    foreach (var item2 in item.FormDatas)
+                    foreach (var formData in item.FormDatas)
                     {
                         // Keys are collected upper-cased and deduplicated in first-seen order
                         // across all matching submissions, which fixes the column order of the
                         // output.
-                        if (keys.Contains(item2.FDT_Name.ToUpper()))
+                        if (keys.Contains(formData.FDT_Name.ToUpper()))
                         {
                             continue;
                         }
-                        keys.Add(item2.FDT_Name.ToUpper());
+                        keys.Add(formData.FDT_Name.ToUpper());
                     }
                 }
 
@@ -460,13 +460,13 @@ namespace Dashboard.Backend.Controllers
                 foreach (var item in forms)
                 {
                     item.FormDatas = _formDataService.GetList(x => x.FDT_FormID == item.FRM_ID).Data;
-                    foreach (var item2 in item.FormDatas)
+                    foreach (var formData in item.FormDatas)
                     {
-                        if (keys.Contains(item2.FDT_Name.ToUpper()))
+                        if (keys.Contains(formData.FDT_Name.ToUpper()))
                         {
                             continue;
                         }
-                        keys.Add(item2.FDT_Name.ToUpper());
+                        keys.Add(formData.FDT_Name.ToUpper());
                     }
                 }
 
@@ -669,13 +669,13 @@ namespace Dashboard.Backend.Controllers
             foreach (var item in list)
             {
                 item.FormDatas = _formDataService.GetList(x => x.FDT_FormID == item.FRM_ID).Data;
-                foreach (var item2 in item.FormDatas)
+                foreach (var formData in item.FormDatas)
                 {
-                    if (keys.Contains(item2.FDT_Name.ToUpper()))
+                    if (keys.Contains(formData.FDT_Name.ToUpper()))
                     {
                         continue;
                     }
-                    keys.Add(item2.FDT_Name.ToUpper());
+                    keys.Add(formData.FDT_Name.ToUpper());
                 }
             }
 
