@@ -103,7 +103,7 @@ namespace Dashboard.Backend.Service.Controls.Queries.GetFilter
                     if (controlFilter.FilterQuery != null)
                         collectData = await ((IDataComponent)controlFilter.FilterQuery).GetData(new DataComponentRequestDto() { FilterValues = null }, _dataResolverStrategy);
                     else
-                        collectData = collectData = await ((IFilterData)controlFilter.Filter).GetData(_dynamicStreamRepository, _queryRunnerStrategy);
+                        collectData = await ((IFilterData)controlFilter.Filter).GetData(_dynamicStreamRepository, _queryRunnerStrategy);
                 }
                 catch (Exception e)
                 {
