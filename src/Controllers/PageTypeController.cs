@@ -43,7 +43,6 @@ namespace Dashboard.Backend.Controllers
             _PageService = PageService;
             _PageComponentService = PageComponentService;
             _ComponentService = ComponentService;
-            _mapper = mapper;
             _webHostEnvironment = webHostEnvironment;
             _httpcontextService = httpcontextService;
             _logService = logService;
