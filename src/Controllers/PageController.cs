@@ -327,23 +327,11 @@ namespace Dashboard.Backend.Controllers
             }
             try
             {
-                var allowedPage = this.HttpContext.User.Claims.Where(t => t.Type == "Pages").Select(s => s.Value).ToList();
-                if (allowedPage.Count > 0)
+                if (!ParentInClaimedPages(page.ParentId))
                 {
-                    if (page.ParentId == null || page.ParentId == 0)
-                    {
-                        response.success = false;
-                        response.message = "Sadece yetkiniz olan sayfalarda yeni sayfa ekleyebilirsiniz";
-                        return response;
-                    }
-
-                    Dashboard.Backend.DAL.Entity.Page? parentControl = _PageService.UserLevelAllowedPageDetail((int)page.ParentId, allowedPage);
-                    if (parentControl == null)
-                    {
-                        response.success = false;
-                        response.message = "Sadece yetkiniz olan sayfalarda yeni sayfa ekleyebilirsiniz";
-                        return response;
-                    }
+                    response.success = false;
+                    response.message = "Sadece yetkiniz olan sayfalarda yeni sayfa ekleyebilirsiniz";
+                    return response;
                 }
                 var pageServiceResult = _PageService.GetList(false, false);
                 if (pageServiceResult.Data != null && pageServiceResult.Data.Any())
@@ -522,6 +510,14 @@ namespace Dashboard.Backend.Controllers
             }
         }
 
+        /// <summary>True with no "Pages" claims; otherwise only for a parent in the claimed pages or below them (no parent, or 0, is refused).</summary>
+        [NonAction]
+        bool ParentInClaimedPages(int? parentId)
+        {
+            var allowedPage = this.HttpContext.User.Claims.Where(t => t.Type == "Pages").Select(s => s.Value).ToList();
+            return allowedPage.Count == 0 || parentId != null && parentId != 0 && _PageService.UserLevelAllowedPageDetail((int)parentId, allowedPage) != null;
+        }
+
         [HttpPost("edit")]
         public async Task<GenericResponse<Page>> Edit([FromBody] PageDto page)
         {
@@ -535,23 +531,11 @@ namespace Dashboard.Backend.Controllers
             }
             try
             {
-                var allowedPage = this.HttpContext.User.Claims.Where(t => t.Type == "Pages").Select(s => s.Value).ToList();
-                if (allowedPage.Count > 0)
+                if (!ParentInClaimedPages(page.ParentId))
                 {
-                    if (page.ParentId == null || page.ParentId == 0)
-                    {
-                        response.success = false;
-                        response.message = "Sadece yetkiniz olan sayfalarda güncelleme yapabilirsiniz.";
-                        return response;
-                    }
-
-                    Page? parentControl = _PageService.UserLevelAllowedPageDetail((int)page.ParentId, allowedPage);
-                    if (parentControl == null)
-                    {
-                        response.success = false;
-                        response.message = "Sadece yetkiniz olan sayfalarda güncelleme yapabilirsiniz.";
-                        return response;
-                    }
+                    response.success = false;
+                    response.message = "Sadece yetkiniz olan sayfalarda güncelleme yapabilirsiniz.";
+                    return response;
                 }
 
                 page.ParentId = page.ParentId == 0 ? null : page.ParentId;
@@ -863,23 +847,11 @@ namespace Dashboard.Backend.Controllers
                     return response;
                 }
                 var Page = page.Data;
-                var allowedPage = this.HttpContext.User.Claims.Where(t => t.Type == "Pages").Select(s => s.Value).ToList();
-                if (allowedPage.Count > 0)
+                if (!ParentInClaimedPages(Page.PAG_ParentID))
                 {
-                    if (Page.PAG_ParentID == null)
-                    {
-                        response.success = false;
-                        response.message = "Sadece yetkiniz olan sayfalarda silme yapabilirsiniz.";
-                        return response;
-                    }
-
-                    Page? parentControl = _PageService.UserLevelAllowedPageDetail((int)Page.PAG_ParentID, allowedPage);
-                    if (parentControl == null)
-                    {
-                        response.success = false;
-                        response.message = "Sadece yetkiniz olan sayfalarda silme yapabilirsiniz.";
-                        return response;
-                    }
+                    response.success = false;
+                    response.message = "Sadece yetkiniz olan sayfalarda silme yapabilirsiniz.";
+                    return response;
                 }
                 var lang = Page.PAG_Lang;
                 if (!isHardDelete)
