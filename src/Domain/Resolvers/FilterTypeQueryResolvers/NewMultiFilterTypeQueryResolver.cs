@@ -15,25 +15,8 @@ public class NewMultiFilterTypeQueryResolver : IFilterTypeQueryResolver
 
         if (string.IsNullOrWhiteSpace(values)) return query;
 
-        var normalizedValue = values;
-        if (((MultiSelectFilter)filter.Filter).ValueTargetColumnType == FilterColumnTypeEnum.Text)
-        {
-            normalizedValue = String.Join(",", values.Split(',').Select(x => "'" + x.Replace("'", "''") + "'"));
-        }
-        else
-        {
-            normalizedValue = String.Join(",", values.Split(',').Select(Number));
-        }
-
-        var normalizedKey = keys;
-        if (((MultiSelectFilter)filter.Filter).IdTargetColumnType == FilterColumnTypeEnum.Text)
-        {
-            normalizedKey = String.Join(",", keys.Split(',').Select(x => "'" + x.Replace("'", "''") + "'"));
-        }
-        else
-        {
-            normalizedKey = String.Join(",", keys.Split(',').Select(Number));
-        }
+        var normalizedValue = InList(values, ((MultiSelectFilter)filter.Filter).ValueTargetColumnType);
+        var normalizedKey = InList(keys, ((MultiSelectFilter)filter.Filter).IdTargetColumnType);
         
         query = $"({((MultiSelectFilter)filter.Filter).TargetColumnId} IN ({normalizedKey}) Or {((MultiSelectFilter)filter.Filter).TargetColumnValue} IN ({normalizedValue}))";
         return query;
@@ -44,7 +27,11 @@ public class NewMultiFilterTypeQueryResolver : IFilterTypeQueryResolver
         return "";
     }
 
-    // A value of a column that is not text goes into the IN list only as a number.
+    // The IN list of a column: text values quoted, their quotes doubled; a value of any other
+    // column only as a number.
+    static string InList(string list, FilterColumnTypeEnum columnType) =>
+        String.Join(",", list.Split(',').Select(x => columnType == FilterColumnTypeEnum.Text ? "'" + x.Replace("'", "''") + "'" : Number(x)));
+
     static string Number(string value)
     {
         var number = value.Trim();
