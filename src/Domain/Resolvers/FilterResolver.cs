@@ -54,10 +54,7 @@ public class FilterResolver : IFilterResolver
             string regexPattern = @"TO_CHAR\(([^)]+)\)";
 
             // Replacement using regex to extract the desired part for 'TO_CHAR'
-            string afterTreatTimestamp = Regex.Replace(advancedFilter.Sql, regexPattern, match =>
-            {
-                return match.Groups[1].Value;
-            });
+            string afterTreatTimestamp = Regex.Replace(advancedFilter.Sql, regexPattern, match => match.Groups[1].Value);
 
             string result = afterTreatTimestamp
                 .Replace("IS EMPTY", queryRunner.StringEmptyValue(true), StringComparison.OrdinalIgnoreCase)

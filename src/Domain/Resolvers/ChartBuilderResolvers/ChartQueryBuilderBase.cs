@@ -241,10 +241,7 @@ namespace Dashboard.Backend.Domain.Resolvers.ChartBuilderResolvers
             if (!string.IsNullOrWhiteSpace(QueryBuilderModel.SourceFilterCondition))
             {
                 // Strip the TO_CHAR function and keep only its parameter
-                var SourceFilterConditionResult = Regex.Replace(QueryBuilderModel.SourceFilterCondition, @"TO_CHAR\(([^)]+)\)", match =>
-                {
-                    return match.Groups[1].Value;
-                })
+                var SourceFilterConditionResult = Regex.Replace(QueryBuilderModel.SourceFilterCondition, @"TO_CHAR\(([^)]+)\)", match => match.Groups[1].Value)
                 .Replace("IS EMPTY", _queryRunner.StringEmptyValue(true), StringComparison.OrdinalIgnoreCase)
                 .Replace("IS NOT EMPTY", _queryRunner.StringEmptyValue(false), StringComparison.OrdinalIgnoreCase);
 
