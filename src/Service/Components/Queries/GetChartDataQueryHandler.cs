@@ -49,7 +49,7 @@ public class GetChartDataQueryHandler : IRequestHandler<GetChartDataQuery, Compo
         {
             component = await _componentRepository.FindByKey(request.DataComponentRequestDto.ComponentId
             ,nameof(Domain.Models.Controls.Control));
-            if (component is AnalysisComponent analysis)
+            if (component is AnalysisComponent)
             {
                 component = await _controlRepository.GetAnalysisComponentById(component.Id,component.ControlId);
             }
