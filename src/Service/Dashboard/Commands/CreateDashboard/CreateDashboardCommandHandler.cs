@@ -65,11 +65,8 @@ namespace Dashboard.Backend.Service.Dashboard.Commands.CreateDashboard
             if (control is null) return null;
             // TempConfiguration is copied from the component's control.
             var component = await control.GetComponentById(request.ComponentId, _controlRepository);
-            if (component != null)
-            {
-                newDashboard.TempConfiguration = component?.Control.TempConfiguration;
-            }
-            else return null;
+            if (component is null) return null;
+            newDashboard.TempConfiguration = component.Control.TempConfiguration;
 
             // Message reads newDashboard.Id after this Insert.
             await _dashboardRepository.Insert(newDashboard);
