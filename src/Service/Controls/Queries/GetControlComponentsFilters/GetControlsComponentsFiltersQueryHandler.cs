@@ -22,11 +22,8 @@ public class GetControlComponentsFiltersQueryHandler : IRequestHandler<GetContro
 
         // Each send is awaited in turn, so the filters query starts only after the control query
         // completes. If the control query throws, no filters query is sent.
-        var controlComponents = await _mediator.Send(new GetControlByIdQuery(request.ControlId));
-        var componentFilters = await _mediator.Send(new GetControlFiltersQuery(request.ControlId));
-
-        controlComponentsFilters.ControlComponents = controlComponents;
-        controlComponentsFilters.ComponentFilters = componentFilters;
+        controlComponentsFilters.ControlComponents = await _mediator.Send(new GetControlByIdQuery(request.ControlId));
+        controlComponentsFilters.ComponentFilters = await _mediator.Send(new GetControlFiltersQuery(request.ControlId));
 
         return controlComponentsFilters;
     }
